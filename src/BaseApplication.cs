@@ -1,6 +1,5 @@
 using Terrain_AutoDDS;
 using TMPro;
-using UnityEngine.Playables;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;

@@ -1,17 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MapzenGo;
-using MapzenGo.Helpers;
-using MapzenGo.Models;
-using Mapbox.VectorTile;
-using Mapbox.VectorTile.Geometry;
-using Mapbox.Unity.Location;
-using Mapbox.Unity.Utils;
-using Mapbox.Utils;
-using Mapbox.Json;
-using MapzenGo.Models.Plugins;
-using Newtonsoft.Json.Linq;
 
 public class DrarimexFicheServiceStyle : DrarimexFicheGotoStyle
 {

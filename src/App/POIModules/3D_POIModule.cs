@@ -47,7 +47,7 @@ public class POIModule : AMapModule
     {
         var lScript = useSuperPOI;
         useSuperPOI = false;
-        foreach (var lNode in pAllNode ?? allPOIs.Keys)
+        foreach (var lNode in pAllNode ?? (IEnumerable<DataNode>)allPOIs.Keys)
         {
             Hide(lNode);
         }
@@ -66,7 +66,7 @@ public class POIModule : AMapModule
 
     public override bool ShowAll(List<DataNode> pAllNode = null)
     {
-        foreach (var lNode in pAllNode ?? allPOIs.Keys)
+        foreach (var lNode in pAllNode ?? (IEnumerable<DataNode>)allPOIs.Keys)
         {
             Show(lNode);
         }

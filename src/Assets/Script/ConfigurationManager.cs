@@ -604,7 +604,7 @@ public class ConfigurationManager
         }
         finally
         {
-            lRegistryKey.Close();
+            lRegistryKey?.Close();
         }
 
         return lIsDemo;

@@ -1,4 +1,3 @@
-using TorvoNex.RATerrain;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -867,7 +866,7 @@ public class CameraManager : MonoBehaviour
         alignmentCompleted = true;
     }
 
-    public void GoTo(Vector3 tgtPos, bool pSlerp, CamMode nextMode = CamMode.None)
+    public void GoTo(Vector3 tgtPos, bool pSlerp = true, CamMode nextMode = CamMode.None)
     {
         if (!alignmentCompleted)
             return;

@@ -7,7 +7,7 @@ public class UIAnim_ChangeScale : UIAnimation
     public Vector3 TargetScale { get; private set; }
     public InterpolationType IntrpType { get; private set; }
 
-    public UIAnim_ChangeScale(float pDuration, RectTransform pTarget, Vector3 pTargetScale, InterpolationType pType, float pDelay = 0.0f)
+    public UIAnim_ChangeScale(float pDuration, RectTransform pTarget, Vector3 pTargetScale, InterpolationType pType = InterpolationType.Lerp, float pDelay = 0.0f)
         : base(false, pDuration, pTarget, pDelay)
     {
         TargetScale = pTargetScale;

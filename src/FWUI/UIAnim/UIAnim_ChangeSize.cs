@@ -10,13 +10,13 @@ public class UIAnim_ChangeSize : UIAnimation
     private bool changeWidth = true;
 
 
-    public UIAnim_ChangeSize(float pDuration, RectTransform pTarget, Vector2 pTargetSize, InterpolationType pType = InterpolationType.Lerp, float pDelay = 0.0f, bool pChangeWidth = true, bool pChangeHeight = true)
-        : base(false, pDuration, pTarget, pDelay)
+    public UIAnim_ChangeSize(float pDuration, RectTransform pTarget, Vector2 pTargetSize, InterpolationType pType = InterpolationType.Lerp, float delay = 0.0f, bool forceX = true, bool forceY = true)
+        : base(false, pDuration, pTarget, delay)
     {
         TargetSize = pTargetSize;
         IntrpType = pType;
-        changeHeight = pChangeHeight;
-        changeWidth = pChangeWidth;
+        changeHeight = forceY;
+        changeWidth = forceX;
     }
 
     public override IEnumerator DoAnimation()

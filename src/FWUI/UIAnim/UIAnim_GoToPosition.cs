@@ -7,8 +7,8 @@ public class UIAnim_GoToPosition : UIAnimation
     public Vector3 TargetPos { get; private set; }
     public InterpolationType IntrpType { get; private set; }
 
-    public UIAnim_GoToPosition(float pDuration, RectTransform pTarget, Vector3 pTargetPos, InterpolationType pType = InterpolationType.Lerp, float pDelay = 0.0f)
-        : base(false, pDuration, pTarget, pDelay)
+    public UIAnim_GoToPosition(float pDuration, RectTransform pTarget, Vector3 pTargetPos, InterpolationType pType = InterpolationType.Lerp, float delay = 0.0f)
+        : base(false, pDuration, pTarget, delay)
     {
         TargetPos = pTargetPos;
         IntrpType = pType;

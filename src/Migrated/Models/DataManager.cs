@@ -4,6 +4,7 @@ using System.IO;
 using System.Diagnostics;
 using SimpleJSON;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using System.Linq;
 
 public class DataManager

@@ -7,6 +7,7 @@ public struct GPSCoords
     public float longitude;
     public float altitude;
     public float latitude;
+    public static GPSCoords Zero => new GPSCoords(0f, 0f, 0f);
 
     #endregion
 

@@ -203,7 +203,7 @@ public class ImageAndTextMenuItem : MonoBehaviour,IMenu<ImageAndTextMenuItemStyl
 		{
 			string imgRef=(string)CurrentData.ContentNode[ImageAndTextMenuItemData.Image.Value][0];
 				
-			FileInfo f=MediaManager.GetInstance().GetFile(imgRef);
+			string f=MediaManager.GetInstance().GetFile(imgRef);
 			yield return StartCoroutine(TexturesUtils.SpriteFromFile_Coroutine(f,mImg,null));
 		}
 

@@ -39,7 +39,7 @@ public class TexturesUtils
     }
 
 
-    public static IEnumerator TextureFromFile_Coroutine(string pFilePath, RawImage pImage, Action<Texture2D> callback)
+    public static IEnumerator TextureFromFile_Coroutine(string pFilePath, RawImage pImage, Action<Texture2D> callback = null)
     {
         pFilePath = FindImageFileWithoutExtension(pFilePath);
 
@@ -75,7 +75,7 @@ public class TexturesUtils
     }
 
 
-    public static IEnumerator SpriteFromFile_Coroutine(string pFilePath, UnityEngine.UI.Image pImage, Action<Sprite> callback)
+    public static IEnumerator SpriteFromFile_Coroutine(string pFilePath, UnityEngine.UI.Image pImage, Action<Sprite> callback = null)
     {
         pFilePath = FindImageFileWithoutExtension(pFilePath);
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using Jalrobex_Mobility;
+using static Jalrobex_Mobility;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System.Collections;

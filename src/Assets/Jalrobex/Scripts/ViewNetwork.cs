@@ -1,4 +1,4 @@
-using Jalrobex_Mobility;
+using static Jalrobex_Mobility;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using RunTime.Managers.ActivityLog;
 
 public class WorldModuleStyle : InfosEnum
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NORRALIN;
 using System.IO;
 using UnityEngine.UI;
 using System;

@@ -2,12 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
-using UnityEngine.Rendering;
-using Unity.Jobs;
 using System.Threading;
 using System.IO;
 using System.Text;
-using UnityEngine.Scripting;
 
 
 namespace Terrain_AutoDDS{

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Coffee.UIEffects;
-using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

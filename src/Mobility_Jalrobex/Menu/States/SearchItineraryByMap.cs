@@ -1,6 +1,5 @@
 using System.Collections;
-using DG.Tweening;
-using Jalrobex_Mobility;
+using static Jalrobex_Mobility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using ExtractedMenusDatas;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

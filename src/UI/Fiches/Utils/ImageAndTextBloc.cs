@@ -1,5 +1,4 @@
 using TMPro;
-using UI.Cards;
 using UnityEngine;
 using UnityEngine.UI;
 

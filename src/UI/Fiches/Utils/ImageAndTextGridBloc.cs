@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TMPro;
-using UI.Cards;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Rendering;
 
 public class IsochroneModuleStyle : InfosEnum
 {
@@ -144,7 +143,7 @@ public class IsochroneModule : MonoBehaviour, IModule
         return int.MaxValue;
     }
 
-    public string GetStringOfSmallesZoneValue(DataNode pData, IsochroneRangeType range, TransportProfile trProfile, bool specifyTransport)
+    public string GetStringOfSmallesZoneValue(DataNode pData, IsochroneRangeType range, TransportProfile trProfile, bool specifyTransport = false)
     {
         var str = new StringBuilder();
         var bestVal = GetSmallestZoneValue(pData, range, trProfile);

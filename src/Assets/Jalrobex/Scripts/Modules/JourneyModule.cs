@@ -7,7 +7,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
-using UnityEngine.Rendering;
 
 public class JourneyModuleStyle : InfosEnum
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Stage;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.AI;
 using UnityEngine.UI;
 using System.Runtime;
 using TMPro;

@@ -6,7 +6,6 @@ using SimpleJSON;
 using System.IO;
 using System.Linq;
 #if UNITY_EDITOR
-using UnityEditor;
 #endif
 using Object = UnityEngine.Object;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MobilityModule;
+using static MobilityModule;
 using UnityEngine.Events;
 using TMPro;
 using SimpleJSON;

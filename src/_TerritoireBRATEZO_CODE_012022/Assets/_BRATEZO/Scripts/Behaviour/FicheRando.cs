@@ -5,7 +5,6 @@ using SimpleJSON;
 using UnityEngine.Video;
 using System.Collections.Generic;
 using System.Linq;
-using SF;
 
 
 public class FicheRando : MonoBehaviour, IMenu<FicheRandoStyle, FicheRandoData>

@@ -26,9 +26,10 @@ public class Utils
         );
     }
 
-    public static Sprite StringToQRCode(string pStringToEncode, Color pBackgroundColor, Color pPixelColor, int pTargetResolution = 512)
+    public static Sprite StringToQRCode(string pStringToEncode, Color pBackgroundColor, Color pPixelColor, int encodeSize = 512)
     {
-        BarcodeWriter writer = new BarcodeWriter();
+        int pTargetResolution = encodeSize;
+        BarcodeWriterGeneric writer = new BarcodeWriterGeneric();
         writer.Format = BarcodeFormat.QR_CODE;
         writer.Options.Height = pTargetResolution;
         writer.Options.Width = pTargetResolution;

@@ -1,0 +1,8 @@
+namespace ORS
+{
+    public enum IsochroneRangeType
+    {
+        Distance,
+        Time
+    }
+}

@@ -1,0 +1,9 @@
+namespace ORS
+{
+    public enum TransportProfile
+    {
+        DrivingCar,
+        CyclingRegular,
+        FootWalking
+    }
+}

@@ -1,0 +1,9 @@
+public enum CamMode
+{
+    None,
+    Basic,
+    GoTo,
+    FollowTarget,
+    RotateAround,
+    AlignWithTrack
+}

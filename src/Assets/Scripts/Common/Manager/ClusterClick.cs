@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class ClusterClick : MonoBehaviour
+{
+	public void OnSelection() => throw new NotImplementedException();
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Flags]
+public enum SeasonEnum
+{
+    SUMMER = 1,
+    WINTER = 2
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface INodeUpdateListener
+{
+    void UpdateActiveNodes(List<string> pActiveTiles);
+}

@@ -1,0 +1,5 @@
+public enum AnimOrientation
+{
+    Horizontal,
+    Vertical
+}

@@ -1,0 +1,5 @@
+public enum InterpolationType
+{
+    Lerp,
+    Berp
+}

@@ -1,0 +1,4 @@
+public interface IUsefullMenu
+{
+    void Init(UsefullInfoModule pModule);
+}

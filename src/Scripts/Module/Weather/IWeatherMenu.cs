@@ -1,0 +1,4 @@
+public interface IWeatherMenu
+{
+    void Init(WeatherModule pModule);
+}

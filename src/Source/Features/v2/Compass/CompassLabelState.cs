@@ -1,0 +1,7 @@
+public enum CompassLabelState
+{
+    Hidden,
+    UnclampedDisplay,
+    LeftClampedDisplay,
+    RightClampedDisplay
+}

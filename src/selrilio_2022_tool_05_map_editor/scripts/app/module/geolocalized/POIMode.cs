@@ -1,0 +1,5 @@
+// Mode passé à MapObject.SetMode(int)
+public enum POIMode
+{
+    selected = 1
+}

@@ -1,0 +1,265 @@
+// Stand-in for Unity's UnityEngine.UI selectables: Selectable, ColorBlock, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField, Dropdown (engine not available here).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct ColorBlock
+    {
+        [SerializeField] Color m_NormalColor, m_HighlightedColor, m_PressedColor, m_SelectedColor;
+
+        public Color normalColor { get => m_NormalColor; set => m_NormalColor = value; }
+        public Color highlightedColor { get => m_HighlightedColor; set => m_HighlightedColor = value; }
+        public Color pressedColor { get => m_PressedColor; set => m_PressedColor = value; }
+        public Color selectedColor { get => m_SelectedColor; set => m_SelectedColor = value; }
+    }
+
+    // Colour transitions are not rendered; interactable (with the CanvasGroups above) decides whether the control reacts.
+    public class Selectable : UIBehaviour, IPointerDownHandler
+    {
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Graphic m_TargetGraphic;
+        [SerializeField] ColorBlock m_Colors = new ColorBlock
+        {
+            normalColor = Color.white, highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f), pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f),
+            selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f)
+        };
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+        public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
+
+        protected override void Awake()
+        {
+            if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
+        }
+
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.m_Parent)
+                foreach (var c in t.gameObject.m_Components)
+                    if (c is CanvasGroup g && g.enabled && !g.interactable) return false;
+            return true;
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
+                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) m_OnClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] ToggleGroup m_Group;
+        [SerializeField] bool m_IsOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn { get => m_IsOn; set => Set(value, true); }
+
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set { SetGroup(value, true); }
+        }
+
+        protected override void OnEnable() { base.OnEnable(); SetGroup(m_Group, false); }
+        protected override void OnDisable() { SetGroup(null, false); base.OnDisable(); }
+
+        void SetGroup(ToggleGroup newGroup, bool setMember)
+        {
+            if (m_Group != null) m_Group.Toggles.Remove(this);
+            if (setMember) m_Group = newGroup;
+            if (newGroup != null && IsActive())
+            {
+                newGroup.RegisterToggle(this);
+                if (m_IsOn) newGroup.NotifyToggleOn(this, true);
+            }
+        }
+
+        // In an active group a toggle can't be switched off if none would remain on and allowSwitchOff is false.
+        internal void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (m_Group != null && m_Group.IsActive() && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+            {
+                m_IsOn = true;
+                m_Group.NotifyToggleOn(this, sendCallback);
+            }
+            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
+        }
+
+        internal override string DumpInfo() => m_IsOn ? "isOn:true" : "isOn:false";
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] bool m_AllowSwitchOff;
+        [NonSerialized] List<Toggle> m_Toggles;
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+        internal List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
+
+        public void RegisterToggle(Toggle toggle)
+        {
+            if (!Toggles.Contains(toggle)) Toggles.Add(toggle);
+        }
+
+        public IEnumerable<Toggle> ActiveToggles() => Toggles.Where(t => t.isOn);
+
+        internal bool AnyTogglesOn() => Toggles.Any(t => t.isOn);
+
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        {
+            foreach (var t in Toggles.ToArray())
+                if (t != toggle) t.Set(false, sendCallback);
+        }
+
+        // As Unity does when the group starts: exactly one toggle on unless switching off is allowed.
+        protected override void Start()
+        {
+            var on = ActiveToggles().ToList();
+            if (on.Count > 1) foreach (var t in on.Skip(1)) t.isOn = false;
+            else if (on.Count == 0 && !m_AllowSwitchOff && Toggles.Count > 0) Toggles[0].isOn = true;
+            base.Start();
+        }
+    }
+
+    public class Slider : Selectable, IDragHandler
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
+        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
+        public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => Set(value, true); }
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public float normalizedValue
+        {
+            get => m_MaxValue == m_MinValue ? 0 : Mathf.Clamp01((value - m_MinValue) / (m_MaxValue - m_MinValue));
+            set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * Mathf.Clamp01(value);
+        }
+
+        void Set(float input, bool sendCallback)
+        {
+            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_WholeNumbers) v = Mathf.RoundToInt(v);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) m_OnValueChanged.Invoke(v);
+        }
+
+        // Left-to-right: the pointer's position across the slider's rect sets the value.
+        void DragTo(PointerEventData e)
+        {
+            var rt = (RectTransform)transform;
+            if (e.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()
+                && RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, e.position, null, out var p) && rt.rect.width > 0)
+                normalizedValue = (p.x - rt.rect.x) / rt.rect.width;
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            DragTo(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData) => DragTo(eventData);
+
+        internal override string DumpInfo() => "value:" + value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [SerializeField] float m_Value, m_Size = 0.2f;
+
+        public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
+        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+
+        [SerializeField] string m_Text = "";
+        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+
+        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value ??= "";
+                if (m_Text == value) return;
+                m_Text = value;
+                m_OnValueChanged.Invoke(value);
+            }
+        }
+
+        internal override string DumpInfo() => "\"" + m_Text + "\"";
+    }
+
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] string m_Text;
+            public string text { get => m_Text; set => m_Text = value; }
+        }
+
+        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] int m_Value;
+
+        public List<OptionData> options { get => m_Options; set => m_Options = value; }
+
+        // As in Unity: ignored while there are no options, otherwise clamped to them.
+        public int value
+        {
+            get => m_Value;
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+            }
+        }
+
+        internal override string DumpInfo() => m_Value < m_Options.Count ? "\"" + m_Options[m_Value].text + "\"" : null;
+    }
+}
