@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using UnityEngine;
 
 public class MediaManager
@@ -19,7 +20,7 @@ public class MediaManager
     {
     }
 
-    public string MediaFolder { get; private set; }
+    public string MediaFolder => Path.Combine(Application.streamingAssetsPath, "medias") + "/";
 
     public IEnumerator Setup() => throw new NotImplementedException();
 

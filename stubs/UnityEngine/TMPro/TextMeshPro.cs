@@ -46,7 +46,7 @@ namespace TMPro
         float ILayoutElement.preferredWidth => TextMetrics.Width(m_text, m_fontSize);
         float ILayoutElement.flexibleWidth => -1;
         float ILayoutElement.minHeight => 0;
-        float ILayoutElement.preferredHeight => TextMetrics.Height(m_text, m_fontSize, 1, rectTransform.rect.width);
+        float ILayoutElement.preferredHeight => TextMetrics.Height(m_text, m_fontSize, 1, rectTransform.m_Rect.width);
         float ILayoutElement.flexibleHeight => -1;
         int ILayoutElement.layoutPriority => 0;
 

@@ -124,8 +124,6 @@ namespace UnityEngine.EventSystems
             return l.Count > 0 ? l[0].gameObject : null;
         }
 
-        internal GameObject currentSelectedGameObject => m_Selected;
-
         internal void SetSelectedGameObject(GameObject selected, BaseEventData data)
         {
             if (m_Selected == selected) return;

@@ -28,7 +28,7 @@ namespace UnityEngine.UI
     internal interface ILayoutSelfController : ILayoutController { }
     internal interface ILayoutGroup : ILayoutController { }
 
-    [DisallowMultipleComponent, ExecuteAlways, RequireComponent(typeof(RectTransform))]
+    [DisallowMultipleComponent, RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
@@ -82,7 +82,7 @@ namespace UnityEngine.UI
         // Where content of the given size starts along the axis, given padding and childAlignment.
         protected float GetStartOffset(int axis, float requiredSpaceWithoutPadding)
         {
-            float surplus = rectTransform.rect.size[axis] - (requiredSpaceWithoutPadding + Padding(axis));
+            float surplus = rectTransform.m_Rect.size[axis] - (requiredSpaceWithoutPadding + Padding(axis));
             return (axis == 0 ? m_Padding.left : m_Padding.top) + surplus * AlignmentOnAxis(axis);
         }
 
@@ -93,7 +93,7 @@ namespace UnityEngine.UI
             rect.SetInsetAndSize(axis, pos, size);
         }
 
-        internal void SetChildAlongAxis(RectTransform rect, int axis, float pos) => rect.SetInsetAndSize(axis, pos, rect.sizeDelta[axis]);
+        internal void SetChildAlongAxis(RectTransform rect, int axis, float pos) => rect.SetInsetAndSize(axis, pos, rect.m_SizeDelta[axis]);
 
         protected void SetProperty<T>(ref T currentValue, T newValue) => currentValue = newValue;
     }
@@ -122,7 +122,7 @@ namespace UnityEngine.UI
             }
             else
             {
-                min = preferred = child.sizeDelta[axis];
+                min = preferred = child.m_SizeDelta[axis];
                 flexible = 0;
             }
             if (Expand(axis)) flexible = Mathf.Max(flexible, 1);
@@ -155,7 +155,7 @@ namespace UnityEngine.UI
 
         internal void SetChildrenAlongAxis(int axis, bool isVertical)
         {
-            float size = rectTransform.rect.size[axis], align = AlignmentOnAxis(axis);
+            float size = rectTransform.m_Rect.size[axis], align = AlignmentOnAxis(axis);
             if (isVertical ^ (axis == 1))
             {
                 float inner = size - Padding(axis);
@@ -164,7 +164,7 @@ namespace UnityEngine.UI
                     ChildSizes(child, axis, out float min, out float preferred, out float flexible);
                     float space = Mathf.Clamp(inner, min, flexible > 0 ? size : preferred), start = GetStartOffset(axis, space);
                     if (Control(axis)) SetChildAlongAxis(child, axis, start, space);
-                    else SetChildAlongAxis(child, axis, start + (space - child.sizeDelta[axis]) * align);
+                    else SetChildAlongAxis(child, axis, start + (space - child.m_SizeDelta[axis]) * align);
                 }
                 return;
             }
@@ -180,7 +180,7 @@ namespace UnityEngine.UI
                 ChildSizes(child, axis, out float min, out float preferred, out float flexible);
                 float childSize = Mathf.Lerp(min, preferred, lerp) + flexible * perFlexible;
                 if (Control(axis)) SetChildAlongAxis(child, axis, pos, childSize);
-                else SetChildAlongAxis(child, axis, pos + (childSize - child.sizeDelta[axis]) * align);
+                else SetChildAlongAxis(child, axis, pos + (childSize - child.m_SizeDelta[axis]) * align);
                 pos += childSize + m_Spacing;
             }
         }
@@ -220,7 +220,7 @@ namespace UnityEngine.UI
 
         int Count => rectChildren.Count;
         int Ceil(int n, int d) => Mathf.CeilToInt(n / (float)d - 0.001f);
-        int Fit(int axis) => Mathf.Max(1, Mathf.FloorToInt((rectTransform.rect.size[axis] - Padding(axis) + m_Spacing[axis] + 0.001f) / (m_CellSize[axis] + m_Spacing[axis])));
+        int Fit(int axis) => Mathf.Max(1, Mathf.FloorToInt((rectTransform.m_Rect.size[axis] - Padding(axis) + m_Spacing[axis] + 0.001f) / (m_CellSize[axis] + m_Spacing[axis])));
         float Span(int axis, int cells) => Padding(axis) + (m_CellSize[axis] + m_Spacing[axis]) * cells - m_Spacing[axis];
 
         public override void CalculateLayoutInputHorizontal()
@@ -272,7 +272,7 @@ namespace UnityEngine.UI
         }
     }
 
-    [ExecuteAlways, RequireComponent(typeof(RectTransform))]
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
     {
         public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
@@ -326,11 +326,12 @@ namespace UnityEngine.UI
         {
             float value = fallback;
             int priority = int.MinValue;
-            foreach (var c in LayoutRebuilder.Active<ILayoutElement>(rect))
+            foreach (var c in rect.gameObject.m_Components)
             {
-                float v = get(c);
-                if (v < 0 || c.layoutPriority < priority || c.layoutPriority == priority && v <= value) continue;
-                priority = c.layoutPriority;
+                if (!(c is ILayoutElement e) || !LayoutRebuilder.Enabled(c)) continue;
+                float v = get(e);
+                if (v < 0 || e.layoutPriority < priority || e.layoutPriority == priority && v <= value) continue;
+                priority = e.layoutPriority;
                 value = v;
             }
             return value;
@@ -356,27 +357,33 @@ namespace UnityEngine.UI
 
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) => RebuildUnder(layoutRoot);
 
+        internal static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
+
         // The enabled components of type T (the object itself is known to be active).
-        internal static List<T> Active<T>(Transform t)
+        static List<T> Active<T>(Transform t)
         {
             var l = new List<T>();
             foreach (var c in t.gameObject.m_Components)
-                if (c is T x && (!(c is Behaviour b) || b.enabled)) l.Add(x);
+                if (c is T x && Enabled(c)) l.Add(x);
             return l;
         }
+
+        static bool Has<T>(Transform t) => t.gameObject.m_Components.Exists(c => c is T && Enabled(c));
 
         // Layout roots: objects with a layout controller whose parent is not a layout group.
         static void RebuildUnder(RectTransform top)
         {
             var roots = new List<RectTransform>();
             foreach (var go in top == null ? Engine.SceneObjects : top.GetComponentsInChildren<Transform>().Select(t => t.gameObject))
-                if (go.transform is RectTransform r && Active<ILayoutController>(r).Count > 0 && go.activeInHierarchy
-                    && (r == top || r.m_Parent == null || Active<ILayoutGroup>(r.m_Parent).Count == 0))
+                if (go.transform is RectTransform r && Has<ILayoutController>(r) && go.activeInHierarchy
+                    && (r == top || r.m_Parent == null || !Has<ILayoutGroup>(r.m_Parent)))
                     roots.Add(r);
             foreach (var r in roots)
             {
                 try
                 {
+                    r.Sync();
+                    r.SyncDeep();
                     Calculate(r, e => e.CalculateLayoutInputHorizontal());
                     Control(r, c => c.SetLayoutHorizontal());
                     Calculate(r, e => e.CalculateLayoutInputVertical());

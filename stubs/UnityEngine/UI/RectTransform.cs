@@ -11,7 +11,8 @@ namespace UnityEngine
 
         // Prefabs set the public properties; Instantiate copies these fields as they are.
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
-        Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100);
+        Vector2 m_AnchoredPosition;
+        internal Vector2 m_SizeDelta = new Vector2(100, 100);
         Vector3 m_Synced;
         internal Rect m_Rect;
         Rect m_ParentRect;
@@ -85,7 +86,7 @@ namespace UnityEngine
         // What layout groups use (Unity's SetInsetAndSizeFromParentEdge with Left or Top): anchor to that edge and place at inset.
         internal void SetInsetAndSize(int axis, float inset, float size)
         {
-            Edit(true, () =>
+            Edit(true, false, () =>
             {
                 bool top = axis == 1;
                 m_AnchorMin[axis] = m_AnchorMax[axis] = top ? 1 : 0;
@@ -122,9 +123,12 @@ namespace UnityEngine
             if (shape) ApplyDeep();
         }
 
-        void Edit(bool shape, Action change)
+        void Edit(bool shape, Action change) => Edit(shape, true, change);
+
+        // chain: bring the ancestors up to date first (not needed during a layout pass, which starts from synced objects).
+        void Edit(bool shape, bool chain, Action change)
         {
-            Sync();
+            if (chain) Sync(); else SyncSelf();
             if (shape) CaptureDeep();
             change();
             Apply(m_Parent is RectTransform p ? p.m_Rect : default);
@@ -153,6 +157,12 @@ namespace UnityEngine
             var pos = AnchorRef(pr) + m_AnchoredPosition;
             m_Synced = new Vector3(pos.x, pos.y, m_Synced.z);
             if (!localPosition.Equals(m_Synced)) localPosition = m_Synced;
+        }
+
+        internal void SyncDeep()
+        {
+            foreach (var c in m_Children)
+                if (c is RectTransform r) { r.SyncSelf(); r.SyncDeep(); }
         }
 
         void CaptureDeep()
@@ -196,6 +206,7 @@ namespace UnityEngine
         // Screen-space overlay: the canvas world space is the screen, so a screen point maps through the rect's own plane.
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
+            rect.Sync();
             var plane = new Plane(rect.rotation * Vector3.back, rect.position);
             var ray = cam == null ? new Ray(new Vector3(screenPoint.x, screenPoint.y, -100000f), Vector3.forward) : cam.ScreenPointToRay(screenPoint);
             localPoint = Vector2.zero;

@@ -78,7 +78,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public bool isOn { get => m_IsOn; set => Set(value); }
 
         public ToggleGroup group
         {
@@ -96,21 +96,21 @@ namespace UnityEngine.UI
             if (newGroup != null && IsActive())
             {
                 newGroup.RegisterToggle(this);
-                if (m_IsOn) newGroup.NotifyToggleOn(this, true);
+                if (m_IsOn) newGroup.NotifyToggleOn(this);
             }
         }
 
         // In an active group a toggle can't be switched off if none would remain on and allowSwitchOff is false.
-        internal void Set(bool value, bool sendCallback)
+        void Set(bool value)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
             if (m_Group != null && m_Group.IsActive() && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
             {
                 m_IsOn = true;
-                m_Group.NotifyToggleOn(this, sendCallback);
+                m_Group.NotifyToggleOn(this);
             }
-            if (sendCallback) onValueChanged.Invoke(m_IsOn);
+            onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -138,10 +138,10 @@ namespace UnityEngine.UI
 
         internal bool AnyTogglesOn() => Toggles.Any(t => t.isOn);
 
-        internal void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        internal void NotifyToggleOn(Toggle toggle)
         {
             foreach (var t in Toggles.ToArray())
-                if (t != toggle) t.Set(false, sendCallback);
+                if (t != toggle) t.isOn = false;
         }
 
         // As Unity does when the group starts: exactly one toggle on unless switching off is allowed.
@@ -162,10 +162,10 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => Set(value, true); }
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
+        public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => Set(value); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public float normalizedValue
@@ -174,13 +174,13 @@ namespace UnityEngine.UI
             set => this.value = m_MinValue + (m_MaxValue - m_MinValue) * Mathf.Clamp01(value);
         }
 
-        void Set(float input, bool sendCallback)
+        void Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers) v = Mathf.RoundToInt(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(v);
+            m_OnValueChanged.Invoke(v);
         }
 
         // Left-to-right: the pointer's position across the slider's rect sets the value.

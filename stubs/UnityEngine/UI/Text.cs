@@ -104,6 +104,7 @@ namespace UnityEngine.UI
         void ILayoutElement.CalculateLayoutInputHorizontal() { }
         void ILayoutElement.CalculateLayoutInputVertical() { }
         float ILayoutElement.minWidth => 0;
+        float ILayoutElement.preferredHeight => TextMetrics.Height(m_Text, m_FontSize, m_LineSpacing, m_HorizontalOverflow == HorizontalWrapMode.Wrap ? rectTransform.m_Rect.width : 0);
         float ILayoutElement.flexibleWidth => -1;
         float ILayoutElement.minHeight => 0;
         float ILayoutElement.flexibleHeight => -1;
