@@ -181,7 +181,7 @@ public abstract class BaseApplication : MonoBehaviour
 
     public List<IModule> GetModules()
     {
-        return new List<IModule>(mAllModules[LanguageManager.CurrentLanguage]);
+        return mAllModules.ContainsKey(LanguageManager.CurrentLanguage) ? new List<IModule>(mAllModules[LanguageManager.CurrentLanguage]) : new List<IModule>();
     }
 
     protected delegate IEnumerator Setup(string pObjName = "", bool isActiveByDefault = true, string pLanguage = null);

@@ -33,12 +33,13 @@ public static class Player
         Style.Reset(lOwn ? Path.Combine(lFolder, "styles.json") : "");
     }
 
-    // Joue les frames jusqu'à la fermeture de l'écran de chargement ; écrit chaque étape affichée si pLog.
+    // Joue les frames jusqu'à la fermeture de l'écran de chargement (écrit chaque étape affichée si pLog),
+    // puis deux secondes, le temps que l'accueil s'anime.
     public static bool RunBoot(int pMaxFrames, bool pLog)
     {
         bool lSeen = false;
         string lLast = null;
-        return Engine.RunUntil(() =>
+        bool lBooted = Engine.RunUntil(() =>
         {
             GameObject lLoading = GameObject.Find("LoadingManager");
             string lInfo = lLoading != null ? lLoading.GetComponentInChildren<Text>().text : null;
@@ -48,6 +49,8 @@ public static class Player
             lSeen |= lLoading != null;
             return lSeen && lLoading == null;
         }, pMaxFrames);
+        Engine.Run(60);
+        return lBooted;
     }
 
     // Arguments : [nombre de frames après le démarrage (par défaut sans fin)] [gabarit]

@@ -52,7 +52,7 @@ public class ContentServer : IDisposable
 
     public void Dispose() => mListener.Close();
 
-    public static string DefaultDataFolder([CallerFilePath] string pSource = "") => Path.Combine(Path.GetDirectoryName(pSource), "data");
+    public static string DefaultDataFolder([CallerFilePath] string pSource = "") => Path.Combine(Path.GetDirectoryName(pSource), "..", "..", "src", "Assets", "StreamingAssets", "samples");
 
     static void Main(string[] pArgs)
     {

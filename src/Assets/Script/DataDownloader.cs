@@ -13,6 +13,7 @@ public class DataDownloader
         {
             yield break;
         }
+        noError = true;
         List<string> languages = ConfigurationManager.GetLanguages();
         yield return CoroutineObject.GetInstance().StartCoroutine(DownloadLanguage("fr"));
         languages.Remove("fr");

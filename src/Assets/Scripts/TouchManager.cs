@@ -13,9 +13,18 @@ public class TouchManager : MonoBehaviour
 
     public Rect UIMaskZone { get; set; }
 
-    public void Setup(CameraManager pCameraMgr) => throw new NotImplementedException();
+    private CameraManager mCameraMgr;
 
-    public void Activate() => throw new NotImplementedException();
+    public void Setup(CameraManager pCameraMgr)
+    {
+        mCameraMgr = pCameraMgr;
+        Instance = this;
+    }
+
+    public void Activate()
+    {
+        enabled = true;
+    }
 
     public void AddIgnoredPosition(Vector2 pPosition) => throw new NotImplementedException();
 }

@@ -137,7 +137,7 @@ namespace UnityEngine.Networking
                     req.Content.Headers.Remove(kv.Key);
                     req.Content.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
                 }
-            using var cts = new CancellationTokenSource(timeout > 0 ? TimeSpan.FromSeconds(timeout) : Timeout.InfiniteTimeSpan);
+            using var cts = new CancellationTokenSource(timeout > 0 && timeout < int.MaxValue / 1000 ? TimeSpan.FromSeconds(timeout) : Timeout.InfiniteTimeSpan);
             using var resp = await client.SendAsync(req, cts.Token);
             var body = await resp.Content.ReadAsByteArrayAsync(cts.Token);
             responseCode = (long)resp.StatusCode;

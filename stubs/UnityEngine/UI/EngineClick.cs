@@ -12,22 +12,23 @@ namespace UnityEngine
             if (!(target.transform is RectTransform rt) || !target.activeInHierarchy) return false;
             var c = new Vector3[4];
             rt.GetWorldCorners(c);
-            var hit = Press((c[0] + c[2]) * 0.5f);
-            return hit != null && hit.transform.IsChildOf(target.transform);
+            return Press((c[0] + c[2]) * 0.5f, target.transform);
         }
 
         // Same at a screen position; true if the press hit a UI object.
-        public static bool Click(Vector2 screenPosition) => Press(screenPosition) != null;
+        public static bool Click(Vector2 screenPosition) => Press(screenPosition, null);
 
-        static GameObject Press(Vector2 position)
+        // The hit is judged before the release, which may destroy it (a button closing its panel or changing the scene).
+        static bool Press(Vector2 position, Transform target)
         {
             EventSystem.s_LastPressHit = null;
             SetMouse(position, true);
             Step();
             var hit = EventSystem.s_LastPressHit;
+            bool lHit = hit != null && (target == null || hit.transform.IsChildOf(target));
             SetMouse(position, false);
             Step();
-            return hit;
+            return lHit;
         }
     }
 }

@@ -357,7 +357,7 @@ public class TabControl : MonoBehaviour
 		lTabColors.selectedColor = lTabColors.normalColor;
 
 		TabButton.GetComponent<Button>().colors = lTabColors;
-		TabButton.GetComponentInChildren<Text>().color = lTextColor;
+		TabButton.GetComponentInChildren<Text>(true).color = lTextColor;
 		Panel.GetComponent<Image>().color = lCurrentStyle.GetColor(TabControlStyle.BgColor);
 	}
 }

@@ -1,0 +1,30 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+public class ContentTest
+{
+    [Fact]
+    public void BuildsTheNodeTree()
+    {
+        using TempData lData = new TempData("config/terrainData.txt", "#", "config/config.json", "{\"template\":\"Empty\",\"languages\":[\"fr\"]}",
+            "config/styles.json", "[{\"ref\":\"default\"},{\"ref\":\"S\",\"k\":\"v\"}]", "styles/EmptyDefault_base.json", "[]",
+            "json-fr/test.json", "{\"menu\":[{\"id\":\"a\",\"name\":\"A\",\"behaviour\":{\"main\":\"EvlalinRandoFiche\",\"menu_item\":{\"template\":\"T\",\"style\":\"S\"}}," +
+            "\"menu\":[{\"id\":\"b\",\"nom\":\"B\"}],\"fiches\":[{\"id\":\"c\",\"name\":\"C\"}]}]}");
+        ConfigurationManager.ChangeConfiguration("");
+        Style.Reset();
+        DataManager.GetInstance().Reset();
+        bool lDone = false;
+        IEnumerator Load() { yield return DataManager.GetInstance().Setup(); lDone = true; }
+        CoroutineObject.GetInstance().StartCoroutine(Load());
+        Assert.True(Engine.RunUntil(() => lDone, 1000));
+        DataNode lA = DataManager.GetInstance().GetNode("a", "fr");
+        Assert.Equal("/a", lA.Url);
+        Assert.Equal(new[] { "/a/b", "/a/c" }, lA.Children.ConvertAll(n => n.Url));
+        Assert.Equal("B", DataManager.GetInstance().GetNode("/a/b", "fr").Name);
+        Assert.Equal("EvlalinRandoFiche", lA.Behaviour.MainTemplate);
+        Assert.Equal("T", lA.Behaviour.MenuItemTemplate);
+        Assert.Equal("v", lA.Behaviour.MenuItemStyle.GetRaw("k"));
+        Assert.Equal("SimpleListMenu", lA.Children[0].Behaviour.MainTemplate);
+    }
+}

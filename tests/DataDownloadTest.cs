@@ -1,0 +1,28 @@
+using System;
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class DataDownloadTest
+{
+    [Fact]
+    public void FetchesTodaysFileAndRemovesOldOnes()
+    {
+        using TempData lData = new TempData("config/terrainData.txt", "#", "json-fr/20000101_data_0.json", "{}", "server/fr.json", "",
+            "config/config.json", "{\"languages\":[\"fr\"],\"data_urls_fr\":[\"http://127.0.0.1:8766/fr.json\"]}");
+        string lJson = Path.Combine(lData.Root, "StreamingAssets", "json-fr"), lToday = Path.Combine(lJson, DateTime.Now.ToString("yyyyMMdd") + "_data_0.json");
+        using ContentServer lServer = new ContentServer(Path.Combine(lData.Root, "StreamingAssets", "server"), 8766);
+        ConfigurationManager.ChangeConfiguration("");
+        foreach (string lContent in new[] { "{\"menu\":[]}", "{\"menu\":[{\"id\":\"a\"}]}" })
+        {
+            File.WriteAllText(Path.Combine(lServer.DataFolder, "fr.json"), lContent);
+            bool lDone = false;
+            IEnumerator Download() { yield return DataDownloader.Setup(); lDone = true; }
+            CoroutineObject.GetInstance().StartCoroutine(Download());
+            Assert.True(Engine.RunUntil(() => lDone, 1000));
+            Assert.Equal(new[] { lToday }, Directory.GetFiles(lJson));
+            Assert.Equal(lContent, File.ReadAllText(lToday));
+        }
+    }
+}

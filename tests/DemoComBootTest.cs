@@ -1,0 +1,28 @@
+// Gabarit DemoCom : l'accueil liste les univers ; un univers (Empty) ouvre son gabarit et le bouton retour ramène à DemoCom.
+using UnityEngine;
+using Xunit;
+
+public class DemoComBootTest
+{
+    [Fact]
+    public void UniverseOpensItsTemplateAndBackReturns()
+    {
+        Kiosk.Boot("DemoCom");
+        string lHome = Engine.Dump();
+        foreach (string lName in new[] { "Borne vide", "Borne portrait Évlalin", "Département", "Station Jalrobex" })
+            Assert.Contains("\"" + lName + "\"", lHome);
+
+        Assert.True(Engine.Click(GameObject.Find("DemoComCanvas(Clone)/Universes/Empty")));
+        Assert.True(Player.RunBoot(20000, false));
+        Assert.IsType<EmptyApp>(BaseApplication.GetInstance());
+        Assert.NotNull(GameObject.Find("Empty"));
+
+        Assert.True(Engine.Click(GameObject.Find("BackCanvas(Clone)/Back")));
+        Assert.True(Player.RunBoot(20000, false));
+        Assert.IsType<DemoComApp>(BaseApplication.GetInstance());
+        Assert.Null(GameObject.Find("BackCanvas(Clone)"));
+        Assert.Contains("\"Borne vide\"", Engine.Dump());
+        Assert.False(DataDownloader.ignoreDownload);
+        Assert.Empty(Engine.Errors);
+    }
+}

@@ -1,0 +1,57 @@
+// Démarrage du kiosque pour les tests : un processus neuf à chaque fois (état statique remis à zéro), serveur de contenu partagé.
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Kiosk
+{
+    static ContentServer mServer;
+    static bool mStarted;
+
+    public static void Boot(string pTemplate, int pMaxFrames = 20000)
+    {
+        Engine.Reset();
+        if (!mStarted)
+        {
+            mStarted = true;
+            try { mServer = new ContentServer(Path.Combine(Engine.DataPath, "StreamingAssets", "samples"), 8765); }
+            catch (System.Net.HttpListenerException) { } // le serveur de contenu tourne déjà (dotnet run --project stubs/Servers)
+        }
+        typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DataDownloader.ignoreDownload = false;
+        DataManager.GetInstance().Reset();
+        SimpleListMenu.ClearSavePosition();
+        SimpleListMenu.ClearStock();
+        Player.UseTemplate(pTemplate);
+        Player.Boot();
+        Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());
+    }
+}
+
+// Données d'un test (Engine.DataPath temporaire) : paires chemin sous StreamingAssets, contenu ; remises par défaut à la fin.
+public sealed class TempData : System.IDisposable
+{
+    public readonly string Root = Directory.CreateTempSubdirectory().FullName;
+
+    public TempData(params string[] pPathsAndContents)
+    {
+        for (int i = 0; i < pPathsAndContents.Length; i += 2)
+        {
+            string lFile = Path.Combine(Root, "StreamingAssets", pPathsAndContents[i]);
+            Directory.CreateDirectory(Path.GetDirectoryName(lFile));
+            File.WriteAllText(lFile, pPathsAndContents[i + 1]);
+        }
+        Engine.Reset();
+        Engine.DataPath = Root;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Engine.DataPath = null;
+        Directory.Delete(Root, true);
+    }
+}
