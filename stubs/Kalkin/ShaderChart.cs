@@ -17,21 +17,14 @@ namespace Kalkin
         public Color markersLabelsFontColor;
         public List<Vector2> m_Positions = new List<Vector2>();
 
-        public float m_XMin, m_XMax, m_YMin, m_YMax;
-        public int m_XDivisions, m_YDivisions;
-        public string m_XCaption, m_YCaption;
         public Texture2D m_Texture;
+        internal (float xMin, float xMax, float yMin, float yMax, int xDivisions, int yDivisions) m_Amplitud;
+        internal (string x, string y) m_Captions;
 
-        public void SetAmplitud(float xMin, float xMax, float yMin, float yMax, int xDivisions, int yDivisions)
-        {
-            m_XMin = xMin; m_XMax = xMax; m_YMin = yMin; m_YMax = yMax;
-            m_XDivisions = xDivisions; m_YDivisions = yDivisions;
-        }
+        public void SetAmplitud(float xMin, float xMax, float yMin, float yMax, int xDivisions, int yDivisions) =>
+            m_Amplitud = (xMin, xMax, yMin, yMax, xDivisions, yDivisions);
 
-        public void DrawCaptions(string xCaption, string yCaption)
-        {
-            m_XCaption = xCaption; m_YCaption = yCaption;
-        }
+        public void DrawCaptions(string xCaption, string yCaption) => m_Captions = (xCaption, yCaption);
 
         public void CreateTexture()
         {

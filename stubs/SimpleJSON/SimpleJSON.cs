@@ -139,7 +139,6 @@ namespace SimpleJSON
             internal ValueEnumerator(List<JSONNode> list) { l = list; i = -1; }
             public JSONNode Current => l[i];
             public bool MoveNext() => l != null && ++i < l.Count;
-            public ValueEnumerator GetEnumerator() => this;
         }
 
         internal static JSONNode Own(JSONNode v, string key)

@@ -29,7 +29,6 @@ namespace UnityEngine
         }
 
         public static List<string> Errors { get; } = new List<string>();
-        public static bool QuitRequested { get; internal set; }
 
         internal static event Action LateFrame;
         internal static event Action Resetting;
@@ -160,7 +159,6 @@ namespace UnityEngine
             Cursor.visible = true;
             Random.Reset();
             Resources.Clear();
-            QuitRequested = false;
             Resetting?.Invoke();
             Errors.Clear();
         }

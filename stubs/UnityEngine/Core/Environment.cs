@@ -17,8 +17,6 @@ namespace UnityEngine
                 return p;
             }
         }
-
-        public static void Quit() => Engine.QuitRequested = true;
     }
 
     public static class Time

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Stationary = 2, Ended = 3, Canceled = 4 }
 
     public struct Touch
     {
@@ -67,9 +67,7 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => !buttons[button] && prevButtons[button];
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !prevKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !keys.Contains(key) && prevKeys.Contains(key);
         public static int touchCount => current.Length;
         public static Touch[] touches => (Touch[])current.Clone();
-        public static Touch GetTouch(int index) => current[index];
     }
 }

@@ -89,26 +89,7 @@ namespace UnityEngine
             return hits;
         }
 
-        // Slab test; a ray starting inside the box does not hit it (as Unity's colliders).
-        static bool Intersect(Ray ray, Bounds b, out float dist)
-        {
-            Vector3 o = ray.origin, d = ray.direction, lo = b.min, hi = b.max;
-            float near = float.NegativeInfinity, far = float.PositiveInfinity;
-            dist = 0;
-            for (int i = 0; i < 3; i++)
-            {
-                if (d[i] == 0f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) return false;
-                    continue;
-                }
-                float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) (t1, t2) = (t2, t1);
-                near = Math.Max(near, t1);
-                far = Math.Min(far, t2);
-            }
-            dist = near;
-            return near <= far && near >= 0;
-        }
+        // A ray starting inside the box does not hit it (as Unity's colliders).
+        static bool Intersect(Ray ray, Bounds b, out float dist) => b.IntersectRay(ray, out dist) && dist >= 0;
     }
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
         public Mesh() { }
 
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set => v = (Vector3[])value.Clone(); }
-        public Vector3[] normals { get => (Vector3[])n.Clone(); set => n = (Vector3[])value.Clone(); }
         public Vector4[] tangents { get => (Vector4[])tan.Clone(); set => tan = (Vector4[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])uv0.Clone(); set => uv0 = (Vector2[])value.Clone(); }
         public Vector2[] uv2 { get => (Vector2[])uv1.Clone(); set => uv1 = (Vector2[])value.Clone(); }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's UnityEngine.Canvas, CanvasGroup and RenderMode (engine not available here).
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
 
     // A root Canvas (not in world space) drives its RectTransform to the screen size; nothing is rendered.
     [RequireComponent(typeof(RectTransform))]

@@ -26,7 +26,6 @@ namespace UnityEngine.UI
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
         public virtual void SetAllDirty() { }
         public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -62,7 +61,7 @@ namespace UnityEngine.UI
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
 
-        public override void SetNativeSize()
+        public void SetNativeSize()
         {
             if (m_Texture == null) return;
             var rt = rectTransform;
@@ -79,7 +78,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_ShowMaskGraphic = true;
 
         public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Shadow : UIBehaviour

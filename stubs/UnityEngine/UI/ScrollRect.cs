@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI.ScrollRect (elastic movement, inertia, drag, normalized positions, scrollbars) (engine not available here).
+// Stand-in for Unity's UnityEngine.UI.ScrollRect (elastic movement, inertia, drag, normalized positions) (engine not available here).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -10,28 +10,19 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        [SerializeField] RectTransform m_Content, m_Viewport;
+        [SerializeField] RectTransform m_Content;
         [SerializeField] bool m_Horizontal = true, m_Vertical = true, m_Inertia = true;
         [SerializeField] float m_Elasticity = 0.1f, m_DecelerationRate = 0.135f;
-        [SerializeField] Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         [NonSerialized] Vector2 m_Velocity, m_PointerStart, m_ContentStart, m_PrevPosition;
         [NonSerialized] Rect m_View, m_ContentBounds, m_PrevView, m_PrevContentBounds;
         [NonSerialized] bool m_Dragging;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
-        public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set => m_VerticalScrollbar = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
-        RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
-
-        public virtual void StopMovement() => m_Velocity = Vector2.zero;
+        RectTransform ViewRect => (RectTransform)transform;
 
         public Vector2 normalizedPosition
         {
@@ -146,19 +137,11 @@ namespace UnityEngine.UI
             if (m_Dragging && m_Inertia) m_Velocity = Vector2.Lerp(m_Velocity, (m_Content.anchoredPosition - m_PrevPosition) / dt, dt * 10);
             if (m_View != m_PrevView || m_ContentBounds != m_PrevContentBounds || m_Content.anchoredPosition != m_PrevPosition)
             {
-                if (m_HorizontalScrollbar != null) UpdateScrollbar(m_HorizontalScrollbar, 0, offset);
-                if (m_VerticalScrollbar != null) UpdateScrollbar(m_VerticalScrollbar, 1, offset);
                 m_OnValueChanged.Invoke(normalizedPosition);
                 m_PrevPosition = m_Content.anchoredPosition;
                 m_PrevView = m_View;
                 m_PrevContentBounds = m_ContentBounds;
             }
-        }
-
-        void UpdateScrollbar(Scrollbar bar, int axis, Vector2 offset)
-        {
-            bar.size = m_ContentBounds.size[axis] > 0 ? Mathf.Clamp01((m_View.size[axis] - Mathf.Abs(offset[axis])) / m_ContentBounds.size[axis]) : 1;
-            bar.value = Normalized(axis);
         }
 
         // How far the content (moved by delta) must move back to stay within the view.

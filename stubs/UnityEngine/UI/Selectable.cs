@@ -74,42 +74,15 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        [SerializeField] ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => m_IsOn; set => Set(value); }
 
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set { SetGroup(value, true); }
-        }
-
-        protected override void OnEnable() { base.OnEnable(); SetGroup(m_Group, false); }
-        protected override void OnDisable() { SetGroup(null, false); base.OnDisable(); }
-
-        void SetGroup(ToggleGroup newGroup, bool setMember)
-        {
-            if (m_Group != null) m_Group.Toggles.Remove(this);
-            if (setMember) m_Group = newGroup;
-            if (newGroup != null && IsActive())
-            {
-                newGroup.RegisterToggle(this);
-                if (m_IsOn) newGroup.NotifyToggleOn(this);
-            }
-        }
-
-        // In an active group a toggle can't be switched off if none would remain on and allowSwitchOff is false.
         void Set(bool value)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && m_Group.IsActive() && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-            {
-                m_IsOn = true;
-                m_Group.NotifyToggleOn(this);
-            }
             onValueChanged.Invoke(m_IsOn);
         }
 
@@ -123,10 +96,8 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] bool m_AllowSwitchOff;
         [NonSerialized] List<Toggle> m_Toggles;
 
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
         internal List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
 
         public void RegisterToggle(Toggle toggle)
@@ -136,20 +107,12 @@ namespace UnityEngine.UI
 
         public IEnumerable<Toggle> ActiveToggles() => Toggles.Where(t => t.isOn);
 
-        internal bool AnyTogglesOn() => Toggles.Any(t => t.isOn);
-
-        internal void NotifyToggleOn(Toggle toggle)
-        {
-            foreach (var t in Toggles.ToArray())
-                if (t != toggle) t.isOn = false;
-        }
-
-        // As Unity does when the group starts: exactly one toggle on unless switching off is allowed.
+        // As Unity does when the group starts: exactly one toggle on (switching off is not allowed).
         protected override void Start()
         {
             var on = ActiveToggles().ToList();
             if (on.Count > 1) foreach (var t in on.Skip(1)) t.isOn = false;
-            else if (on.Count == 0 && !m_AllowSwitchOff && Toggles.Count > 0) Toggles[0].isOn = true;
+            else if (on.Count == 0 && Toggles.Count > 0) Toggles[0].isOn = true;
             base.Start();
         }
     }
@@ -159,13 +122,11 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.RoundToInt(m_Value) : m_Value; set => Set(value); }
+        public virtual float value { get => m_Value; set => Set(value); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public float normalizedValue
@@ -177,7 +138,6 @@ namespace UnityEngine.UI
         void Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = Mathf.RoundToInt(v);
             if (m_Value == v) return;
             m_Value = v;
             m_OnValueChanged.Invoke(v);
@@ -246,8 +206,6 @@ namespace UnityEngine.UI
 
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
-
-        public List<OptionData> options { get => m_Options; set => m_Options = value; }
 
         // As in Unity: ignored while there are no options, otherwise clamped to them.
         public int value

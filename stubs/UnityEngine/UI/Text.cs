@@ -1,7 +1,6 @@
 // Stand-in for Unity's UI text: UnityEngine.UI.Text, TextGenerator, TextGenerationSettings, Font and the text enums (engine not available here).
 using System;
 using System.Text.RegularExpressions;
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -85,7 +84,6 @@ namespace UnityEngine.UI
         public Font font { get => m_Font; set => m_Font = value; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
-        public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
         public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
         public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
         public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
@@ -94,7 +92,6 @@ namespace UnityEngine.UI
         public int resizeTextMaxSize { get => m_MaxSize; set => m_MaxSize = value; }
 
         public virtual float preferredWidth => TextMetrics.Width(m_Text, m_FontSize);
-        public virtual float preferredHeight => new TextGenerator().GetPreferredHeight(m_Text, GetGenerationSettings(new Vector2(rectTransform.rect.width, 0)));
 
         public TextGenerationSettings GetGenerationSettings(Vector2 extents) => new TextGenerationSettings
         {
