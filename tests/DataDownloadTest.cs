@@ -10,9 +10,9 @@ public class DataDownloadTest
     public void FetchesTodaysFileAndRemovesOldOnes()
     {
         using TempData lData = new TempData("config/terrainData.txt", "#", "json-fr/20000101_data_0.json", "{}", "server/fr.json", "",
-            "config/config.json", "{\"languages\":[\"fr\"],\"data_urls_fr\":[\"http://127.0.0.1:8766/fr.json\"]}");
+            "config/config.json", "{\"languages\":[\"fr\"],\"data_urls_fr\":[\"http://127.0.0.1:8775/fr.json\"]}");
         string lJson = Path.Combine(lData.Root, "StreamingAssets", "json-fr"), lToday = Path.Combine(lJson, DateTime.Now.ToString("yyyyMMdd") + "_data_0.json");
-        using ContentServer lServer = new ContentServer(Path.Combine(lData.Root, "StreamingAssets", "server"), 8766);
+        using ContentServer lServer = new ContentServer(Path.Combine(lData.Root, "StreamingAssets", "server"), 8775);
         ConfigurationManager.ChangeConfiguration("");
         foreach (string lContent in new[] { "{\"menu\":[]}", "{\"menu\":[{\"id\":\"a\"}]}" })
         {

@@ -1,4 +1,4 @@
-// Démarrage du kiosque pour les tests : un processus neuf à chaque fois (état statique remis à zéro), serveur de contenu partagé.
+// Démarrage du kiosque pour les tests : un processus neuf à chaque fois (état statique remis à zéro), serveurs locaux partagés.
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -8,7 +8,6 @@ using Xunit;
 
 public static class Kiosk
 {
-    static ContentServer mServer;
     static bool mStarted;
 
     public static void Boot(string pTemplate, int pMaxFrames = 20000)
@@ -17,8 +16,8 @@ public static class Kiosk
         if (!mStarted)
         {
             mStarted = true;
-            try { mServer = new ContentServer(Path.Combine(Engine.DataPath, "StreamingAssets", "samples"), 8765); }
-            catch (System.Net.HttpListenerException) { } // le serveur de contenu tourne déjà (dotnet run --project stubs/Servers)
+            try { Servers.StartAll(Path.Combine(Engine.DataPath, "StreamingAssets", "samples")); }
+            catch (System.Net.HttpListenerException) { } // les serveurs tournent déjà (dotnet run --project stubs/Servers)
         }
         typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;

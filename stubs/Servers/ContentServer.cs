@@ -4,37 +4,18 @@ using System;
 using System.IO;
 using System.Net;
 using System.Runtime.CompilerServices;
-using System.Threading;
-using System.Threading.Tasks;
 
-public class ContentServer : IDisposable
+public class ContentServer : LocalServer
 {
-    readonly HttpListener mListener = new HttpListener();
-
     public string DataFolder { get; }
-    public int Port { get; }
 
-    public ContentServer(string pDataFolder, int pPort)
+    public ContentServer(string pDataFolder, int pPort) : base(pPort)
     {
         DataFolder = Path.GetFullPath(pDataFolder);
-        Port = pPort;
-        mListener.Prefixes.Add("http://127.0.0.1:" + pPort + "/");
-        mListener.Start();
-        Task.Run(Loop);
+        Start();
     }
 
-    async Task Loop()
-    {
-        while (mListener.IsListening)
-        {
-            HttpListenerContext lContext;
-            try { lContext = await mListener.GetContextAsync(); }
-            catch (Exception) { return; }
-            Serve(lContext);
-        }
-    }
-
-    void Serve(HttpListenerContext pContext)
+    protected override void Serve(HttpListenerContext pContext)
     {
         string lPath = Path.GetFullPath(Path.Combine(DataFolder, Uri.UnescapeDataString(pContext.Request.Url.AbsolutePath).TrimStart('/')));
         if (lPath.StartsWith(DataFolder + Path.DirectorySeparatorChar) && File.Exists(lPath))
@@ -47,18 +28,7 @@ public class ContentServer : IDisposable
         {
             pContext.Response.StatusCode = 404;
         }
-        pContext.Response.Close();
     }
-
-    public void Dispose() => mListener.Close();
 
     public static string DefaultDataFolder([CallerFilePath] string pSource = "") => Path.Combine(Path.GetDirectoryName(pSource), "..", "..", "src", "Assets", "StreamingAssets", "samples");
-
-    static void Main(string[] pArgs)
-    {
-        int lPort = pArgs.Length > 0 ? int.Parse(pArgs[0]) : 8765;
-        using ContentServer lServer = new ContentServer(pArgs.Length > 1 ? pArgs[1] : DefaultDataFolder(), lPort);
-        Console.WriteLine("Content server: http://127.0.0.1:" + lPort + "/ serving " + lServer.DataFolder);
-        Thread.Sleep(Timeout.Infinite);
-    }
 }

@@ -1,0 +1,22 @@
+// Starts every local replacement of the kiosk's outside services on 127.0.0.1 (dotnet run --project stubs/Servers).
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+public static class Servers
+{
+    // Un serveur par service ; pSamples est le dossier publié par le serveur de contenu.
+    public static List<IDisposable> StartAll(string pSamples)
+    {
+        List<IDisposable> lServers = new List<IDisposable>();
+        lServers.Add(new ContentServer(pSamples, 8765));
+        return lServers;
+    }
+
+    static void Main(string[] pArgs)
+    {
+        StartAll(pArgs.Length > 0 ? pArgs[0] : ContentServer.DefaultDataFolder());
+        Console.WriteLine("Local servers started on 127.0.0.1 (content: 8765)");
+        Thread.Sleep(Timeout.Infinite);
+    }
+}
