@@ -296,6 +296,17 @@ public class ZoneModule : AMapModule, INodeUpdateListener
             yield return null;
         }
         tileNames = tmpTilenames.ToArray();
+
+        // Les zones des autres langues reprennent l'identifiant de leur jumelle française (même id de noeud)
+        foreach (var lNode in pData)
+        {
+            DataNode lTwin = DataManager.GetInstance().GetNode(lNode.Id, "fr");
+            if (lNode.MapObject is Zone && !IdByDataNode.ContainsKey(lNode) && lTwin != null && IdByDataNode.ContainsKey(lTwin))
+            {
+                lNode.MapObject.CreateGameObject(this, pLanguage);
+                IdByDataNode.Add(lNode, IdByDataNode[lTwin]);
+            }
+        }
         world.RegisterForActiveTilesNotification(this);
         BuildBufferFromActiveTileSegmentData(world.GetActiveTiles());
     }

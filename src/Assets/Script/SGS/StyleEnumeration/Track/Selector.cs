@@ -63,7 +63,7 @@ public class Selector : MonoBehaviour
         lTrail.time = 0.5f;
 
         //on update la couleur de la trainée
-        Color lColor = pTrack.gameObject.GetComponent<Renderer>().material.color;
+        Color lColor = pTrack.gameObject.GetComponentInChildren<Renderer>(true).material.color;
         lColor += new Color { a = 0.5f, r = 0.3f, g = 0.3f, b = 0.3f };
         lColor.a = 0.5f;
         lTrail.material.color = lColor;

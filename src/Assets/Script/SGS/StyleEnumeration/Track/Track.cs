@@ -48,7 +48,7 @@ public class Track : MapObject
                     normalColor = (node.MapObject as Track).normalColor;
                     selectedColor = (node.MapObject as Track).selectedColor;
                     mGO.GetComponent<MeshRenderer>().material.color = node.MapObject.gameObject.GetComponent<MeshRenderer>().material.color;
-                    mGO.GetComponentInChildren<PritetroSelectable>().mapObj = this;
+                    mGO.GetComponentInChildren<PritetroSelectable>(true).mapObj = this;
                 }
                 else
                 {
@@ -151,7 +151,7 @@ public class Track : MapObject
             if (i != 0)
             {
                 Distance += Vector3.Distance(mVertices[i - 1], mVertices[i]);
-                float deltaHeight = mVertices[i - 1].y - mVertices[i].y; ;
+                float deltaHeight = mVertices[i].y - mVertices[i - 1].y; ;
                 if (deltaHeight > 0)
                 {
                     CumulatedHeight_Positive += deltaHeight;

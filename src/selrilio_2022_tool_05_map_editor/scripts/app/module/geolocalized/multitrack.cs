@@ -24,7 +24,7 @@ public class MultiTrack : Track
                 {
                     mGO = GameObject.Instantiate(refNode.MapObject.gameObject);
                     mGO.name = "duplicate";
-                    mGO.GetComponentInChildren<PritetroSelectable>().mapObj = this;
+                    mGO.GetComponentInChildren<PritetroSelectable>(true).mapObj = this;
                 }
                 else
                 {
@@ -142,7 +142,7 @@ public class MultiTrack : Track
                     posMinDist = i;
                 }
             }
-            if (minimumDist > 200 * BaseApplication.GetInstance().CoordSystem.Scale)
+            if (minimumDist > 200)
             {
                 Simulable = false;
                 break;
@@ -157,8 +157,8 @@ public class MultiTrack : Track
         {
             List<GPSCoords> trackOrderedWithoutRedundantPoints = new List<GPSCoords>();
             int count = points.Length;
-            float minDist = 1 * BaseApplication.GetInstance().CoordSystem.Scale;
-            float maxDist = 1000 * BaseApplication.GetInstance().CoordSystem.Scale;
+            float minDist = 1;
+            float maxDist = 1000;
             for (int i = 0; i < points.Length; ++i)
             {
                 if (i == 0)
@@ -199,6 +199,8 @@ public class MultiTrack : Track
             }
             Distance /= (BaseApplication.GetInstance().CoordSystem.Scale);
             Distance /= 1000;
+            minAltitude /= BaseApplication.GetInstance().CoordSystem.Scale;
+            maxAltitude /= BaseApplication.GetInstance().CoordSystem.Scale;
         }
         else
         {

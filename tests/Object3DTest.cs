@@ -1,0 +1,50 @@
+// Modèles 3D placés (Object3DModule, Object3D) : position, échelle, rotation, "FAIL_<nom>" sans modèle, une copie par langue, taille plafonnée avec la distance.
+using UnityEngine;
+using Xunit;
+
+public class Object3DTest
+{
+    [Fact]
+    public void ModelsArePlacedOncePerLanguage()
+    {
+        Kiosk.Boot("Empty");
+        GameObject lRefuge = DataManager.GetInstance().GetNode("/lieux/refuge", "fr").MapObject.gameObject;
+        GameObject lRefugeEn = DataManager.GetInstance().GetNode("/lieux/refuge", "en").MapObject.gameObject;
+        Assert.Equal("chalet", lRefuge.name);
+        Assert.Equal("Object3DModule", lRefuge.transform.parent.name);
+        Assert.Equal(new Vector3(400, 0, 300) / 128, lRefuge.transform.position);
+        Assert.Equal(Vector3.one * 2 / 128, lRefuge.transform.localScale);
+        Assert.Equal(30, lRefuge.transform.eulerAngles.y, 3);
+        Assert.Equal(42, lRefuge.GetComponent<MeshFilter>().mesh.triangles.Length);
+        Assert.True(lRefuge.activeSelf);
+        Assert.False(lRefugeEn.activeSelf);
+        Assert.True(GameObject.Find("Object3DModule/FAIL_Ruine").activeSelf);
+        Assert.Equal(new[] { "Fail with creation of 3D object: Ruine", "Fail with creation of 3D object: Ruin" }, Engine.Errors);
+
+        LanguageManager.GetInstance().SetLanguage("en");
+        BaseApplication.GetInstance().Disp3D.ShowAll();
+        Assert.False(lRefuge.activeSelf);
+        Assert.True(lRefugeEn.activeSelf);
+    }
+
+    [Fact]
+    public void ResizedModelFacesTheCameraWithCappedSize()
+    {
+        Kiosk.Boot("Jalrobex");
+        DataNode lNode = DataManager.GetInstance().GetNode("/ete/patrimoine/chalet", "fr");
+        GameObject lChalet = lNode.MapObject.gameObject;
+        Assert.Equal(new Vector3(900, 0, -600) / 128, lChalet.transform.position);
+        BaseApplication.GetInstance().Disp3D.ShowData(lNode);
+        Transform lCam = BaseApplication.GetInstance().CameraMgr.transform;
+        lCam.position = lChalet.transform.position + new Vector3(3, 2, -2);
+        lCam.LookAt(lChalet.transform.position);
+        Engine.Step();
+        Assert.InRange(lChalet.transform.localScale.x, 0.00001f, 0.001f);
+        Vector3 lFlatForward = new Vector3(lCam.forward.x, 0, lCam.forward.z).normalized;
+        Assert.True(Vector3.Dot(lChalet.transform.forward, lFlatForward) > 0.999f);
+
+        lCam.position = lChalet.transform.position + new Vector3(0, 3000, -10);
+        Engine.Step();
+        Assert.Equal(0.1f, lChalet.transform.localScale.x, 4);
+    }
+}

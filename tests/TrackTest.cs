@@ -1,0 +1,221 @@
+// Traces de la carte (TrackModule, TrackBuilder) sur Jalrobex : affichage, tap sur la carte, coureur de sélection, décoration mobile, anglais, trace en plusieurs morceaux.
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class TrackTest
+{
+    static DataNode Node(string pUrl, string pLanguage = "fr") => DataManager.GetInstance().GetNode(pUrl, pLanguage);
+
+    static void Click(string pPath)
+    {
+        Assert.True(Engine.Click(GameObject.Find("JalrobexCanvas(Clone)/" + pPath)));
+        Engine.Run(30);
+    }
+
+    // L'entrée de la liste ouverte qui porte ce nom
+    public static SimpleMenuItem Entry(string pName) =>
+        GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<SimpleMenuItem>().First(i => i.GetComponentInChildren<Text>().text == pName);
+
+    // Caméra au-dessus du point, doigt posé sur lui, puis le tap que le TouchManager passe au MenuManager
+    static void TapOnMap(Vector3 pWorldPoint)
+    {
+        CameraManager lCam = BaseApplication.GetInstance().CameraMgr;
+        lCam.transform.position = pWorldPoint + new Vector3(0, 20, -20);
+        lCam.transform.LookAt(pWorldPoint);
+        Vector3 lScreen = lCam.WorldToScreenPoint(pWorldPoint);
+        Engine.SetMouse(lScreen, false);
+        Engine.Step();
+        BaseApplication.GetInstance().MenuMgr.OnTouchClick(lScreen);
+        Engine.Run(10);
+    }
+
+    static float DistanceToTrack(Vector3 pPoint, Track pTrack)
+    {
+        Mathfx.GetNearestPoint(pPoint, pTrack.Points, out float lSqrDist);
+        return Mathf.Sqrt(lSqrDist);
+    }
+
+    [Fact]
+    public void TrackShownThenTappedRunsTheSelector()
+    {
+        Kiosk.Boot("Jalrobex");
+        Click("Home/FirstMenu/FirstMenuItem(Clone)");
+        DataNode lNode = Node("/ete/randos/tour_lac");
+        Track lTrack = (Track)lNode.MapObject;
+        Assert.False(lTrack.gameObject.activeSelf);
+        BaseApplication.GetInstance().Disp3D.ShowData(lNode);
+        Assert.True(lTrack.gameObject.activeInHierarchy);
+        Assert.Equal("/ete/randos/tour_lac", lTrack.gameObject.name);
+        Assert.Equal(new Color(0, 110 / 255f, 190 / 255f), lTrack.gameObject.GetComponent<MeshRenderer>().material.color);
+        Assert.Same(lTrack, lTrack.gameObject.GetComponent<PritetroSelectable>().mapObj);
+        Assert.Equal(lTrack.Points.Length * 3, lTrack.gameObject.GetComponent<MeshFilter>().mesh.vertices.Length);
+        Assert.Equal(3.91f, lTrack.Distance, 2);
+        Assert.Equal(lTrack.Distance * 1000, lTrack.LengthInMeters, 0);
+
+        TapOnMap((lTrack.Points[5] + lTrack.Points[6]) / 2);
+        Assert.True(Entry("Tour du lac").IsSelected);
+        GameObject lSelector = GameObject.Find("Selector(Clone)");
+        Assert.NotNull(lSelector.GetComponentInChildren<TrailRenderer>());
+        Vector3 lStart = lSelector.transform.position;
+        Engine.Run(60);
+        Assert.NotEqual(lStart, lSelector.transform.position);
+        Assert.True(DistanceToTrack(lSelector.transform.position, lTrack) < 0.01f);
+
+        lTrack.SetMode(2);
+        Engine.Step();
+        Assert.Null(GameObject.Find("Selector(Clone)"));
+        Assert.Equal(0.4f, lTrack.gameObject.GetComponent<MeshRenderer>().material.color.a, 3);
+        lTrack.SetMode(1);
+        lTrack.SetMode(0);
+        Engine.Step();
+        Assert.Null(GameObject.Find("Selector(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DecorationMovesAlongTheTrackAndLoops()
+    {
+        Kiosk.Boot("Jalrobex");
+        DataNode lNode = Node("/ete/randos/tour_lac");
+        Track lTrack = (Track)lNode.MapObject;
+        MoveOnTrack lMover = lTrack.gameObject.GetComponentInChildren<MoveOnTrack>(true);
+        Assert.Equal("chalet(Clone)", lMover.name);
+        Assert.Equal(0.5f, lMover.percent, 2);
+        float lScale = BaseApplication.GetInstance().CoordSystem.Scale;
+
+        float lStart = lMover.percent;
+        BaseApplication.GetInstance().Disp3D.ShowData(lNode);
+        Engine.Run(30);
+        // 40 m/s pendant une seconde sur une boucle de 3,91 km
+        Assert.Equal(lStart + 40 / 3908.6f, lMover.percent, 4);
+        Vector3 lPos = lMover.transform.position;
+        Assert.Equal(20 * lScale, lPos.y, 4);
+        Assert.True(DistanceToTrack(lPos - Vector3.up * 20 * lScale, lTrack) < 0.001f);
+        Vector3 lWay = (lTrack.Points[5] - lTrack.Points[4]).normalized;
+        Assert.True(Vector3.Dot(lMover.transform.forward, lWay) > 0.99f);
+        Assert.True(lMover.GetComponent<Renderer>().enabled);
+
+        lMover.percent = 0.9999f;
+        Engine.Step();
+        Assert.True(lMover.percent < 0.01f);
+        Assert.True(DistanceToTrack(lMover.transform.position - Vector3.up * 20 * lScale, lTrack) < 0.001f);
+
+        BaseApplication.GetInstance().CameraMgr.transform.position = lPos + Vector3.up * 5001 * lScale;
+        Engine.Step();
+        Assert.False(lMover.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact]
+    public void EnglishTracksAreAllBuiltAndSelectable()
+    {
+        Kiosk.Boot("Jalrobex");
+        Click("LanguageSelector/InvisibleButton");
+        Click("LanguageSelector/Languages/Button(Clone)");
+        Assert.True(BaseApplication.GetModule(out TrackModule lModule));
+        Assert.Equal(new[] { "/ete/randos/tour_lac", "/ete/randos/boucle" }, lModule.mAllTracks.Keys.Select(n => n.Url));
+        foreach (var lPair in lModule.mAllTracks)
+        {
+            Assert.Same(lPair.Key, Node(lPair.Key.Url, "en"));
+            Assert.Equal("duplicate", lPair.Value.name);
+            Assert.Same(lPair.Key.MapObject, lPair.Value.GetComponentInChildren<PritetroSelectable>(true).mapObj);
+        }
+
+        Click("Home/FirstMenu/FirstMenuItem(Clone)");
+        Assert.True(Engine.Click(Entry("Lake loop").gameObject));
+        Engine.Run(30);
+        Assert.True(Entry("Lake loop").IsSelected);
+        Assert.NotNull(GameObject.Find("Selector(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void MultiTrackMergesChainedPiecesOnly()
+    {
+        Kiosk.Boot("Jalrobex");
+        DataNode lNode = Node("/ete/randos/boucle");
+        MultiTrack lMerged = (MultiTrack)lNode.MapObject;
+        Assert.True(lMerged.Simulable);
+        Assert.Equal(8, lMerged.Points.Length);
+        Assert.Equal(1.53f, lMerged.Distance, 2);
+        Assert.NotNull(lMerged.gameObject.GetComponent<MeshFilter>());
+        Assert.Equal(0, lMerged.gameObject.transform.childCount);
+
+        JSONNode lFar = JSON.Parse("{\"type\":\"MultiLineString\",\"coordinates\":[[[0,0],[100,0],[200,0]],[[1200,0],[1300,0],[1400,0]]]}");
+        MultiTrack lApart = (MultiTrack)MapObject.CreateMapObject(lFar, lNode, lNode.Behaviour.WorldStyle);
+        Assert.False(lApart.Simulable);
+        Assert.Equal(0.4f, lApart.Distance, 3);
+        GameObject lGO = lApart.CreateGameObject(null);
+        Assert.Equal(2, lGO.transform.childCount);
+        Assert.Null(lGO.GetComponent<Renderer>());
+        lApart.SetMode(1);
+        Engine.Step();
+        Assert.NotNull(GameObject.Find("Selector(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Monde de terrain : un ManualWorld sur trois marches (0, 100, 200 m) de la couche "Terrain", tous les 1000 m vers le nord
+    static Track Load(string pType, string pCoordinates)
+    {
+        JSONNode lGeometry = JSON.Parse("{\"type\":\"" + pType + "\",\"coordinates\":" + pCoordinates + "}");
+        return (Track)MapObject.CreateMapObject(lGeometry, Node("/activites/telesiege"), null);
+    }
+
+    [Fact]
+    public void ElevationStatisticsOnATerrainWorld()
+    {
+        Kiosk.Boot("Empty");
+        ManualWorld lWorld = new GameObject("ManualWorld").AddComponent<ManualWorld>();
+        lWorld.Scale = 1 / 128f;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject lStep = new GameObject("Step" + i) { layer = 8 };
+            lStep.transform.position = new Vector3(0, (i * 100 - 50) / 128f, i * 1000 / 128f);
+            lStep.AddComponent<BoxCollider>().size = new Vector3(1000, 100, 1000) / 128f;
+        }
+        typeof(BaseApplication).GetProperty("WorldMng").SetValue(BaseApplication.GetInstance(), lWorld);
+        typeof(BaseApplication).GetProperty("CoordSystem").SetValue(BaseApplication.GetInstance(), lWorld);
+
+        Track lUp = Load("LineString", "[[0,0],[0,0.5],[0,1000],[0,2000]]");
+        Assert.Equal(3, lUp.Points.Length);
+        Assert.Equal(200f, lUp.CumulatedHeight_Positive, 2);
+        Assert.Equal(0f, lUp.CumulatedHeight_Negative, 2);
+        Assert.Equal(0f, lUp.minAltitude, 2);
+        Assert.Equal(200f, lUp.maxAltitude, 2);
+        Assert.Equal(2.01f, lUp.Distance, 2);
+        Track lDown = Load("LineString", "[[0,2000],[0,1000],[0,0]]");
+        Assert.Equal(0f, lDown.CumulatedHeight_Positive, 2);
+        Assert.Equal(-200f, lDown.CumulatedHeight_Negative, 2);
+
+        Track lMerged = Load("MultiLineString", "[[[0,0],[0,300],[0,1000]],[[0,1004],[0,1700],[0,2000]]]");
+        Assert.True(lMerged.Simulable);
+        Assert.Equal(0f, lMerged.minAltitude, 2);
+        Assert.Equal(200f, lMerged.maxAltitude, 2);
+    }
+
+    [Fact]
+    public void ChairliftDrawsTwoCablesOfCappedWidth()
+    {
+        Kiosk.Boot("Empty");
+        Track lChairlift = (Track)Node("/activites/telesiege").MapObject;
+        Assert.True(lChairlift.gameObject.activeInHierarchy);
+        foreach (string lName in new[] { "LineLeft", "LineRight" })
+        {
+            LineRenderer lLine = lChairlift.gameObject.transform.Find(lName).GetComponent<LineRenderer>();
+            Assert.Equal(3, lLine.positionCount);
+            Assert.StartsWith("ChairliftLineMat", lLine.material.name);
+            Assert.NotNull(lLine.GetComponent<ChairliftLineSize>());
+        }
+        LineRenderer lLeft = lChairlift.gameObject.transform.Find("LineLeft").GetComponent<LineRenderer>();
+
+        Transform lCam = BaseApplication.GetInstance().CameraMgr.transform;
+        lCam.position = lChairlift.Points[1] + Vector3.up;
+        Engine.Step();
+        Assert.Equal(0.005f, lLeft.widthMultiplier);
+        lCam.position = lChairlift.Points[1] + Vector3.up * 100;
+        Engine.Step();
+        Assert.Equal(0.01f, lLeft.widthMultiplier);
+    }
+}
