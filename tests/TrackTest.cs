@@ -54,6 +54,10 @@ public class TrackTest
         Assert.Equal(lTrack.Points.Length * 3, lTrack.gameObject.GetComponent<MeshFilter>().mesh.vertices.Length);
         Assert.Equal(3.91f, lTrack.Distance, 2);
         Assert.Equal(lTrack.Distance * 1000, lTrack.LengthInMeters, 0);
+        lNode.FunctionNode["always_display"] = new JSONBool(true);
+        BaseApplication.GetInstance().Disp3D.HideAll();
+        Assert.True(lTrack.gameObject.activeSelf);
+        Assert.False(Node("/ete/randos/boucle").MapObject.gameObject.activeSelf);
 
         TapOnMap((lTrack.Points[5] + lTrack.Points[6]) / 2);
         Assert.True(Entry("Tour du lac").IsSelected);
@@ -122,6 +126,12 @@ public class TrackTest
             Assert.Equal("duplicate", lPair.Value.name);
             Assert.Same(lPair.Key.MapObject, lPair.Value.GetComponentInChildren<PritetroSelectable>(true).mapObj);
         }
+        DataNode lLoop = Node("/ete/randos/tour_lac", "en");
+        MoveOnTrack lMover = lLoop.MapObject.gameObject.GetComponentInChildren<MoveOnTrack>(true);
+        float lStart = lMover.percent;
+        BaseApplication.GetInstance().Disp3D.ShowData(lLoop);
+        Engine.Run(30);
+        Assert.Equal(lStart + 40 / 3908.6f, lMover.percent, 4);
 
         Click("Home/FirstMenu/FirstMenuItem(Clone)");
         Assert.True(Engine.Click(Entry("Lake loop").gameObject));
