@@ -132,9 +132,9 @@ public class UIVideoPlayer : MonoBehaviour
 	#region 	
 	private void WhenPrepareCompleted ( VideoPlayer source )
 	{
+		mTotal 						= new TimeSpan( 0, 0, Mathf.RoundToInt ((float)Player.frameCount / Player.frameRate ));
 		SetFrame(10);
 		VideoRatio					= (float)Player.texture.width / Player.texture.height;
-		mTotal 						= new TimeSpan( 0, 0, Mathf.RoundToInt ((float)Player.frameCount / Player.frameRate ));
 
 		if( keepRatio == true )
 		{
@@ -172,6 +172,7 @@ public class UIVideoPlayer : MonoBehaviour
 		mTimeSlider.value			= 0;
 		mChangeSliderFromCode		= false;
 
+		mTimeTotalTxt				= null;
 		Player.url					= pFilename;
 		Player.audioOutputMode 		= VideoAudioOutputMode.AudioSource;
 		Player.EnableAudioTrack( 0, true );

@@ -31,6 +31,7 @@ namespace UnityEngine.Video
 
         string u;
         bool preparing;
+        [NonSerialized] bool awaiting;
         double length;
         RenderTexture frameTexture;
 
@@ -53,6 +54,14 @@ namespace UnityEngine.Video
         public ulong frameCount { get; private set; }
         public long frame { get => isPrepared ? (long)Math.Round(time * frameRate) : -1; set { if (frameRate > 0) time = value / (double)frameRate; } }
         public Texture texture => !isPrepared ? null : renderMode == VideoRenderMode.RenderTexture ? targetTexture : frameTexture;
+
+        // As Unity on enable: a playOnAwake player starts once it is enabled and has a url.
+        internal override void OnAdded()
+        {
+            if (gameObject.m_IsAsset) return;
+            awaiting = true;
+            busy.Add(this);
+        }
 
         public void Prepare()
         {
@@ -83,12 +92,17 @@ namespace UnityEngine.Video
         {
             foreach (var p in busy.ToArray())
             {
-                if (p == null || !p.preparing && !p.isPlaying) { busy.Remove(p); continue; }
+                if (p == null || !p.preparing && !p.isPlaying && !p.awaiting) { busy.Remove(p); continue; }
                 if (!p.enabled || !p.gameObject.activeInHierarchy) continue;
                 try
                 {
+                    if (p.awaiting && (!p.playOnAwake || !string.IsNullOrEmpty(p.u)))
+                    {
+                        p.awaiting = false;
+                        if (p.playOnAwake) p.Play();
+                    }
                     if (p.preparing) p.FinishPrepare();
-                    else p.Advance();
+                    else if (p.isPlaying) p.Advance();
                 }
                 catch (Exception e) { Debug.LogException(e); }
             }

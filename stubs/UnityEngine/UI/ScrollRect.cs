@@ -14,6 +14,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true, m_Vertical = true, m_Inertia = true;
         [SerializeField] float m_Elasticity = 0.1f, m_DecelerationRate = 0.135f;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        [SerializeField] Scrollbar m_VerticalScrollbar;
         [NonSerialized] Vector2 m_Velocity, m_PointerStart, m_ContentStart, m_PrevPosition;
         [NonSerialized] Rect m_View, m_ContentBounds, m_PrevView, m_PrevContentBounds;
         [NonSerialized] bool m_Dragging;
@@ -133,6 +134,12 @@ namespace UnityEngine.UI
                     else m_Velocity[axis] = 0;
                 }
                 SetContentAnchoredPosition(pos);
+            }
+            // As Unity: a linked vertical scrollbar shows the visible part of the content and the vertical position.
+            if (m_VerticalScrollbar != null)
+            {
+                m_VerticalScrollbar.size = Mathf.Clamp01((m_View.height - Mathf.Abs(Offset(Vector2.zero).y)) / m_ContentBounds.height);
+                m_VerticalScrollbar.value = Normalized(1);
             }
             if (m_Dragging && m_Inertia) m_Velocity = Vector2.Lerp(m_Velocity, (m_Content.anchoredPosition - m_PrevPosition) / dt, dt * 10);
             if (m_View != m_PrevView || m_ContentBounds != m_PrevContentBounds || m_Content.anchoredPosition != m_PrevPosition)

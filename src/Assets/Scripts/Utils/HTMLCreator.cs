@@ -262,6 +262,7 @@ public class HTMLCreator : MonoBehaviour
 
         ApplyStyle(node, g, "htmlvideo");
         ApplySrcVid(node, g);
+        ApplyNoslideshow(node, g);
         ApplyAlt(node, g);
         ApplyWidth(node, g);
         ApplyHeight(node, g);
@@ -292,6 +293,7 @@ public class HTMLCreator : MonoBehaviour
 
         ApplyStyle(node, g);
         ApplySrcImg(node, g);
+        ApplyNoslideshow(node, g);
         ApplyAlt(node, g);
         ApplyWidth(node, g);
         ApplyHeight(node, g);
@@ -382,6 +384,7 @@ public class HTMLCreator : MonoBehaviour
                 // Get Texture
 
                 img.texture = MediaManager.GetInstance().GetTexture(value, FilterMode.Bilinear);
+                if (img.texture == null) throw new FileNotFoundException(value);
                 images.Add((Texture2D)img.texture);
             }
             catch
@@ -533,14 +536,14 @@ public class HTMLCreator : MonoBehaviour
             if (node.tag == "img")
             {
                 images.Remove((Texture2D)o.transform.GetChild(0).GetComponent<RawImage>().texture);
+                index--;
             }
             else if (node.tag == "video")
             {
                 nbOfVideos--;
                 videos.Remove(o.transform.GetChild(0).GetComponent<VideoPlayer>().url);
+                indexVideo--;
             }
-
-            index--;
         }
     }
 
