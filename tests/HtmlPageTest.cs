@@ -65,4 +65,35 @@ public class HtmlPageTest
         Assert.True(lClosed[0]);
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void OpenBreakFailsTheParseYetCloseWorks()
+    {
+        Kiosk.Boot("Jalrobex");
+        bool[] lClosed = { false };
+        HTMLCreator lPage = Open("<table><tr><td><p>a<br>b</p></td></tr></table>", lClosed);
+        Assert.Contains("HTML Parse failed, root is null.", Engine.Errors);
+        Assert.Equal(0, lPage.table.transform.childCount);
+        Assert.True(Engine.Click(lPage.closeButton.gameObject));
+        Assert.True(lClosed[0]);
+    }
+
+    // Un commentaire est sauté, les td sans largeur se partagent la ligne, `noslideshow` retire l'image du plein écran,
+    // une source absente donne la texture blanche.
+    [Fact]
+    public void CommentWidthsNoslideshowAndMissingSource()
+    {
+        Kiosk.Boot("Jalrobex");
+        HTMLCreator lPage = Open("<table><!-- note --><tr><td><img src=\"lac\" noslideshow=\"1\"/></td><td><img src=\"chapelle\"/></td>"
+            + "<td><img src=\"absente\"/></td></tr></table>", new bool[1]);
+        Assert.Equal(1, lPage.table.transform.childCount);
+        Assert.Equal(1600 / 3f, ((RectTransform)Cell(lPage, 0, 1)).sizeDelta.x, 2);
+        Assert.Null(Cell(lPage, 0, 0).GetComponentInChildren<Button>());
+        Assert.False(Picture(Cell(lPage, 0, 0), 0).raycastTarget);
+        Assert.Same(Texture2D.whiteTexture, Picture(Cell(lPage, 0, 2), 0).texture);
+        Assert.True(Engine.Click(Picture(Cell(lPage, 0, 1), 0).gameObject));
+        Engine.Run(25);
+        Assert.Equal("chapelle", lPage.fullScreenSlideshow.imageView.texture.name);
+        Assert.Equal(new Vector2(400, 200), lPage.fullScreenSlideshow.imageView.rectTransform.sizeDelta);
+    }
 }

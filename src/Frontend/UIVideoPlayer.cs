@@ -133,6 +133,7 @@ public class UIVideoPlayer : MonoBehaviour
 	private void WhenPrepareCompleted ( VideoPlayer source )
 	{
 		mTotal 						= new TimeSpan( 0, 0, Mathf.RoundToInt ((float)Player.frameCount / Player.frameRate ));
+		mTimeTotalTxt				= null;
 		SetFrame(10);
 		VideoRatio					= (float)Player.texture.width / Player.texture.height;
 
@@ -172,7 +173,6 @@ public class UIVideoPlayer : MonoBehaviour
 		mTimeSlider.value			= 0;
 		mChangeSliderFromCode		= false;
 
-		mTimeTotalTxt				= null;
 		Player.url					= pFilename;
 		Player.audioOutputMode 		= VideoAudioOutputMode.AudioSource;
 		Player.EnableAudioTrack( 0, true );
