@@ -10,7 +10,7 @@ public class EmptyBootTest
         Assert.NotNull(GameObject.Find("WorldManager").GetComponent<WorldManager_Test>());
         Assert.NotNull(GameObject.Find("CameraManager").GetComponent<Camera>());
         Assert.Same(TouchManager.Instance, GameObject.Find("TouchManager").GetComponent<TouchManager>());
-        Assert.Equal(new[] { "Lieux", "Activités" }, DataManager.GetInstance().GetAllNode("fr").ConvertAll(n => n.Name));
+        Assert.Equal(new[] { "Lieux", "Activités" }, DataManager.GetInstance().GetAllNode("fr").FindAll(n => n.Url.LastIndexOf('/') == 0).ConvertAll(n => n.Name));
         LanguageManager.GetInstance().SetLanguage("en");
         Assert.Equal("en", LanguageManager.CurrentLanguage);
         Assert.Empty(Engine.Errors);

@@ -89,6 +89,7 @@ public class POIModule : AMapModule
         var lCamera = BaseApplication.GetInstance().CameraMgr;
 
         multiPointsParent = new GameObject("MultiPoints").transform;
+        multiPointsParent.SetParent(transform);
 
         var lOffset = lCoordSystem.Offset;
         cam = lCamera;
@@ -172,6 +173,13 @@ public class POIModule : AMapModule
         for (int i = 0; i < poiData.Length; i++)
         {
             var tr = poiData[i].MapObject.gameObject.transform;
+
+            //Le parent d'un POI multiple ne prend que la visibilité : ses POI sont orientés plus bas
+            if (poiData[i].MapObject is MultiPoint)
+            {
+                tr.gameObject.SetActive(poiData[i].MapObject.Show3D);
+                continue;
+            }
 
             //Rotation du POI face à la camera
             Vector3 lPos = tr.position + lCamDir;

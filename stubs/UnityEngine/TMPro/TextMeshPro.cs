@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMPro.TMP_Text, TextMeshProUGUI, TMP_FontAsset and text enums (engine not available here).
+// Stand-in for TextMesh Pro's TMPro.TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_FontAsset and text enums (engine not available here).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -54,4 +54,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
+
+    public class TextMeshPro : TMP_Text { }
 }

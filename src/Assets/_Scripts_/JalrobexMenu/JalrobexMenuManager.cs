@@ -779,7 +779,7 @@ public class JalrobexMenuManager : MenuManager
                 if (mTabs[i].AssociatedSeason != Season.selectedSeason)
                     continue;
 
-                lNodesToShow.AddRange(BaseApplication.GetInstance().Disp3D.GetShowData(mTabs[i].NodeToShow));
+                lNodesToShow.AddRange(BaseApplication.GetInstance().Disp3D.GetShowData(mTabs[i].NodeToShow, true));
 
             }
         }

@@ -1,7 +1,14 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
+// Billboard d'un regroupement de POI (POIClusterModule) : un clic place la caméra de façon à les voir tous
 public class ClusterClick : MonoBehaviour
 {
-	public void OnSelection() => throw new NotImplementedException();
+	public List<Vector3> members = new List<Vector3>();
+
+	public void OnSelection()
+	{
+		CameraManager lCam = BaseApplication.GetInstance().CameraMgr;
+		lCam.GoTo(lCam.CenteringCoordsOn(members));
+	}
 }

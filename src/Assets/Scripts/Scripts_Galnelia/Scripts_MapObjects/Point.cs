@@ -50,7 +50,7 @@ public class Point : MapObject
 
     public virtual void SetImageSelected()
     {
-        string lKey = mStyle.Name + PointStyle.POI_Selected.Value;
+        string lKey = mStyle.GetString(PointStyle.POI_Selected) + PointStyle.POI_Selected.Value;
         if (texturePOIRefs.ContainsKey(lKey))
         {
             (mGO.GetComponentInChildren<MeshRenderer>()).material.mainTexture = texturePOIRefs[lKey];
@@ -69,7 +69,7 @@ public class Point : MapObject
 
     public virtual void SetImageUnselected()
     {
-        string lKey = mStyle.Name + PointStyle.POI.Value;
+        string lKey = mStyle.GetString(PointStyle.POI) + PointStyle.POI.Value;
         if (texturePOIRefs.ContainsKey(lKey))
         {
             (mGO.GetComponentInChildren<MeshRenderer>()).material.mainTexture = texturePOIRefs[lKey];

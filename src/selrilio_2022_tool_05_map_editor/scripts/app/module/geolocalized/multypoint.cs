@@ -33,7 +33,7 @@ public class MultiPoint : Point
         MultiWorldCoordinates = BaseApplication.GetInstance().WorldMng.VerticalProjectPositionsOnTerrain(MultiWorldCoordinates);
     }
     GameObject[] mPOIGOs;
-    Color baseColor;
+    Color baseColor = Color.white;
     public override GameObject CreateGameObject(AMapModule pModule, string pLanguage = "fr")
     {
         if (mGO == null)
