@@ -106,6 +106,9 @@ public class MapPointsTest
             Assert.Equal(Color.white, lPoi.GetComponentInChildren<MeshRenderer>().material.color); // sans MultiPoint_poi_color
             AssertFacesTheCamera(lPoi);
         }
+        TapMap(lWc.GetChild(1).gameObject); // sélectionnés ensemble
+        Assert.True(Entry("Toilettes").IsSelected);
+        Assert.Equal(new[] { "poi_selected", "poi_selected" }, new[] { Icon(lWc.GetChild(0).gameObject), Icon(lWc.GetChild(1).gameObject) });
         LanguageManager.GetInstance().SetLanguage("en");
         Engine.Run(5);
         Assert.False(lWc.gameObject.activeInHierarchy);
@@ -177,6 +180,11 @@ public class MapPointsTest
         Assert.True(BaseApplication.GetModule(out lModule));
         Assert.Equal(App.WorldMng.VerticalProjectPositionsOnTerrain(App.CoordSystem.GPSToWorld(ConfigurationManager.TabCoord)), lModule.transform.position);
         AssertFacesTheCamera(lModule.transform);
+        LanguageManager.GetInstance().SetLanguage("en");
+        Engine.Run(5);
+        Assert.True(lHere.activeInHierarchy);
+        Assert.DoesNotContain("Église", Engine.Dump());
+        Assert.DoesNotContain("Cluster(Clone)", Engine.Dump());
         Assert.Empty(Engine.Errors);
     }
 
