@@ -27,6 +27,7 @@ public static class Player
     // Démarre avec la configuration d'un autre gabarit (config/<Gabarit>/config.json et styles.json), comme un univers DemoCom.
     public static void UseTemplate(string pTemplate)
     {
+        Environment.CurrentDirectory = Path.GetDirectoryName(Application.dataPath);
         string lFolder = Path.Combine(Application.streamingAssetsPath, "config", pTemplate);
         bool lOwn = Directory.Exists(lFolder);
         ConfigurationManager.ChangeConfiguration(lOwn ? Path.Combine(lFolder, "config.json") : "");

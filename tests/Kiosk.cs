@@ -20,6 +20,7 @@ public static class Kiosk
             catch (System.Net.HttpListenerException) { } // les serveurs tournent déjà (dotnet run --project stubs/Servers)
         }
         typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;
         DataManager.GetInstance().Reset();
         SimpleListMenu.ClearSavePosition();

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Terrain" };
 
         public static int GetMask(params string[] layerNames)
         {

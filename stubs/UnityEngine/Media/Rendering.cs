@@ -38,6 +38,9 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => props[name] = value;
         public void SetTexture(string name, Texture value) => props[name] = value;
         public void SetVector(string name, Vector4 value) => props[name] = value;
+        public void SetFloatArray(string name, float[] values) => props[name] = values;
+        public float GetFloat(string name) => props.TryGetValue(name, out var f) ? (float)f : 0f;
+        public Texture GetTexture(string name) => props.TryGetValue(name, out var t) ? (Texture)t : null;
     }
 
     public sealed class Mesh : Object

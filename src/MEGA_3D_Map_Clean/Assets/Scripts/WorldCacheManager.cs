@@ -364,7 +364,7 @@ namespace Terrain_AutoDDS{
 
                             pathBuilderCommon.Clear();
                             for (int i = 0; i < identstr.Length; i++) {
-                                pathBuilderCommon.Append("\\")
+                                pathBuilderCommon.Append(Path.DirectorySeparatorChar)
                                 .Append(identstr.ToCharArray()[i]);
                             }
 
