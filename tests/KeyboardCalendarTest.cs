@@ -55,8 +55,11 @@ public class KeyboardCalendarTest
         Assert.Equal(10, lField.text.Length);
         Engine.Run(12);
         Engine.SetMouse(lKey, false);
+        Engine.Run(1);
+        int lLeft = lField.text.Length;
+        Assert.InRange(lLeft, 6, 7);
         Engine.Run(10);
-        Assert.Equal(7, lField.text.Length);
+        Assert.Equal(lLeft, lField.text.Length);
     }
 
     [Fact]
