@@ -12,7 +12,7 @@ public class Object3DTest
         GameObject lRefugeEn = DataManager.GetInstance().GetNode("/lieux/refuge", "en").MapObject.gameObject;
         Assert.Equal("chalet", lRefuge.name);
         Assert.Equal("Object3DModule", lRefuge.transform.parent.name);
-        Assert.Equal(new Vector3(400, 0, 300) / 128, lRefuge.transform.position);
+        Assert.Equal(new Vector3(1900, 0, 4700) / 128, lRefuge.transform.position);
         Assert.Equal(Vector3.one * 2 / 128, lRefuge.transform.localScale);
         Assert.Equal(30, lRefuge.transform.eulerAngles.y, 3);
         Assert.Equal(42, lRefuge.GetComponent<MeshFilter>().mesh.triangles.Length);
@@ -33,7 +33,9 @@ public class Object3DTest
         Kiosk.Boot("Jalrobex");
         DataNode lNode = DataManager.GetInstance().GetNode("/ete/patrimoine/chalet", "fr");
         GameObject lChalet = lNode.MapObject.gameObject;
-        Assert.Equal(new Vector3(900, 0, -600) / 128, lChalet.transform.position);
+        Vector3 lGround = new Vector3(2700, 0, 3800) / 128;
+        lGround.y = BaseApplication.GetInstance().WorldMng.GetTerrainAltitudeUnder(lGround);
+        Assert.Equal(lGround, lChalet.transform.position);
         BaseApplication.GetInstance().Disp3D.ShowData(lNode);
         Transform lCam = BaseApplication.GetInstance().CameraMgr.transform;
         lCam.position = lChalet.transform.position + new Vector3(3, 2, -2);

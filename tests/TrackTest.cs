@@ -19,15 +19,16 @@ public class TrackTest
     public static SimpleMenuItem Entry(string pName) =>
         GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<SimpleMenuItem>().First(i => i.GetComponentInChildren<Text>().text == pName);
 
-    // Caméra au-dessus du point, doigt posé sur lui, puis le tap que le TouchManager passe au MenuManager
-    static void TapOnMap(Vector3 pWorldPoint)
+    // Caméra au-dessus du point (replacée après la frame qui prend le doigt), puis le tap que le TouchManager passe au MenuManager
+    public static void TapOnMap(Vector3 pWorldPoint)
     {
-        CameraManager lCam = BaseApplication.GetInstance().CameraMgr;
-        lCam.transform.position = pWorldPoint + new Vector3(0, 20, -20);
-        lCam.transform.LookAt(pWorldPoint);
-        Vector3 lScreen = lCam.WorldToScreenPoint(pWorldPoint);
+        Transform lCam = BaseApplication.GetInstance().CameraMgr.transform;
+        lCam.position = pWorldPoint + new Vector3(0, 20, -20);
+        lCam.LookAt(pWorldPoint);
+        Vector3 lScreen = BaseApplication.GetInstance().CameraMgr.WorldToScreenPoint(pWorldPoint);
         Engine.SetMouse(lScreen, false);
         Engine.Step();
+        lCam.position = pWorldPoint + new Vector3(0, 20, -20);
         BaseApplication.GetInstance().MenuMgr.OnTouchClick(lScreen);
         Engine.Run(10);
     }
@@ -45,9 +46,8 @@ public class TrackTest
         Click("Home/FirstMenu/FirstMenuItem(Clone)");
         DataNode lNode = Node("/ete/randos/tour_lac");
         Track lTrack = (Track)lNode.MapObject;
-        Assert.False(lTrack.gameObject.activeSelf);
-        BaseApplication.GetInstance().Disp3D.ShowData(lNode);
         Assert.True(lTrack.gameObject.activeInHierarchy);
+        Assert.True(Node("/ete/randos/boucle").MapObject.gameObject.activeInHierarchy);
         Assert.Equal("/ete/randos/tour_lac", lTrack.gameObject.name);
         Assert.Equal(new Color(0, 110 / 255f, 190 / 255f), lTrack.gameObject.GetComponent<MeshRenderer>().material.color);
         Assert.Same(lTrack, lTrack.gameObject.GetComponent<PritetroSelectable>().mapObj);
@@ -93,10 +93,9 @@ public class TrackTest
         float lStart = lMover.percent;
         BaseApplication.GetInstance().Disp3D.ShowData(lNode);
         Engine.Run(30);
-        // 40 m/s pendant une seconde sur une boucle de 3,91 km
-        Assert.Equal(lStart + 40 / 3908.6f, lMover.percent, 4);
+        // 40 m/s pendant une seconde
+        Assert.Equal(lStart + 40 / (lTrack.Distance * 1000), lMover.percent, 4);
         Vector3 lPos = lMover.transform.position;
-        Assert.Equal(20 * lScale, lPos.y, 4);
         Assert.True(DistanceToTrack(lPos - Vector3.up * 20 * lScale, lTrack) < 0.001f);
         Vector3 lWay = (lTrack.Points[5] - lTrack.Points[4]).normalized;
         Assert.True(Vector3.Dot(lMover.transform.forward, lWay) > 0.99f);
@@ -107,7 +106,7 @@ public class TrackTest
         Assert.True(lMover.percent < 0.01f);
         Assert.True(DistanceToTrack(lMover.transform.position - Vector3.up * 20 * lScale, lTrack) < 0.001f);
 
-        BaseApplication.GetInstance().CameraMgr.transform.position = lPos + Vector3.up * 5001 * lScale;
+        BaseApplication.GetInstance().CameraMgr.transform.position = lPos + Vector3.up * 8001 * lScale;
         Engine.Step();
         Assert.False(lMover.GetComponent<Renderer>().enabled);
     }
@@ -131,7 +130,7 @@ public class TrackTest
         float lStart = lMover.percent;
         BaseApplication.GetInstance().Disp3D.ShowData(lLoop);
         Engine.Run(30);
-        Assert.Equal(lStart + 40 / 3908.6f, lMover.percent, 4);
+        Assert.Equal(lStart + 40 / (((Track)lLoop.MapObject).Distance * 1000), lMover.percent, 4);
 
         Click("Home/FirstMenu/FirstMenuItem(Clone)");
         Assert.True(Engine.Click(Entry("Lake loop").gameObject));

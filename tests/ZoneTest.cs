@@ -1,4 +1,4 @@
-// Zones (ZoneModule) sur Jalrobex sans terrain : découpe dans la tuile racine "0", choix par point, état de sélection des en-têtes, sélection en anglais.
+// Zones (ZoneModule) sur Jalrobex : découpe dans les dalles du terrain, choix par point, état de sélection des en-têtes, tap sur la carte, sélection en anglais.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -20,6 +20,25 @@ public class ZoneTest
     }
 
     [Fact]
+    public void MapTapSelectsTheZoneUnderIt()
+    {
+        Kiosk.Boot("Jalrobex");
+        Click(GameObject.Find("JalrobexCanvas(Clone)/Home/FirstMenu").transform.GetChild(1).gameObject);
+        IWorldManager lWorld = BaseApplication.GetInstance().WorldMng;
+        Vector3 lCenter = new Vector3(1800, 0, 4400) / 128;
+        lCenter.y = lWorld.GetTerrainAltitudeUnder(lCenter);
+        TrackTest.TapOnMap(lCenter);
+        Assert.True(TrackTest.Entry("Lac des Aigles").IsSelected);
+
+        // La dalle touchée a reçu l'état "sélectionnée" par la notification du monde
+        Assert.True(lWorld.RaycastOnTerrain(new Ray(lCenter + Vector3.up * 100, Vector3.down), out Vector3 lGround, out GameObject lTile));
+        Assert.True(BaseApplication.GetModule(out ZoneModule lModule));
+        Assert.Equal(1, lModule.GetNbOfZonesToReadInHeader(lTile.name));
+        Assert.Equal((3 << 2) | 1, lModule.headersBuffer[lModule.GetOffsetOf1stZoneInHeader(lTile.name) * 4 + 3]);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void EnglishEntrySelectsTheZonePickedOnTheMap()
     {
         Kiosk.Boot("Jalrobex");
@@ -34,7 +53,7 @@ public class ZoneTest
         Assert.Equal((3 << 2) | 1, HeaderState(lModule, "0"));
         Assert.True(lModule.dataBufferLen > 0);
 
-        DataNode[] lPicked = lModule.GetHorizontallyNearestZoneFromWorldPoint(Vector3.zero, "0", 0);
+        DataNode[] lPicked = lModule.GetHorizontallyNearestZoneFromWorldPoint(new Vector3(1800, 0, 4400) / 128, "0", 0);
         Assert.Equal("/ete/patrimoine/lac", Assert.Single(lPicked).Url);
         Assert.Empty(lModule.GetHorizontallyNearestZoneFromWorldPoint(new Vector3(5, 0, 5), "0", 0));
 
