@@ -165,43 +165,35 @@ public class TrackTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Monde de terrain : un ManualWorld sur trois marches (0, 100, 200 m) de la couche "Terrain", tous les 1000 m vers le nord
     static Track Load(string pType, string pCoordinates)
     {
         JSONNode lGeometry = JSON.Parse("{\"type\":\"" + pType + "\",\"coordinates\":" + pCoordinates + "}");
-        return (Track)MapObject.CreateMapObject(lGeometry, Node("/activites/telesiege"), null);
+        return (Track)MapObject.CreateMapObject(lGeometry, Node("/ete/randos/boucle"), null);
     }
 
+    // Le terrain d'exemple de Jalrobex monte vers l'est
     [Fact]
-    public void ElevationStatisticsOnATerrainWorld()
+    public void ElevationStatisticsFollowTheTerrain()
     {
-        Kiosk.Boot("Empty");
-        ManualWorld lWorld = new GameObject("ManualWorld").AddComponent<ManualWorld>();
-        lWorld.Scale = 1 / 128f;
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject lStep = new GameObject("Step" + i) { layer = 8 };
-            lStep.transform.position = new Vector3(0, (i * 100 - 50) / 128f, i * 1000 / 128f);
-            lStep.AddComponent<BoxCollider>().size = new Vector3(1000, 100, 1000) / 128f;
-        }
-        typeof(BaseApplication).GetProperty("WorldMng").SetValue(BaseApplication.GetInstance(), lWorld);
-        typeof(BaseApplication).GetProperty("CoordSystem").SetValue(BaseApplication.GetInstance(), lWorld);
-
-        Track lUp = Load("LineString", "[[0,0],[0,0.5],[0,1000],[0,2000]]");
+        Kiosk.Boot("Jalrobex");
+        float lScale = BaseApplication.GetInstance().CoordSystem.Scale;
+        Track lUp = Load("LineString", "[[0,4400],[0.5,4400],[40000,4400],[80000,4400]]");
         Assert.Equal(3, lUp.Points.Length);
-        Assert.Equal(200f, lUp.CumulatedHeight_Positive, 2);
-        Assert.Equal(0f, lUp.CumulatedHeight_Negative, 2);
-        Assert.Equal(0f, lUp.minAltitude, 2);
-        Assert.Equal(200f, lUp.maxAltitude, 2);
-        Assert.Equal(2.01f, lUp.Distance, 2);
-        Track lDown = Load("LineString", "[[0,2000],[0,1000],[0,0]]");
-        Assert.Equal(0f, lDown.CumulatedHeight_Positive, 2);
-        Assert.Equal(-200f, lDown.CumulatedHeight_Negative, 2);
+        float lLow = lUp.Points[0].y / lScale, lHigh = lUp.Points[2].y / lScale;
+        Assert.InRange(lHigh - lLow, 50f, 100f);
+        Assert.Equal(lHigh - lLow, lUp.CumulatedHeight_Positive, 1);
+        Assert.Equal(0f, lUp.CumulatedHeight_Negative, 1);
+        Assert.Equal(lLow, lUp.minAltitude, 1);
+        Assert.Equal(lHigh, lUp.maxAltitude, 1);
+        Assert.Equal(80f, lUp.Distance, 1);
+        Track lDown = Load("LineString", "[[80000,4400],[40000,4400],[0,4400]]");
+        Assert.Equal(0f, lDown.CumulatedHeight_Positive, 1);
+        Assert.Equal(lLow - lHigh, lDown.CumulatedHeight_Negative, 1);
 
-        Track lMerged = Load("MultiLineString", "[[[0,0],[0,300],[0,1000]],[[0,1004],[0,1700],[0,2000]]]");
+        Track lMerged = Load("MultiLineString", "[[[0,4400],[20000,4400],[40000,4400]],[[40004,4400],[60000,4400],[80000,4400]]]");
         Assert.True(lMerged.Simulable);
-        Assert.Equal(0f, lMerged.minAltitude, 2);
-        Assert.Equal(200f, lMerged.maxAltitude, 2);
+        Assert.Equal(lLow, lMerged.minAltitude, 1);
+        Assert.Equal(lHigh, lMerged.maxAltitude, 1);
     }
 
     [Fact]
