@@ -197,8 +197,8 @@ public class DownloadModule : MonoBehaviour, IModule
     /// </summary>
     private IEnumerator SendByMail_Coroutine(string url)
     {
-        bool showGPX = (mCurrentNode.ContentNode["gpx"] != null);
-        bool showPDF = (mCurrentNode.ContentNode["pdf"] != null);
+        bool showGPX = (mCurrentNode.ContentNode["gpx"] != null) && (!String.IsNullOrEmpty(mCurrentNode.ContentNode["gpx"].Value));
+        bool showPDF = (mCurrentNode.ContentNode["pdf"] != null) && (!String.IsNullOrEmpty(mCurrentNode.ContentNode["pdf"].Value));
         string message = "";
         
         if (showGPX || showPDF)

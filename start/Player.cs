@@ -1,6 +1,8 @@
 // Programme de démarrage : fait la part du lecteur Unity (les scènes SelectTemplate et <Template>App, la boucle de frames).
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Security;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,6 +16,10 @@ public static class Player
     public static void Boot()
     {
         Environment.CurrentDirectory = Path.GetDirectoryName(Application.dataPath);
+        // Le serveur de courrier local (stubs/Servers) présente un certificat auto-signé pour 127.0.0.1 : on s'y fie (SmtpClient le consulte).
+#pragma warning disable SYSLIB0014
+        ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => e == SslPolicyErrors.None || c.Subject == "CN=127.0.0.1";
+#pragma warning restore SYSLIB0014
         Engine.RegisterScene("SelectTemplate", () => new GameObject("TemplateSelector").AddComponent<TemplateSelector>());
         foreach (string lTemplate in Templates)
         {

@@ -10,6 +10,7 @@ public static class Servers
     {
         List<IDisposable> lServers = new List<IDisposable>();
         lServers.Add(new ContentServer(pSamples, 8765));
+        lServers.Add(new MailServer(MailServer.DefaultFolder(), 2525));
         return lServers;
     }
 

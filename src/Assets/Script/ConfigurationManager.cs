@@ -486,6 +486,18 @@ public class ConfigurationManager
         return (string)GetValue("office_mail");
     }
 
+    public static string GetSmtpHost()
+    {
+        JSONNode host = GetValue("smtp_host");
+        return host != null ? host.Value : "smtp.ionos.fr";
+    }
+
+    public static int GetSmtpPort()
+    {
+        JSONNode port = GetValue("smtp_port");
+        return port != null ? port.AsInt : 587;
+    }
+
     public static string[] GetDrarimexLandmarks()
     {
         JSONNode terr = GetValue("drarimex_landmarks");

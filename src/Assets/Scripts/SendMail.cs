@@ -20,12 +20,14 @@ public class SendMail
         mail.Subject = pSubject;
         mail.Body = pBody;
 
-        SmtpClient SmtpServer = new SmtpClient("smtp.ionos.fr");
-        SmtpServer.Port = 587;
+        SmtpClient SmtpServer = new SmtpClient(ConfigurationManager.GetSmtpHost());
+        SmtpServer.Port = ConfigurationManager.GetSmtpPort();
         SmtpServer.Credentials = new System.Net.NetworkCredential(from, "SMTP_PASSWORD");
         SmtpServer.EnableSsl = true;
+        // Comme le SmtpClient de Mono (Unity) : la fin d'envoi revient au thread appelant par son SynchronizationContext
+        System.ComponentModel.AsyncOperation operation = AsyncOperationManager.CreateOperation(null);
+        SmtpServer.SendCompleted += (sender, e) => operation.PostOperationCompleted(state => SmtpServer_SendCompleted(sender, e), null);
         SmtpServer.SendAsync(mail,null);
-        SmtpServer.SendCompleted += SmtpServer_SendCompleted;
         receivers.Add(SmtpServer, whenSendFunc);
     }
 

@@ -14,6 +14,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static string pendingScene;
         static readonly List<AsyncOperation> tracked = new List<AsyncOperation>();
+        static UnitySynchronizationContext context = new UnitySynchronizationContext();
 
         public static string DataPath
         {
@@ -65,6 +66,8 @@ namespace UnityEngine
 
         public static void Step()
         {
+            var outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
             Input.BeginFrame();
             Time.frame++;
             for (int pass = 0; pass < 10 && pendingStart.Count > 0; pass++)
@@ -79,6 +82,7 @@ namespace UnityEngine
             WaitForIO();
             foreach (var co in coroutines.ToArray())
                 if (Ready(co)) Advance(co);
+            context.Exec();
             Call("LateUpdate");
             if (LateFrame != null)
                 foreach (Action h in LateFrame.GetInvocationList())
@@ -94,6 +98,7 @@ namespace UnityEngine
                 DestroyNow(o);
             }
             if (pendingScene != null) LoadPendingScene();
+            SynchronizationContext.SetSynchronizationContext(outer);
         }
 
         static void Call(string message)
@@ -110,7 +115,7 @@ namespace UnityEngine
                 lock (tracked)
                 {
                     tracked.RemoveAll(op => op.isDone);
-                    if (tracked.Count == 0) return;
+                    if (tracked.Count == 0 && !context.Busy) return;
                 }
                 Thread.Sleep(1);
             }
@@ -150,6 +155,7 @@ namespace UnityEngine
             coroutines.Clear();
             toDestroy.Clear();
             lock (tracked) tracked.Clear();
+            context = new UnitySynchronizationContext();
             scenes.Clear();
             pendingScene = null;
             Time.frame = 0;
