@@ -208,12 +208,12 @@ public class GridCreator : MonoBehaviour
         Rect bounds = atlas.m_bounds;
         Canvas = BaseApplication.GetInstance().MainCanvas.pixelRect;
         RectTransform rectT = GetComponent<RectTransform>();
-        rectT.sizeDelta = new Vector2(bounds.width, bounds.height);
-        rectT.anchoredPosition = new Vector2(0, -bounds.height);
         rowCount = (int)bounds.width / chunksize;
         colCount = (int)bounds.height / chunksize;
         rowCount++;
         colCount++;
+        rectT.sizeDelta = new Vector2(rowCount * chunksize, colCount * chunksize);
+        rectT.anchoredPosition = new Vector2(0, -colCount * chunksize);
 
         float min = rowCount * 10f / 100f / 10f;
         float max = rowCount * 10f / 100f;
