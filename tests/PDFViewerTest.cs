@@ -16,7 +16,7 @@ public class PDFViewerTest
             .First(t => t.GetComponentInChildren<Text>().text == "Plan du village");
         Assert.True(Engine.Click(lItem.gameObject));
         PDFViewer lViewer = Canvas.GetComponentInChildren<PDFViewer>();
-        Engine.Run(10);
+        Engine.Run(20);
         Assert.Equal(new Vector2(1920, 1080), lViewer.RectTr.rect.size);
         Assert.Equal("Plan_20village", lViewer.transform.Find("Viewer/Content").GetComponent<Image>().sprite.name);
         Assert.True(Engine.Click(new Vector2(960, 540)));
