@@ -18,7 +18,7 @@ public class DownloadModuleTest
         return lModule;
     }
 
-    static void Tap(DownloadModule pModule, string pPath) => Assert.True(Engine.Click(pModule.transform.Find(pPath).gameObject), pPath + "\n" + Engine.Dump());
+    static void Tap(DownloadModule pModule, string pPath) => Assert.True(Engine.Click(pModule.transform.Find(pPath).gameObject), pPath);
 
     // Valide l'envoi et attend la fenêtre finale : le texte affiché.
     static string Send(DownloadModule pModule)
@@ -61,11 +61,11 @@ public class DownloadModuleTest
         Assert.Empty(Engine.Errors);
     }
 
-    // Réglages lus à l'envoi (et au Start du module) : un config.json de test.
-    static void Configure(string pJson)
+    // Réglages lus à l'envoi (et au Start du module) : le config.json de Jalrobex, une valeur changée.
+    static void Configure(string pValue, string pNewValue)
     {
         string lFile = Path.GetTempFileName();
-        File.WriteAllText(lFile, pJson);
+        File.WriteAllText(lFile, File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config", "Jalrobex", "config.json")).Replace(pValue, pNewValue));
         ConfigurationManager.ChangeConfiguration(lFile);
         File.Delete(lFile);
     }
@@ -83,18 +83,19 @@ public class DownloadModuleTest
         Assert.Equal("https://example.org/a.pdf", Body(File.ReadAllText(Mails().OrderBy(f => int.Parse(Path.GetFileNameWithoutExtension(f))).Last())));
 
         // Pas de serveur de courrier : échec affiché.
-        Configure("{\"office_mail\":\"office@example.org\",\"smtp_host\":\"127.0.0.1\",\"smtp_port\":2599}");
+        Configure("\"smtp_port\":2525", "\"smtp_port\":2599");
         Tap(lModule, "Final_Window/FinishButton");
         Assert.Equal(LanguageManager.GetValue("Mail_Fail"), Send(lModule));
         Assert.False(lModule.mailSent);
 
         // Adresse de l'office sans "@" : pas de bouton d'envoi.
-        Configure("{\"office_mail\":\"office\"}");
+        Configure("office@example.org", "office");
         DownloadModule lOther = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("DownloadModule"), BaseApplication.GetInstance().MainCanvas.transform).GetComponent<DownloadModule>();
         lOther.SetData(DataManager.GetInstance().GetNode("tour_cretes"));
         Engine.Run(2);
         Tap(lOther, "MailButton");
         Assert.True(lOther.QRCodeAndButton_Window.gameObject.activeSelf);
         Assert.False(lOther.firstValidation.gameObject.activeSelf);
+        Assert.Empty(Engine.Errors);
     }
 }
