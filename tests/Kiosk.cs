@@ -22,6 +22,7 @@ public static class Kiosk
         typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;
         DataManager.GetInstance().Reset();
+        WeatherInfos.CurrentWeather = null;
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
         Player.UseTemplate(pTemplate);

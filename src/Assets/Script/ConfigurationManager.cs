@@ -514,6 +514,13 @@ public class ConfigurationManager
         return new string[0];
     }
 
+    // Hôte du service météo (OpenWeatherMap par défaut)
+    public static string GetWeatherUrl()
+    {
+        JSONNode url = GetValue("weather_url");
+        return url != null ? url.Value : "api.openweathermap.org";
+    }
+
     public static GPSCoords GetWGSWeather()
     {
         JSONNode config = GetValue("coordWeatherWGS");

@@ -139,7 +139,7 @@ public class OpenCloseListMenu : SimpleListMenu
     {
         IMenu<InfosEnum, InfosEnum> lItem = base.CreateItem(pNode);
 
-        if (pNode.Behaviour.FunctionsNode[cOpenableTag] != null)                    //-- vérifie que le menu existe
+        if (pNode.Behaviour.FunctionsNode?[cOpenableTag] != null)                    //-- vérifie que le menu existe
         {
             OpenCloseModule module;
 

@@ -27,8 +27,8 @@ public class WeatherModule : MonoBehaviour, IModule
             }
         }
 
-        return string.Format("api.openweathermap.org/data/2.5/forecast?lat={0}&lon={1}&units={2}&APPID={3}&lang={4}",
-                new object[] { gps?.latitude, gps?.longitude, "Metric", APPID, lang });
+        return string.Format("{5}/data/2.5/forecast?lat={0}&lon={1}&units={2}&APPID={3}&lang={4}",
+                new object[] { gps?.latitude, gps?.longitude, "Metric", APPID, lang, ConfigurationManager.GetWeatherUrl() });
     }
 
     public event EventHandler<EventArgs> WeatherUpdated;

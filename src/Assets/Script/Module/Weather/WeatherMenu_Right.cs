@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class WeatherMenu_Right : MonoBehaviour
+public class WeatherMenu_Right : MonoBehaviour, IWeatherMenu
 {
     private bool isAnimating;
 
@@ -198,6 +198,9 @@ public class WeatherMenu_Right : MonoBehaviour
             StartCoroutine(UpdateInfo());
         }
     }
+
+    // Le panneau lit WeatherInfos de lui-même (UpdateInfo)
+    public void Init(WeatherModule pModule) { }
 
     public void OpenCloseWeatherPanel()
     {
