@@ -18,6 +18,8 @@ public class JalrobexLiveInfoTest
 
     static string Sprite(Transform pImage) => pImage.GetComponent<Image>().sprite.name;
 
+    static GameObject Pin(string pUrl) => DataManager.GetInstance().GetNode(pUrl).MapObject.gameObject;
+
     [Fact]
     public void UsefulInfoButtonShowsAndHidesItsGroup()
     {
@@ -25,12 +27,16 @@ public class JalrobexLiveInfoTest
         Transform lButton = Canvas.Find("Jalrobex_UsefullInfos(Clone)");
         BaseApplication.GetModule(out UsefullInfoModule lModule);
         Assert.Equal("usefull_off", Sprite(lButton.Find("Icon")));
+        Assert.False(Pin("/usefullInfos/office").activeSelf);
         Tap(lButton);
         Assert.Equal("usefull_on", Sprite(lButton.Find("Icon")));
         Assert.True(lModule.IsShowAll);
+        Assert.True(Pin("/usefullInfos/office").activeSelf);
+        Assert.False(Pin("/webcams/cam_col").activeSelf);
         Tap(lButton);
         Assert.Equal("usefull_off", Sprite(lButton.Find("Icon")));
         Assert.False(lModule.IsShowAll);
+        Assert.False(Pin("/usefullInfos/office").activeSelf);
     }
 
     [Fact]
@@ -41,15 +47,22 @@ public class JalrobexLiveInfoTest
         Assert.Equal("webcam_off", Sprite(lButton));
         Tap(lButton);
         Assert.Equal("webcam_on", Sprite(lButton));
+        Assert.True(Pin("/webcams/cam_lac").activeSelf);
         Tap(lButton);
         Assert.Equal("webcam_off", Sprite(lButton));
+        Assert.False(Pin("/webcams/cam_lac").activeSelf);
     }
 
     [Fact]
-    public void WebcamPinOpensItsImageFullScreenThenHides()
+    public void WebcamPinTapOpensItsImageFullScreenThenHides()
     {
         Kiosk.Boot("Jalrobex");
-        BaseApplication.GetInstance().MenuMgr.NavigateTo("/webcams/cam_col");
+        Tap(Canvas.Find("Webcams"));
+        BaseApplication lApp = BaseApplication.GetInstance();
+        Vector2 lPin = lApp.CameraMgr.WorldToScreenPoint(Pin("/webcams/cam_col").transform.position);
+        Engine.SetMouse(lPin, false);
+        Engine.Step();
+        lApp.MenuMgr.OnTouchClick(lPin); // tape sur la carte, comme TouchManager le passe à MenuManager
         WebcamPopup lPopup = null;
         Assert.True(Engine.RunUntil(() => (lPopup = UnityEngine.Object.FindObjectOfType<WebcamPopup>()) != null && lPopup.PanoImg.enabled, 300));
         Assert.Equal("Webcam du col", lPopup.GetComponentInChildren<Text>().text);
