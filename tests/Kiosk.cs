@@ -23,6 +23,7 @@ public static class Kiosk
         typeof(ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;
         DataManager.GetInstance().Reset();
+        WeatherInfos.CurrentWeather = null;
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
         Player.UseTemplate(pTemplate);

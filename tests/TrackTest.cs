@@ -15,6 +15,10 @@ public class TrackTest
         Engine.Run(30);
     }
 
+    // La rubrique de l'accueil qui porte ce nom
+    public static GameObject HomeEntry(string pName) =>
+        GameObject.Find("JalrobexCanvas(Clone)/Home/FirstMenu").GetComponentsInChildren<FirstMenuItem>().First(i => i.GetComponentInChildren<Text>().text == pName).gameObject;
+
     // L'entrée de la liste ouverte qui porte ce nom
     public static SimpleMenuItem Entry(string pName) =>
         GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<SimpleMenuItem>().First(i => i.GetComponentInChildren<Text>().text == pName);
@@ -43,7 +47,8 @@ public class TrackTest
     public void TrackShownThenTappedRunsTheSelector()
     {
         Kiosk.Boot("Jalrobex");
-        Click("Home/FirstMenu/FirstMenuItem(Clone)");
+        Assert.True(Engine.Click(HomeEntry("Randonnées")));
+        Engine.Run(30);
         DataNode lNode = Node("/ete/randos/tour_lac");
         Track lTrack = (Track)lNode.MapObject;
         Assert.True(lTrack.gameObject.activeInHierarchy);
@@ -132,7 +137,8 @@ public class TrackTest
         Engine.Run(30);
         Assert.Equal(lStart + 40 / (((Track)lLoop.MapObject).Distance * 1000), lMover.percent, 4);
 
-        Click("Home/FirstMenu/FirstMenuItem(Clone)");
+        Assert.True(Engine.Click(HomeEntry("Hikes")));
+        Engine.Run(30);
         Assert.True(Engine.Click(Entry("Lake loop").gameObject));
         Engine.Run(30);
         Assert.True(Entry("Lake loop").IsSelected);

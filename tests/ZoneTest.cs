@@ -23,7 +23,7 @@ public class ZoneTest
     public void MapTapSelectsTheZoneUnderIt()
     {
         Kiosk.Boot("Jalrobex");
-        Click(GameObject.Find("JalrobexCanvas(Clone)/Home/FirstMenu").transform.GetChild(1).gameObject);
+        Click(TrackTest.HomeEntry("Patrimoine"));
         IWorldManager lWorld = BaseApplication.GetInstance().WorldMng;
         Vector3 lCenter = new Vector3(1800, 0, 4400) / 128;
         lCenter.y = lWorld.GetTerrainAltitudeUnder(lCenter);
@@ -44,7 +44,7 @@ public class ZoneTest
         Kiosk.Boot("Jalrobex");
         Click(GameObject.Find("JalrobexCanvas(Clone)/LanguageSelector/InvisibleButton"));
         Click(GameObject.Find("JalrobexCanvas(Clone)/LanguageSelector/Languages/Button(Clone)"));
-        Click(GameObject.Find("JalrobexCanvas(Clone)/Home/FirstMenu").transform.GetChild(1).gameObject);
+        Click(TrackTest.HomeEntry("Heritage"));
         Click(TrackTest.Entry("Eagle lake").gameObject);
         DataNode lLake = DataManager.GetInstance().GetNode("/ete/patrimoine/lac", "en");
         Assert.True(BaseApplication.GetModule(out ZoneModule lModule));
