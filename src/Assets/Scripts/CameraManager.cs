@@ -891,7 +891,7 @@ public class CameraManager : MonoBehaviour
                 tgtPos -= transform.forward * (newCamAltitude - tgtPos.y) * 2f;
         }
         
-        StartCoroutine(_GoTo(tgtPos, tgtRot, 1.0f, nextMode, pSlerp));
+        StartCoroutine(_GoTo(tgtPos, tgtRot, 1.0f, nextMode == CamMode.None ? CamMode.Basic : nextMode, pSlerp));
     }
 
     IEnumerator _GoTo(Vector3 tgtPos, Quaternion tgtRot, float duration, CamMode nextMode, bool pSlerp)
