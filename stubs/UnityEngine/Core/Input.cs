@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
     public struct Touch
     {
@@ -47,6 +47,12 @@ namespace UnityEngine
             }
             touchesFed = false;
             current = fedTouches;
+            // As Unity's Input.simulateMouseWithTouches (on by default): the first touch also moves the mouse and holds button 0.
+            if (current.Length > 0)
+            {
+                mouse = current[0].position;
+                buttons[0] = current[0].phase != TouchPhase.Ended && current[0].phase != TouchPhase.Canceled;
+            }
         }
 
         internal static void Reset()

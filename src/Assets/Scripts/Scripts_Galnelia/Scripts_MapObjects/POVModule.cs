@@ -1,21 +1,36 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+// Points de vue des objets de la carte : aucune donnée de point de vue n'est nommée, la position d'une url est celle de son objet.
 public class POVModule : MonoBehaviour, IModule
 {
-    public IEnumerator Setup(Style pStyle, List<DataNode> pNode = null, string pLanguage = "fr") => throw new NotImplementedException();
+    List<DataNode> mNodes = new List<DataNode>();
 
-    public bool SetMode(int pMode) => throw new NotImplementedException();
+    public IEnumerator Setup(Style pStyle, List<DataNode> pNode = null, string pLanguage = "fr")
+    {
+        if (pNode != null)
+            mNodes = pNode;
+        yield return null;
+    }
 
-    public void UpdateModule() => throw new NotImplementedException();
+    public bool SetMode(int pMode)
+    {
+        return true;
+    }
 
-    public void Activate() => throw new NotImplementedException();
+    public void UpdateModule() { }
 
-    public void Deactivate() => throw new NotImplementedException();
+    public void Activate() { }
 
-    public void UpdateLanguage() => throw new NotImplementedException();
+    public void Deactivate() { }
 
-    public bool GetPosForURL(string pUrl, out Vector3 oPos) => throw new NotImplementedException();
+    public void UpdateLanguage() { }
+
+    public bool GetPosForURL(string pUrl, out Vector3 oPos)
+    {
+        DataNode lNode = mNodes.Find(n => n.Url == pUrl);
+        oPos = lNode != null && lNode.MapObject != null ? lNode.MapObject.WorldCoordinates : Vector3.zero;
+        return lNode != null && lNode.MapObject != null;
+    }
 }
