@@ -1,5 +1,7 @@
 // Caméra et toucher : le doigt déplace, zoome et tourne la carte (Departemental, carte à droite), la boussole et le bandeau la font tourner,
 // les vols vers un objet finissent en mode Basic, un appui sur la carte ouvre l'objet touché, la fenêtre sur la carte d'Evlalin.
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -113,6 +115,99 @@ public class CameraTouchTest
         Assert.Equal(-lHorizontalFov / 3, Turn(lYaw, Cam.GetRot().eulerAngles.y), 1);
         RawImage lStrip = GameObject.Find("DepartementalMenu(Clone)/RotatorBg/RotatorImage").GetComponent<RawImage>();
         Assert.Equal(lStrip.GetComponent<ImageRotatorZone>().textureDelta + Cam.GetRot().eulerAngles.y / 360, lStrip.uvRect.x, 4);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Ce que le programme écrit pendant pAction
+    static string Logged(Action pAction)
+    {
+        StringWriter lLog = new StringWriter();
+        TextWriter lOut = Console.Out;
+        Console.SetOut(lLog);
+        try { pAction(); }
+        finally { Console.SetOut(lOut); }
+        return lLog.ToString();
+    }
+
+    // Appuie et relâche un doigt sans le bouger
+    static string Tap(Vector2 pAt) => Logged(() =>
+    {
+        Fingers((5, pAt, TouchPhase.Began));
+        Fingers((5, pAt, TouchPhase.Ended));
+        Engine.Run(5);
+    });
+
+    [Fact]
+    public void TapOnTheMapOpensWhatIsUnderIt()
+    {
+        Kiosk.Boot("Empty");
+        // Un POI : son url ; non sélectionnable : rien
+        DataNode lLac = DataManager.GetInstance().GetNode("/lieux/lac");
+        Vector2 lOnLac = Cam.WorldToScreenPoint(lLac.MapObject.gameObject.transform.position);
+        Assert.Contains("Navigate to : /lieux/lac", Tap(lOnLac));
+        Assert.DoesNotContain("Navigate to", Tap(lOnLac + new Vector2(0, -150)));
+        Assert.DoesNotContain("Navigate to", Logged(() => Drag(lOnLac, lOnLac + new Vector2(60, 0))));
+        lOnLac = Cam.WorldToScreenPoint(lLac.MapObject.gameObject.transform.position);
+        lLac.FunctionNode["selectable"] = new SimpleJSON.JSONBool(false);
+        Assert.DoesNotContain("Navigate to", Tap(lOnLac));
+
+        // Un tracé (fait comme le fait DataManager, son collider comme TrackBuilder) : un appui dessus l'ouvre,
+        // à 100 px de lui rien (pas de zone : le monde NoTerrain n'a pas de tuile)
+        DataNode lNode = DataManager.GetInstance().GetNode("/activites");
+        Track lTrack = (Track)MapObject.CreateMapObject(SimpleJSON.JSON.Parse("{\"type\":\"LineString\",\"coordinates\":[[-1280,3840],[1280,3840]]}"), lNode, null);
+        GameObject lTrackObject = new GameObject("Track");
+        lTrackObject.transform.position = new Vector3(0, 0, 30);
+        lTrackObject.AddComponent<BoxCollider>().size = new Vector3(20, 1, 20);
+        lTrackObject.AddComponent<PritetroSelectable>().mapObj = lTrack;
+        Vector2 lOnTrack = Cam.WorldToScreenPoint(new Vector3(5, 0, 30));
+        Assert.Contains("Navigate to : /activites", Tap(lOnTrack));
+        Assert.DoesNotContain("Navigate to", Tap(lOnTrack + new Vector2(0, 100)));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void FlightsEndInBasicMode()
+    {
+        // Departemental : « Le département » (un Point) amène la caméra au-dessus de lui, au centre de la vue (RectView) de la carte
+        Kiosk.Boot("Departemental");
+        Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ZoneMenu/DrarimexFirstMenuSelection(Clone)/GridButton/DrarimexFirstMenuSelectionItem(Clone)")));
+        Assert.True(Engine.RunUntil(() => Cam.Mode == CamMode.GoTo, 30));
+        Assert.True(Engine.RunUntil(() => Cam.Mode == CamMode.Basic, 60));
+        Vector3 lPoint = DataManager.GetInstance().GetNode("/departement").MapObject.WorldCoordinates;
+        Assert.True(((Vector2)Cam.WorldToScreenPoint(lPoint) - new Vector2(0.8f * 1920, 0.5f * 1080)).magnitude < 1);
+        // POVModule (allumé) : la position d'une url est celle de son objet
+        Assert.True(BaseApplication.GetModule(out POVModule lViewPoints));
+        Assert.True(lViewPoints.GetPosForURL("/departement", out Vector3 lViewPoint));
+        Assert.Equal(lPoint, lViewPoint);
+        Assert.False(lViewPoints.GetPosForURL("/drarimex_offices", out lViewPoint));
+
+        // Jalrobex : après le vol vers la chapelle (GoTo sans mode suivant), la navigation suivante passe
+        Kiosk.Boot("Jalrobex");
+        MenuManager lMenus = BaseApplication.GetInstance().MenuMgr;
+        lMenus.NavigateTo("/ete/patrimoine");
+        Engine.Run(40);
+        lMenus.NavigateTo("/ete/patrimoine/chapelle");
+        Assert.True(Engine.RunUntil(() => Cam.Mode == CamMode.GoTo, 30));
+        Engine.Run(60);
+        Assert.Equal(CamMode.Basic, Cam.Mode);
+        lMenus.NavigateTo("/ete/randos");
+        Engine.Run(30);
+        Assert.Equal("/ete/randos", lMenus.CurrentUrl);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void WindowOnTheMapTakesTheFingersInside()
+    {
+        Kiosk.Boot("Evlalin");
+        Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
+        // Une fenêtre de 880 x 600 px sur l'écran portrait (1080 x 1920) : un glissé dedans déplace la carte, dehors non
+        ((EvlalinMenuManager)BaseApplication.GetInstance().MenuMgr).SetMaskToViewMap(new Rect(100, 1000, 880, 600), true, 0);
+        Vector3 lBefore = Cam.GetPos();
+        Drag(new Vector2(540, 500), new Vector2(540, 800));
+        Assert.Equal(lBefore, Cam.GetPos());
+        Drag(new Vector2(540, 1100), new Vector2(540, 1400));
+        Assert.True((Cam.GetPos() - lBefore).magnitude > 1, Cam.GetPos().ToString());
         Assert.Empty(Engine.Errors);
     }
 }
