@@ -56,6 +56,13 @@ public class CameraTouchTest
         Vector3 lBefore = Cam.GetPos();
         Drag(new Vector2(500, 540), new Vector2(1500, 740));
         Assert.Equal(lBefore, Cam.GetPos());
+        // Un doigt dont la position est signalée par AddIgnoredPosition (un glissé pris par l'UI) est laissé de côté jusqu'à ce qu'il se lève
+        Fingers((0, lFrom, TouchPhase.Began));
+        BaseApplication.GetInstance().TouchMng.AddIgnoredPosition(lFrom);
+        for (int i = 1; i <= 10; i++)
+            Fingers((0, Vector2.Lerp(lFrom, lTo, i / 10f), TouchPhase.Moved));
+        Fingers((0, lTo, TouchPhase.Ended));
+        Assert.Equal(lBefore, Cam.GetPos());
 
         // Écarter deux doigts descend la caméra, jamais sous l'altitude minimale
         for (int k = 0; k < 4; k++)

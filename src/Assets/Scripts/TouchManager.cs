@@ -66,10 +66,12 @@ public class TouchManager : MonoBehaviour
         {
             int lId = lTouch.fingerId;
             bool lDown = lTouch.phase != TouchPhase.Ended && lTouch.phase != TouchPhase.Canceled;
-            Vector2 lLast;
-            bool lKnown = mFingers.TryGetValue(lId, out lLast);
+            Vector2 lLast = lTouch.position;
+            bool lKnown = lTouch.phase != TouchPhase.Began && mFingers.TryGetValue(lId, out lLast);
             if (!lKnown)
             {
+                mFingers.Remove(lId);
+                mIgnoredFingers.Remove(lId);
                 if (!lDown)
                     continue;
                 mTapPossible = mFingers.Count == 0;
@@ -137,8 +139,8 @@ public class TouchManager : MonoBehaviour
         touchesCentroidDeltaPos = lCentroid - lLastCentroid;
         grabDeltaRadius = lRadius - lLastRadius;
 
-        // Le sol sous le centre, moins le point pris sous le centre de la frame précédente (vu par la caméra actuelle
-        // quand les doigts changent) : la caméra (MoveFromUser) recule d'autant, le sol reste sous les doigts
+        // Le sol sous le centre, moins le point du sol pris sous lui (sous le centre de la frame précédente, par la caméra actuelle,
+        // quand les doigts qui bougent changent) : MoveFromUser recule la caméra d'autant, le sol pris reste sous les doigts
         IWorldManager lWorld = BaseApplication.GetInstance().WorldMng;
         Vector3 lGround;
         if (!mGrabbingFingers.SetEquals(lMovingFingers))
