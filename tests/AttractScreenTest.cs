@@ -20,7 +20,7 @@ public class AttractScreenTest
         Assert.True(Engine.RunUntil(() => Shown() != lFirst, 5 * 30 + 2));
         Assert.Equal(lFirst == "attract_1" ? "attract_2" : "attract_1", Shown());
 
-        Assert.True(Engine.Click(GameObject.Find(cCanvas + "/Background/TransparentButton")));
+        Kiosk.TapAttractAway();
         Assert.Null(GameObject.Find(cCanvas));
         MenuManager lMenus = BaseApplication.GetInstance().MenuMgr;
         lMenus.NavigateTo("/home/randonnees");
@@ -36,7 +36,7 @@ public class AttractScreenTest
     public void MissingMediaIsSkipped()
     {
         Kiosk.Boot("Evlalin");
-        Assert.True(Engine.Click(GameObject.Find(cCanvas + "/Background/TransparentButton")));
+        Kiosk.TapAttractAway();
         JSONNode lContent = DataManager.GetInstance().GetNode("dynamicScreenData").ContentNode;
         lContent["images"] = JSON.Parse("[\"attract_1\",\"absente\",\"attract_2\"]");
         lContent["times"] = JSON.Parse("[1,1,1]");

@@ -207,7 +207,7 @@ public class CameraTouchTest
     public void WindowOnTheMapTakesTheFingersInside()
     {
         Kiosk.Boot("Evlalin");
-        Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
+        Kiosk.TapAttractAway();
         // Une fenêtre de 880 x 600 px sur l'écran portrait (1080 x 1920) : un glissé dedans déplace la carte, dehors non
         ((EvlalinMenuManager)BaseApplication.GetInstance().MenuMgr).SetMaskToViewMap(new Rect(100, 1000, 880, 600), true, 0);
         Vector3 lBefore = Cam.GetPos();

@@ -20,14 +20,19 @@ public static class Kiosk
             catch (System.Net.HttpListenerException) { } // les serveurs tournent déjà (dotnet run --project stubs/Servers)
         }
         typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;
         DataManager.GetInstance().Reset();
+        WeatherInfos.CurrentWeather = null;
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
         Player.UseTemplate(pTemplate);
         Player.Boot();
         Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());
     }
+
+    // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
+    public static void TapAttractAway() => Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
 }
 
 // Données d'un test (Engine.DataPath temporaire) : paires chemin sous StreamingAssets, contenu ; remises par défaut à la fin.

@@ -132,9 +132,10 @@ public class UIVideoPlayer : MonoBehaviour
 	#region 	
 	private void WhenPrepareCompleted ( VideoPlayer source )
 	{
+		mTotal 						= new TimeSpan( 0, 0, Mathf.RoundToInt ((float)Player.frameCount / Player.frameRate ));
+		mTimeTotalTxt				= null;
 		SetFrame(10);
 		VideoRatio					= (float)Player.texture.width / Player.texture.height;
-		mTotal 						= new TimeSpan( 0, 0, Mathf.RoundToInt ((float)Player.frameCount / Player.frameRate ));
 
 		if( keepRatio == true )
 		{
