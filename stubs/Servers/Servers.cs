@@ -12,6 +12,7 @@ public static class Servers
         lServers.Add(new ContentServer(pSamples, 8765));
         lServers.Add(new WeatherServer(8768));
         lServers.Add(new OpenCloseServer(8769));
+        lServers.Add(new MailServer(MailServer.DefaultFolder(), 2525));
         return lServers;
     }
 
