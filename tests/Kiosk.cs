@@ -30,6 +30,9 @@ public static class Kiosk
         Player.Boot();
         Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());
     }
+
+    // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
+    public static void TapAttractAway() => Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
 }
 
 // Données d'un test (Engine.DataPath temporaire) : paires chemin sous StreamingAssets, contenu ; remises par défaut à la fin.

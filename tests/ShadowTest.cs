@@ -11,6 +11,7 @@ public class ShadowTest
     public void ShadowsFollowTheScrollOfALongList()
     {
         Kiosk.Boot("Evlalin");
+        Kiosk.TapAttractAway();
         Assert.Equal(1, GameObject.Find("EvlalinCanvas(Clone)/MainMenu/DynamicMenu/Scrollbar").GetComponent<Scrollbar>().size);
         Assert.Equal(0, Alpha("TopShadow"));
         Assert.Equal(0, Alpha("BottomShadow"));
