@@ -33,7 +33,7 @@ public class Object3DTest
         Kiosk.Boot("Jalrobex");
         DataNode lNode = DataManager.GetInstance().GetNode("/ete/patrimoine/chalet", "fr");
         GameObject lChalet = lNode.MapObject.gameObject;
-        Vector3 lGround = new Vector3(2700, 0, 3800) / 128;
+        Vector3 lGround = new Vector3(2700, 0, 2200) / 128;
         lGround.y = BaseApplication.GetInstance().WorldMng.GetTerrainAltitudeUnder(lGround);
         Assert.Equal(lGround, lChalet.transform.position);
         BaseApplication.GetInstance().Disp3D.ShowData(lNode);

@@ -23,17 +23,18 @@ public class TrackTest
     public static SimpleMenuItem Entry(string pName) =>
         GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<SimpleMenuItem>().First(i => i.GetComponentInChildren<Text>().text == pName);
 
-    // Caméra au-dessus du point (replacée après la frame qui prend le doigt), puis le tap que le TouchManager passe au MenuManager
+    // Caméra au-dessus du point, puis un doigt posé et levé dessus (le TouchManager en fait un tap pour le MenuManager)
     public static void TapOnMap(Vector3 pWorldPoint)
     {
         Transform lCam = BaseApplication.GetInstance().CameraMgr.transform;
         lCam.position = pWorldPoint + new Vector3(0, 20, -20);
         lCam.LookAt(pWorldPoint);
-        Vector3 lScreen = BaseApplication.GetInstance().CameraMgr.WorldToScreenPoint(pWorldPoint);
-        Engine.SetMouse(lScreen, false);
-        Engine.Step();
-        lCam.position = pWorldPoint + new Vector3(0, 20, -20);
-        BaseApplication.GetInstance().MenuMgr.OnTouchClick(lScreen);
+        Vector2 lScreen = BaseApplication.GetInstance().CameraMgr.WorldToScreenPoint(pWorldPoint);
+        foreach (TouchPhase lPhase in new[] { TouchPhase.Began, TouchPhase.Ended })
+        {
+            Engine.SetTouches(new Touch { fingerId = 0, position = lScreen, phase = lPhase });
+            Engine.Step();
+        }
         Engine.Run(10);
     }
 

@@ -25,7 +25,7 @@ public class ZoneTest
         Kiosk.Boot("Jalrobex");
         Click(TrackTest.HomeEntry("Patrimoine"));
         IWorldManager lWorld = BaseApplication.GetInstance().WorldMng;
-        Vector3 lCenter = new Vector3(1800, 0, 4400) / 128;
+        Vector3 lCenter = new Vector3(1800, 0, 3000) / 128;
         lCenter.y = lWorld.GetTerrainAltitudeUnder(lCenter);
         TrackTest.TapOnMap(lCenter);
         Assert.True(TrackTest.Entry("Lac des Aigles").IsSelected);
@@ -53,7 +53,7 @@ public class ZoneTest
         Assert.Equal((3 << 2) | 1, HeaderState(lModule, "0"));
         Assert.True(lModule.dataBufferLen > 0);
 
-        DataNode[] lPicked = lModule.GetHorizontallyNearestZoneFromWorldPoint(new Vector3(1800, 0, 4400) / 128, "0", 0);
+        DataNode[] lPicked = lModule.GetHorizontallyNearestZoneFromWorldPoint(new Vector3(1800, 0, 3000) / 128, "0", 0);
         Assert.Equal("/ete/patrimoine/lac", Assert.Single(lPicked).Url);
         Assert.Empty(lModule.GetHorizontallyNearestZoneFromWorldPoint(new Vector3(5, 0, 5), "0", 0));
 
