@@ -1,4 +1,5 @@
 // Démarrage du kiosque pour les tests : un processus neuf à chaque fois (état statique remis à zéro), serveurs locaux partagés.
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -10,17 +11,21 @@ public static class Kiosk
 {
     static bool mStarted;
 
+    // Les serveurs locaux démarrés par le premier Boot (vide s'ils tournaient déjà)
+    public static List<System.IDisposable> LocalServers = new List<System.IDisposable>();
+
     public static void Boot(string pTemplate, int pMaxFrames = 20000)
     {
         Engine.Reset();
         if (!mStarted)
         {
             mStarted = true;
-            try { Servers.StartAll(Path.Combine(Engine.DataPath, "StreamingAssets", "samples")); }
+            try { LocalServers = Servers.StartAll(Path.Combine(Engine.DataPath, "StreamingAssets", "samples")); }
             catch (System.Net.HttpListenerException) { } // les serveurs tournent déjà (dotnet run --project stubs/Servers)
         }
         typeof(LanguageManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(IsochroneModule).GetField("IsoByRangeAndProfile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataDownloader.ignoreDownload = false;
         DataManager.GetInstance().Reset();
         WeatherInfos.CurrentWeather = null;

@@ -1,6 +1,7 @@
 // Base of the local replacements for the kiosk's web services: an HttpListener on 127.0.0.1 answering each request with Serve.
 using System;
 using System.Net;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 public abstract class LocalServer : IDisposable
@@ -33,6 +34,15 @@ public abstract class LocalServer : IDisposable
     }
 
     protected abstract void Serve(HttpListenerContext pContext);
+
+    // Réponse JSON
+    protected static void Reply(HttpListenerContext pContext, int pStatus, object pBody)
+    {
+        byte[] lBody = JsonSerializer.SerializeToUtf8Bytes(pBody);
+        pContext.Response.StatusCode = pStatus;
+        pContext.Response.ContentType = "application/json; charset=utf-8";
+        pContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
+    }
 
     public void Dispose() => mListener.Close();
 }

@@ -10,6 +10,7 @@ public static class Servers
     {
         List<IDisposable> lServers = new List<IDisposable>();
         lServers.Add(new ContentServer(pSamples, 8765));
+        lServers.Add(new OrsServer(8766));
         lServers.Add(new WeatherServer(8768));
         lServers.Add(new OpenCloseServer(8769));
         lServers.Add(new MailServer(MailServer.DefaultFolder(), 2525));

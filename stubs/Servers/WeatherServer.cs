@@ -87,14 +87,6 @@ public class WeatherServer : LocalServer
         return new { city = new { name = pPlace.Name }, list = lList };
     }
 
-    static void Reply(HttpListenerContext pContext, int pStatus, object pBody)
-    {
-        byte[] lBody = JsonSerializer.SerializeToUtf8Bytes(pBody);
-        pContext.Response.StatusCode = pStatus;
-        pContext.Response.ContentType = "application/json; charset=utf-8";
-        pContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
-    }
-
     static double Number(string pText) => double.Parse(pText, CultureInfo.InvariantCulture);
 
     static string DataFile([CallerFilePath] string pSource = "") => Path.ChangeExtension(pSource, ".csv");

@@ -533,6 +533,18 @@ public class ConfigurationManager
         return url != null ? url.Value : "api.openweathermap.org";
     }
 
+    // Service OpenRouteService (isochrones et itinéraires) et sa clé
+    public static string GetOrsUrl()
+    {
+        JSONNode url = GetValue("ors_url");
+        return url != null ? url.Value : "https://api.openrouteservice.org";
+    }
+
+    public static string GetOrsKey()
+    {
+        return (string)GetValue("ors_key");
+    }
+
     public static GPSCoords GetWGSWeather()
     {
         JSONNode config = GetValue("coordWeatherWGS");

@@ -4,8 +4,23 @@ namespace ORS
 {
     public static class EnumToString
     {
-        public static string Convert(TransportProfile pProfile) => throw new NotImplementedException();
+        // Noms des profils et des types de plage dans l'API OpenRouteService (et dans les noms des fichiers de cache)
+        public static string Convert(TransportProfile pProfile)
+        {
+            switch (pProfile)
+            {
+                case TransportProfile.DrivingCar:
+                    return "driving-car";
+                case TransportProfile.CyclingRegular:
+                    return "cycling-regular";
+                default:
+                    return "foot-walking";
+            }
+        }
 
-        public static string Convert(IsochroneRangeType pRangeType) => throw new NotImplementedException();
+        public static string Convert(IsochroneRangeType pRangeType)
+        {
+            return pRangeType == IsochroneRangeType.Distance ? "distance" : "time";
+        }
     }
 }
