@@ -191,10 +191,6 @@ public class ImageAndTextMenuItem : MonoBehaviour,IMenu<ImageAndTextMenuItemStyl
 		mInfoTxt.rectTransform.offsetMin=new Vector2(padding.x+itemMargin.x,padding.w+itemMargin.w);
 		mInfoTxt.rectTransform.offsetMax=new Vector2(-padding.z-itemMargin.z,-padding.y-itemMargin.y);
 
-		if(currentStyle.GetString(ImageAndTextMenuItemStyle.ImageFit).ToLower()=="true")
-		{
-			Utils.FitRectTr(mImg,mImgMask);
-		}
 		yield return null;
 		mImg.sprite=currentStyle.GetSprite(ImageAndTextMenuItemStyle.Image);
 		
@@ -205,6 +201,11 @@ public class ImageAndTextMenuItem : MonoBehaviour,IMenu<ImageAndTextMenuItemStyl
 				
 			string f=MediaManager.GetInstance().GetFile(imgRef);
 			yield return StartCoroutine(TexturesUtils.SpriteFromFile_Coroutine(f,mImg,null));
+		}
+
+		if(currentStyle.GetString(ImageAndTextMenuItemStyle.ImageFit).ToLower()=="true")
+		{
+			Utils.FitRectTr(mImg,mImgMask);
 		}
 
 		

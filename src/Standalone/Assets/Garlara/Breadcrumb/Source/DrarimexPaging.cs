@@ -52,7 +52,10 @@ public class DrarimexPaging : MonoBehaviour
         lTodestroy.Clear();
         mButtons.Clear();
 
-        gameObject.SetActive(true);
+        gameObject.SetActive(nbPages > 1);
+        if (nbPages < 2)
+            return;
+
         for (int i = 0; i < nbPages; i++)
         {
             GameObject lPage = Instantiate(Resources.Load<GameObject>("Page"));

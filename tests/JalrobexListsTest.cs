@@ -1,0 +1,108 @@
+// Gabarit Jalrobex, listes des onglets : liste défilante groupée par durée, fil d'Ariane, liste en pages, variantes d'entrées.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Touchers d'un écran par le texte affiché : l'objet porteur du texte (un bouton, une entrée de liste) sous une racine de la scène.
+public static class Touch
+{
+    public static GameObject Find(string pRoot, string pText) =>
+        GameObject.Find(pRoot).GetComponentsInChildren<Text>().First(t => t.text == pText).transform.parent.gameObject;
+
+    public static void On(string pRoot, string pText, int pFrames = 60)
+    {
+        Assert.True(Engine.Click(Find(pRoot, pText)), pText + " n'est pas touchable :\n" + Engine.Dump());
+        Engine.Run(pFrames);
+    }
+
+    public static string Url => BaseApplication.GetInstance().MenuMgr.CurrentUrl;
+}
+
+public class JalrobexListsTest
+{
+    const string Canvas = "JalrobexCanvas(Clone)";
+
+    static void Back() => Assert.True(Engine.Click(GameObject.Find(Canvas + "/Menu/NavigationButtons/BackButton")));
+
+    [Fact]
+    public void RandonneesGroupsByDurationAndTheBouclesCrumbLeadsBack()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Randonnées");
+        string lList = Engine.Dump();
+        int[] lOrder = new[] { "\"Jusqu'à 2h\"", "\"1h30\"", "\"Entre 2h et 4h\"", "\"3h\"", "\"Plusieurs jours\"", "\"2 jours\"" }.Select(s => lList.IndexOf(s)).ToArray();
+        Assert.True(lOrder.All(i => i > 0) && lOrder.SequenceEqual(lOrder.OrderBy(i => i)), lList);
+        Assert.DoesNotContain("4h et plus", lList);
+
+        Touch.On(Canvas, "Boucles");
+        RectTransform lZone = (RectTransform)GameObject.Find(Canvas).GetComponentInChildren<SimpleBreadcrumb>().transform.parent;
+        Assert.Equal("Boucles", lZone.GetComponentInChildren<SimpleBreadcrumb>().transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal(60, ((RectTransform)lZone.GetChild(0)).rect.height);
+        Assert.Equal(60, lZone.rect.height);
+        Touch.On(Canvas, "Boucle de la forêt");
+        Assert.Equal("/ete/randos/boucles/boucle_foret", Touch.Url);
+        Touch.On(Canvas, "Boucles");
+        Assert.Equal("/ete/randos/boucles", Touch.Url);
+        Assert.Contains("ItemName | \"Boucle de la forêt\"", Engine.Dump());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void SentiersShowPagesAndReopenOnTheLastOne()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Sentiers");
+        ScrollRect lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
+        Transform lPages = lScroll.content;
+        Assert.Equal(2, lPages.childCount);
+        Assert.Equal(Mathf.FloorToInt(((RectTransform)lPages).rect.height / 60), lPages.GetChild(0).childCount);
+        Assert.Equal(new[] { "1", "2" }, GameObject.Find(Canvas).GetComponentInChildren<Paging>().GetComponentsInChildren<Text>().Select(t => t.text));
+
+        Touch.On(Canvas, "2", 30);
+        Assert.Equal(1, lScroll.normalizedPosition.x, 2);
+        Rect lChip = ((RectTransform)Touch.Find(Canvas, "2").transform).rect;
+        Assert.Equal(30, lChip.width, 1);
+        Assert.Equal(60, lChip.height, 1);
+        Touch.On(Canvas, "Sentier 20");
+        Assert.Equal("/ete/sentiers/sentier_20", Touch.Url);
+        Back();
+        Engine.Run(60);
+        lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
+        Assert.Equal(1, lScroll.normalizedPosition.x, 2);
+        Assert.Contains("ItemName | \"Sentier 25\"", Engine.Dump());
+
+        // Un glissé vers la droite revient à la première page.
+        for (int i = 0; i <= 10; i++)
+        {
+            Engine.SetMouse(new Vector2(100 + 30 * i, 600), true);
+            Engine.Step();
+        }
+        Engine.SetMouse(new Vector2(400, 600), false);
+        Engine.Run(20);
+        Assert.Equal(0, lScroll.normalizedPosition.x, 2);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void PatrimoineShowsEachEntryVariantAndTheMuseesIconCrumb()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Patrimoine");
+        string lList = Engine.Dump();
+        Assert.Contains("ItemComplement | \"Annecy\"", lList);
+        Assert.Contains("Icon | sprite:icone_patrimoine", lList);
+        Assert.Contains("ItemInfo | \"Annecy\"", lList);
+        Assert.Contains("video intro.mp4", lList);
+        // L'image est ajustée au masque après son chargement (lac 4:3 dans un masque de 150×100).
+        Image lPicture = GameObject.Find(Canvas).GetComponentInChildren<ImageAndTextMenuItem>().transform.Find("ImageMask/Image").GetComponent<Image>();
+        Assert.Equal("lac", lPicture.sprite.name);
+        Assert.Equal(new Vector2(150, 112), lPicture.rectTransform.rect.size);
+
+        Touch.On(Canvas, "Musées");
+        IconBreadcrumb lCrumb = GameObject.Find(Canvas).GetComponentInChildren<IconBreadcrumb>();
+        Assert.Equal("Musées", lCrumb.transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("icone_patrimoine", lCrumb.transform.Find("Icon").GetComponent<Image>().sprite.name);
+        Assert.Empty(Engine.Errors);
+    }
+}

@@ -1,0 +1,65 @@
+// Popups du gabarit Jalrobex (Patrimoine) : image et texte avec zones cliquables, vidéo ; ouverts par-dessus le canevas principal.
+using UnityEngine;
+using Xunit;
+
+public class PopupsTest
+{
+    const string Canvas = "JalrobexCanvas(Clone)";
+
+    static GameObject Popup(string pName) => GameObject.Find(Canvas + "/" + pName + "(Clone)");
+
+    [Fact]
+    public void ImageAndTextPopupHotspotsNavigate()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Patrimoine");
+        Touch.On(Canvas, "Carte du lac", 30);
+        RectTransform lBackground = (RectTransform)Popup("ImageAndTextPopup").transform.Find("Background");
+        Assert.Equal(new Rect(-450, -300, 900, 600), lBackground.rect);
+        Assert.Equal(Vector2.zero, lBackground.anchoredPosition);
+        Assert.Contains("Description | \"Touchez la chapelle à gauche.\"", Engine.Dump());
+        Assert.Equal("/ete/patrimoine", Touch.Url);
+
+        Assert.True(Engine.Click(Popup("ImageAndTextPopup").transform.Find("ClickableZone/Fake_chapelle").gameObject));
+        Engine.Run(60);
+        Assert.Equal("/ete/patrimoine/chapelle", Touch.Url);
+        Assert.Null(Popup("ImageAndTextPopup"));
+
+        // Une zone vers un identifiant inconnu mène à l'accueil sans erreur, la popup reste jusqu'au toucher hors d'elle.
+        Assert.True(Engine.Click(GameObject.Find(Canvas + "/Menu/NavigationButtons/BackButton")));
+        Engine.Run(60);
+        Touch.On(Canvas, "Carte du lac", 30);
+        Assert.True(Engine.Click(Popup("ImageAndTextPopup").transform.Find("ClickableZone/Fake_phare").gameObject));
+        Engine.Run(60);
+        Assert.Equal("/", Touch.Url);
+        Assert.True(Engine.Click(new Vector2(1800, 100)));
+        Engine.Run(2);
+        Assert.Null(Popup("ImageAndTextPopup"));
+        Touch.On(Canvas, "Randonnées");
+        Assert.Equal("/ete/randos", Touch.Url);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void VideoPopupPlaysThenClosesAtTheEnd()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Patrimoine");
+        Touch.On(Canvas, "Film en grand", 2);
+        RectTransform lPlayer = (RectTransform)Popup("VideoPopup").GetComponentInChildren<UIVideoPlayer>().transform;
+        Assert.Equal(new Vector2(1280, 720), lPlayer.rect.size);
+        Assert.Equal(Vector2.zero, lPlayer.anchoredPosition);
+        Assert.Contains("video intro.mp4 (playing)", Engine.Dump());
+        Engine.Run(280);
+        Assert.NotNull(Popup("VideoPopup"));
+        Engine.Run(30);
+        Assert.Null(Popup("VideoPopup"));
+
+        Touch.On(Canvas, "Film en grand", 2);
+        Assert.True(Engine.Click(new Vector2(1800, 100)));
+        Engine.Run(2);
+        Assert.Null(Popup("VideoPopup"));
+        Assert.Equal("/ete/patrimoine", Touch.Url);
+        Assert.Empty(Engine.Errors);
+    }
+}
