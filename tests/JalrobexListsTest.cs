@@ -16,6 +16,18 @@ public static class Touch
         Engine.Run(pFrames);
     }
 
+    // Un doigt glissé en dix images d'un point à l'autre, puis levé.
+    public static void Drag(Vector2 pFrom, Vector2 pTo)
+    {
+        for (int i = 0; i <= 10; i++)
+        {
+            Engine.SetMouse(Vector2.Lerp(pFrom, pTo, i / 10f), true);
+            Engine.Step();
+        }
+        Engine.SetMouse(pTo, false);
+        Engine.Run(40);
+    }
+
     public static string Url => BaseApplication.GetInstance().MenuMgr.CurrentUrl;
 }
 
@@ -73,13 +85,7 @@ public class JalrobexListsTest
         Assert.Contains("ItemName | \"Sentier 25\"", Engine.Dump());
 
         // Un glissé vers la droite revient à la première page.
-        for (int i = 0; i <= 10; i++)
-        {
-            Engine.SetMouse(new Vector2(100 + 30 * i, 600), true);
-            Engine.Step();
-        }
-        Engine.SetMouse(new Vector2(400, 600), false);
-        Engine.Run(20);
+        Touch.Drag(new Vector2(100, 600), new Vector2(400, 600));
         Assert.Equal(0, lScroll.normalizedPosition.x, 2);
         Assert.Empty(Engine.Errors);
     }
@@ -99,10 +105,18 @@ public class JalrobexListsTest
         Assert.Equal("lac", lPicture.sprite.name);
         Assert.Equal(new Vector2(150, 112), lPicture.rectTransform.rect.size);
 
+        // Glissée vers le haut, la liste montre ses dernières lignes ; elle revient au même endroit après une fiche.
+        ScrollRect lScroll = GameObject.Find(Canvas).GetComponentInChildren<SimpleListMenu>().GetComponentInParent<ScrollRect>();
+        Touch.Drag(new Vector2(250, 200), new Vector2(250, 700));
+        float lPosition = lScroll.verticalNormalizedPosition;
+        Assert.InRange(lPosition, -0.05f, 0.5f);
         Touch.On(Canvas, "Musées");
         IconBreadcrumb lCrumb = GameObject.Find(Canvas).GetComponentInChildren<IconBreadcrumb>();
         Assert.Equal("Musées", lCrumb.transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal("icone_patrimoine", lCrumb.transform.Find("Icon").GetComponent<Image>().sprite.name);
+        Back();
+        Engine.Run(60);
+        Assert.InRange(lScroll.verticalNormalizedPosition, lPosition - 0.02f, lPosition + 0.02f);
         Assert.Empty(Engine.Errors);
     }
 }

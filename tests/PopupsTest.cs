@@ -20,23 +20,23 @@ public class PopupsTest
         Assert.Contains("Description | \"Touchez la chapelle à gauche.\"", Engine.Dump());
         Assert.Equal("/ete/patrimoine", Touch.Url);
 
-        Assert.True(Engine.Click(Popup("ImageAndTextPopup").transform.Find("ClickableZone/Fake_chapelle").gameObject));
-        Engine.Run(60);
-        Assert.Equal("/ete/patrimoine/chapelle", Touch.Url);
-        Assert.Null(Popup("ImageAndTextPopup"));
-
-        // Une zone vers un identifiant inconnu mène à l'accueil sans erreur, la popup reste jusqu'au toucher hors d'elle.
-        Assert.True(Engine.Click(GameObject.Find(Canvas + "/Menu/NavigationButtons/BackButton")));
-        Engine.Run(60);
-        Touch.On(Canvas, "Carte du lac", 30);
+        // Une zone vers un identifiant inconnu mène à l'accueil sans erreur, la popup reste jusqu'au toucher hors d'elle ; les onglets naviguent encore.
         Assert.True(Engine.Click(Popup("ImageAndTextPopup").transform.Find("ClickableZone/Fake_phare").gameObject));
         Engine.Run(60);
         Assert.Equal("/", Touch.Url);
         Assert.True(Engine.Click(new Vector2(1800, 100)));
         Engine.Run(2);
         Assert.Null(Popup("ImageAndTextPopup"));
-        Touch.On(Canvas, "Randonnées");
-        Assert.Equal("/ete/randos", Touch.Url);
+        Touch.On(Canvas, "Patrimoine");
+        Assert.Equal("/ete/patrimoine", Touch.Url);
+
+        // La chapelle (sans menu propre) est sélectionnée dans la liste, la popup se ferme.
+        Touch.On(Canvas, "Carte du lac", 30);
+        Assert.True(Engine.Click(Popup("ImageAndTextPopup").transform.Find("ClickableZone/Fake_chapelle").gameObject));
+        Engine.Run(60);
+        Assert.Null(Popup("ImageAndTextPopup"));
+        Assert.True(Touch.Find(Canvas, "Chapelle Saint-Jean").GetComponent<SimpleMenuItem>().IsSelected);
+        Assert.Equal("/ete/patrimoine", Touch.Url);
         Assert.Empty(Engine.Errors);
     }
 
@@ -60,6 +60,24 @@ public class PopupsTest
         Engine.Run(2);
         Assert.Null(Popup("VideoPopup"));
         Assert.Equal("/ete/patrimoine", Touch.Url);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void StatiquePopupShowsTheGuideInItsZoneAndCloses()
+    {
+        Kiosk.Boot("Jalrobex");
+        Touch.On(Canvas, "Patrimoine");
+        Touch.On(Canvas, "Guide", 30);
+        RectTransform lZone = (RectTransform)Popup("StatiquePopup").transform.Find("HtmlPart");
+        Assert.Equal(new Vector2(1600, 900), lZone.rect.size);
+        Assert.Equal(new Vector2(160, -90), lZone.anchoredPosition);
+        HTMLCreator lPage = Popup("StatiquePopup").GetComponentInChildren<HTMLCreator>();
+        Assert.Contains("p(Clone) | \"Bonjour <b>!</b>\\nLac\"", Engine.Dump());
+        Assert.Equal("/ete/patrimoine", Touch.Url);
+        Assert.True(Engine.Click(lPage.closeButton.gameObject));
+        Engine.Run(2);
+        Assert.Null(Popup("StatiquePopup"));
         Assert.Empty(Engine.Errors);
     }
 }
