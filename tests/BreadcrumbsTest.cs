@@ -11,14 +11,18 @@ public class BreadcrumbsTest
     {
         const string lCanvas = "EvlalinCanvas(Clone)";
         Kiosk.Boot("Evlalin");
+        Kiosk.TapAttractAway();
         RectTransform lBar = (RectTransform)GameObject.Find(lCanvas + "/MainMenu/BreadcrumbPart").transform;
-        Touch.On(lCanvas, "Randonnées");
+        Tap.On(lCanvas, "Randonnées");
         Assert.Equal(new[] { "Accueil", "Randonnées" }, lBar.Find("BreadcrumbMenu").GetComponentsInChildren<Text>().Select(t => t.text));
         Assert.Equal(180, lBar.rect.height);
 
-        Assert.True(Engine.Click(lBar.Find("NavigationsButtons/Back").gameObject));
+        // Le haut du bouton Retour (le bas est sous le widget météo)
+        Vector3[] lBack = new Vector3[4];
+        ((RectTransform)lBar.Find("NavigationsButtons/Back")).GetWorldCorners(lBack);
+        Assert.True(Engine.Click(new Vector2((lBack[0].x + lBack[2].x) / 2, lBack[2].y - 15)));
         Engine.Run(60);
-        Assert.Equal("/home", Touch.Url);
+        Assert.Equal("/home", Tap.Url);
         Assert.Equal(0, lBar.Find("BreadcrumbMenu").childCount);
         Assert.Equal(0, lBar.rect.height);
         Assert.Contains("ItemName | \"Patrimoine\"", Engine.Dump());
@@ -30,16 +34,16 @@ public class BreadcrumbsTest
     {
         const string lCanvas = "DepartementalMenu(Clone)";
         Kiosk.Boot("Departemental");
-        Touch.On(lCanvas, "Le département");
-        Touch.On(lCanvas, "Patrimoine");
+        Tap.On(lCanvas, "Le département");
+        Tap.On(lCanvas, "Patrimoine");
         Transform lZone = GameObject.Find(lCanvas + "/MainMenu/BreadcrumbZone").transform;
         Assert.Equal(new[] { "Le département", "Patrimoine" }, lZone.GetComponentsInChildren<Text>().Select(t => t.text));
         DrarimexPaging lPaging = GameObject.Find(lCanvas).GetComponentInChildren<DrarimexPaging>();
         Assert.Equal(new[] { "1", "2" }, lPaging.GetComponentsInChildren<Text>().Select(t => t.text));
 
-        Touch.On(lCanvas, "2", 30);
+        Tap.On(lCanvas, "2", 30);
         Assert.Equal(0, GameObject.Find(lCanvas).GetComponentInChildren<DrarimexFicheList>().GetComponentInChildren<ScrollRect>().normalizedPosition.y, 2);
-        Assert.Equal(30, ((RectTransform)Touch.Find(lCanvas, "2").transform).rect.width, 1);
+        Assert.Equal(30, ((RectTransform)Tap.Find(lCanvas, "2").transform).rect.width, 1);
 
         // Une page seule (liste de 40) : pas de barre de pages, aucune taille NaN.
         Assert.True(Engine.Click(GameObject.Find(lCanvas + "/MainMenu/ZoneMenu/DrarimexFicheList(Clone)/SwitchMosaicList")));
@@ -53,7 +57,7 @@ public class BreadcrumbsTest
         Assert.Equal(0, ((RectTransform)lZone.GetChild(0)).rect.width);
         Assert.True(Engine.Click(lArrow.gameObject));
         Engine.Run(60);
-        Assert.Equal("/departement", Touch.Url);
+        Assert.Equal("/departement", Tap.Url);
         Assert.Empty(Engine.Errors);
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // Touchers d'un écran par le texte affiché : l'objet porteur du texte (un bouton, une entrée de liste) sous une racine de la scène.
-public static class Touch
+public static class Tap
 {
     public static GameObject Find(string pRoot, string pText) =>
         GameObject.Find(pRoot).GetComponentsInChildren<Text>().First(t => t.text == pText).transform.parent.gameObject;
@@ -41,21 +41,21 @@ public class JalrobexListsTest
     public void RandonneesGroupsByDurationAndTheBouclesCrumbLeadsBack()
     {
         Kiosk.Boot("Jalrobex");
-        Touch.On(Canvas, "Randonnées");
+        Tap.On(Canvas, "Randonnées");
         string lList = Engine.Dump();
         int[] lOrder = new[] { "\"Jusqu'à 2h\"", "\"1h30\"", "\"Entre 2h et 4h\"", "\"3h\"", "\"Plusieurs jours\"", "\"2 jours\"" }.Select(s => lList.IndexOf(s)).ToArray();
         Assert.True(lOrder.All(i => i > 0) && lOrder.SequenceEqual(lOrder.OrderBy(i => i)), lList);
         Assert.DoesNotContain("4h et plus", lList);
 
-        Touch.On(Canvas, "Boucles");
+        Tap.On(Canvas, "Boucles");
         RectTransform lZone = (RectTransform)GameObject.Find(Canvas).GetComponentInChildren<SimpleBreadcrumb>().transform.parent;
         Assert.Equal("Boucles", lZone.GetComponentInChildren<SimpleBreadcrumb>().transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal(60, ((RectTransform)lZone.GetChild(0)).rect.height);
         Assert.Equal(60, lZone.rect.height);
-        Touch.On(Canvas, "Boucle de la forêt");
-        Assert.Equal("/ete/randos/boucles/boucle_foret", Touch.Url);
-        Touch.On(Canvas, "Boucles");
-        Assert.Equal("/ete/randos/boucles", Touch.Url);
+        Tap.On(Canvas, "Boucle de la forêt");
+        Assert.Equal("/ete/randos/boucles/boucle_foret", Tap.Url);
+        Tap.On(Canvas, "Boucles");
+        Assert.Equal("/ete/randos/boucles", Tap.Url);
         Assert.Contains("ItemName | \"Boucle de la forêt\"", Engine.Dump());
         Assert.Empty(Engine.Errors);
     }
@@ -64,20 +64,20 @@ public class JalrobexListsTest
     public void SentiersShowPagesAndReopenOnTheLastOne()
     {
         Kiosk.Boot("Jalrobex");
-        Touch.On(Canvas, "Sentiers");
+        Tap.On(Canvas, "Sentiers");
         ScrollRect lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
         Transform lPages = lScroll.content;
         Assert.Equal(2, lPages.childCount);
         Assert.Equal(Mathf.FloorToInt(((RectTransform)lPages).rect.height / 60), lPages.GetChild(0).childCount);
         Assert.Equal(new[] { "1", "2" }, GameObject.Find(Canvas).GetComponentInChildren<Paging>().GetComponentsInChildren<Text>().Select(t => t.text));
 
-        Touch.On(Canvas, "2", 30);
+        Tap.On(Canvas, "2", 30);
         Assert.Equal(1, lScroll.normalizedPosition.x, 2);
-        Rect lChip = ((RectTransform)Touch.Find(Canvas, "2").transform).rect;
+        Rect lChip = ((RectTransform)Tap.Find(Canvas, "2").transform).rect;
         Assert.Equal(30, lChip.width, 1);
         Assert.Equal(60, lChip.height, 1);
-        Touch.On(Canvas, "Sentier 20");
-        Assert.Equal("/ete/sentiers/sentier_20", Touch.Url);
+        Tap.On(Canvas, "Sentier 20");
+        Assert.Equal("/ete/sentiers/sentier_20", Tap.Url);
         Back();
         Engine.Run(60);
         lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
@@ -85,7 +85,7 @@ public class JalrobexListsTest
         Assert.Contains("ItemName | \"Sentier 25\"", Engine.Dump());
 
         // Un glissé vers la droite revient à la première page.
-        Touch.Drag(new Vector2(100, 600), new Vector2(400, 600));
+        Tap.Drag(new Vector2(100, 600), new Vector2(400, 600));
         Assert.Equal(0, lScroll.normalizedPosition.x, 2);
         Assert.Empty(Engine.Errors);
     }
@@ -94,7 +94,7 @@ public class JalrobexListsTest
     public void PatrimoineShowsEachEntryVariantAndTheMuseesIconCrumb()
     {
         Kiosk.Boot("Jalrobex");
-        Touch.On(Canvas, "Patrimoine");
+        Tap.On(Canvas, "Patrimoine");
         string lList = Engine.Dump();
         Assert.Contains("ItemComplement | \"Annecy\"", lList);
         Assert.Contains("Icon | sprite:icone_patrimoine", lList);
@@ -107,10 +107,10 @@ public class JalrobexListsTest
 
         // Glissée vers le haut, la liste montre ses dernières lignes ; elle revient au même endroit après une fiche.
         ScrollRect lScroll = GameObject.Find(Canvas).GetComponentInChildren<SimpleListMenu>().GetComponentInParent<ScrollRect>();
-        Touch.Drag(new Vector2(250, 200), new Vector2(250, 700));
+        Tap.Drag(new Vector2(250, 200), new Vector2(250, 700));
         float lPosition = lScroll.verticalNormalizedPosition;
         Assert.InRange(lPosition, -0.05f, 0.5f);
-        Touch.On(Canvas, "Musées");
+        Tap.On(Canvas, "Musées");
         IconBreadcrumb lCrumb = GameObject.Find(Canvas).GetComponentInChildren<IconBreadcrumb>();
         Assert.Equal("Musées", lCrumb.transform.Find("Title").GetComponent<Text>().text);
         Assert.Equal("icone_patrimoine", lCrumb.transform.Find("Icon").GetComponent<Image>().sprite.name);

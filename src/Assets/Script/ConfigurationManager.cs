@@ -486,6 +486,18 @@ public class ConfigurationManager
         return (string)GetValue("office_mail");
     }
 
+    public static string GetSmtpHost()
+    {
+        JSONNode host = GetValue("smtp_host");
+        return host != null ? host.Value : "smtp.ionos.fr";
+    }
+
+    public static int GetSmtpPort()
+    {
+        JSONNode port = GetValue("smtp_port");
+        return port != null ? port.AsInt : 587;
+    }
+
     public static string[] GetDrarimexLandmarks()
     {
         JSONNode terr = GetValue("drarimex_landmarks");
@@ -512,6 +524,13 @@ public class ConfigurationManager
             return lRes;
         }
         return new string[0];
+    }
+
+    // Hôte du service météo (OpenWeatherMap par défaut)
+    public static string GetWeatherUrl()
+    {
+        JSONNode url = GetValue("weather_url");
+        return url != null ? url.Value : "api.openweathermap.org";
     }
 
     public static GPSCoords GetWGSWeather()
