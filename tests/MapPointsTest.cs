@@ -165,7 +165,7 @@ public class MapPointsTest
         try { TapMap(Billboard("/lieux/eglise")); }
         finally { Console.SetOut(lOut); }
         Assert.Contains("Navigate to : /lieux/eglise", lLog.ToString());
-        Assert.Empty(Engine.Errors);
+        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 
     [Fact]
@@ -185,7 +185,7 @@ public class MapPointsTest
         Assert.True(lHere.activeInHierarchy);
         Assert.DoesNotContain("Église", Engine.Dump());
         Assert.DoesNotContain("Cluster(Clone)", Engine.Dump());
-        Assert.Empty(Engine.Errors);
+        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 
     [Fact]
@@ -217,6 +217,6 @@ public class MapPointsTest
         try { TapMap(lLac.MapObject.gameObject); }
         finally { Console.SetOut(lOut); }
         Assert.DoesNotContain("Navigate to", lLog.ToString());
-        Assert.Empty(Engine.Errors);
+        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 }
