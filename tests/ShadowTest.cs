@@ -18,7 +18,7 @@ public class ShadowTest
         ScrollRect lScroll = GameObject.Find("EvlalinCanvas(Clone)/MainMenu/DynamicMenu/ScrollView").GetComponent<ScrollRect>();
         Assert.True(Engine.Click(lScroll.content.GetChild(2).gameObject));
         Engine.Run(60);
-        Assert.Equal(15, lScroll.content.childCount);
+        Assert.Equal(16, lScroll.content.childCount);
         Assert.Equal(0, Alpha("TopShadow"));
         Assert.Equal(1, Alpha("BottomShadow"));
 

@@ -67,7 +67,7 @@ public class EvlalinRandoFiche : MonoBehaviour , IMenu<EvlalinRandoFicheStyle, E
         }
         SetInfos("BgLeft/VerticalLayout/Distance", EvlalinRandoFicheStyle.DistanceIcon, lDistance);
         SetInfos("BgLeft/VerticalLayout/Difficulty", EvlalinRandoFicheStyle.DifficultyIcon, CurrentData.ContentNode[EvlalinRandoFicheData.Difficulty.Value][EvlalinRandoFicheData.DifficultyTitle.Value]);
-        SetInfos("BgLeft/VerticalLayout/Markup", EvlalinRandoFicheStyle.MarkupIcon, CurrentData.ContentNode[EvlalinRandoFicheData.MarkupTitle.Value][EvlalinRandoFicheData.MarkupTitle.Value].Value);
+        SetInfos("BgLeft/VerticalLayout/Markup", EvlalinRandoFicheStyle.MarkupIcon, CurrentData.ContentNode[EvlalinRandoFicheData.Markup.Value][EvlalinRandoFicheData.MarkupTitle.Value].Value);
         SetInfos("BgLeft/VerticalLayout/TripType", EvlalinRandoFicheStyle.TripTypeIcon, CurrentData.ContentNode[EvlalinRandoFicheData.TripType.Value]);
         SetInfos("BgLeft/VerticalLayout/Elevation", EvlalinRandoFicheStyle.ElevationIcon, CurrentData.ContentNode[EvlalinRandoFicheData.Elevation.Value]);
 

@@ -57,6 +57,8 @@ public class FicheStatique : MonoBehaviour, IMenu<FicheStatiqueStyle, FicheStati
             CurrentData.MapObject.SetMode(0);
         }
 
+        if (htmlCreator != null)
+            GameObject.Destroy(htmlCreator.gameObject);
         if (gameObject != null)
             GameObject.Destroy(gameObject);
         yield return null;

@@ -82,7 +82,7 @@ public class Chart : MonoBehaviour
         if (YMax - YMin <= 0)
         {
             YMin = Mathf.Max(0, lMin - marge);
-            YMax = lMax + marge;
+            YMax = Mathf.Max(lMax + marge, YMin + 50);
         }
         else if (((YMax - YMin) / 2f) % 10f != 0)
         {
@@ -193,7 +193,7 @@ public class Chart : MonoBehaviour
 
     public Vector2 GetPointPositionOnCurve(float percent)
     {
-        int _lIndLeft = 0;
+        int _lIndLeft = Mathf.Max(0, m_Chart.m_Positions.Count - 1);
         for (int ind = 0; ind < m_Chart.m_Positions.Count; ind++)
         {
             if (percent <= m_Chart.m_Positions[ind].x)

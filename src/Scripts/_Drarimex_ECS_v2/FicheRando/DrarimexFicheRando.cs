@@ -374,7 +374,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
 
     private string FormatDistance(string lDistance)
     {
-        if (!String.IsNullOrEmpty(lDistance))
+        if (String.IsNullOrEmpty(lDistance))
         {
             lDistance = "";
         }

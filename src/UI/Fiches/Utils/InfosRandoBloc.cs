@@ -78,7 +78,7 @@ public class InfosRandoBloc : MonoBehaviour
         mTimeBloc.GetComponent<Image>().color = pColor;
         mDeniveleBloc.GetComponent<Image>().color = pColor;
 
-        foreach (Text txt in GetComponents<Text>())
+        foreach (Text txt in GetComponentsInChildren<Text>(true))
             txt.color = txtColor;
     }
 

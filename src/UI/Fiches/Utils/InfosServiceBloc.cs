@@ -134,7 +134,7 @@ public class InfosServiceBloc : MonoBehaviour
         mLanguagesBloc.GetComponent<Image>().color = pColor;
         mPaymentBloc.GetComponent<Image>().color = pColor;
 
-        foreach (Text txt in GetComponents<Text>())
+        foreach (Text txt in GetComponentsInChildren<Text>(true))
             txt.color = txtColor;
     }
 

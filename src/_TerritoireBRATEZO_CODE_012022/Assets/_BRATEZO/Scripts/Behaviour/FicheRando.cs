@@ -238,6 +238,7 @@ public class FicheRando : MonoBehaviour, IMenu<FicheRandoStyle, FicheRandoData>
                     break;
 
                 case "Aller-retour":
+                case "Aller-Retour":
                     lTrajetDesc = LanguageManager.GetValue("TypeTrajet_AR");
                     lSprite = currentStyle.GetSprite(JourneyStyle.AllerRetour);
                     break;

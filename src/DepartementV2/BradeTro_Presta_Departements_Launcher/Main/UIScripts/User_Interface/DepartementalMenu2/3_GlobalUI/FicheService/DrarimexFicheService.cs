@@ -494,7 +494,7 @@ public class DrarimexFicheService : MonoBehaviour, IResizable, IMenu<DrarimexFic
         RectTransform serviceTr = ServicesTab.Find("Viewport/VerticalLayout/Services") as RectTransform;
         var lPositions = GridUtils.GetPositionForItems(serviceTr.childCount, servicesParams);
         float sHeight = servicesParams.cellSize.y * Mathf.Ceil(serviceTr.childCount / (float)servicesParams.columnCount);
-        sHeight += servicesParams.spacing.y * (serviceTr.childCount - 1);
+        sHeight += servicesParams.spacing.y * (Mathf.Ceil(serviceTr.childCount / (float)servicesParams.columnCount) - 1);
         sHeight = Mathf.Ceil(sHeight);
 
         anim_Group.AddAnimation(new UIAnim_ChangeSize(animDuration, serviceTr, new Vector2(0f, sHeight), forceX: false));
@@ -506,7 +506,7 @@ public class DrarimexFicheService : MonoBehaviour, IResizable, IMenu<DrarimexFic
         RectTransform equipmentsTr = ServicesTab.Find("Viewport/VerticalLayout/Equipments") as RectTransform;
         lPositions = GridUtils.GetPositionForItems(equipmentsTr.childCount, servicesParams);
         float eHeight = servicesParams.cellSize.y * Mathf.Ceil(equipmentsTr.childCount / (float)servicesParams.columnCount);
-        eHeight += servicesParams.spacing.y * (equipmentsTr.childCount - 1);
+        eHeight += servicesParams.spacing.y * (Mathf.Ceil(equipmentsTr.childCount / (float)servicesParams.columnCount) - 1);
         eHeight = Mathf.Ceil(eHeight);
 
         anim_Group.AddAnimation(new UIAnim_ChangeSize(animDuration, equipmentsTr, new Vector2(0, eHeight), forceX: false));
@@ -779,7 +779,7 @@ public class DrarimexFicheService : MonoBehaviour, IResizable, IMenu<DrarimexFic
         Text TitleTxt = RectTr.Find("Title").GetComponent<Text>();
         TitleTxt.text = CurrentData.Name;
         // TYPE
-        if(!string.IsNullOrEmpty(CurrentData.ContentNode[DrarimexFicheServiceData.address.Value])) {
+        if(!string.IsNullOrEmpty(CurrentData.ContentNode[DrarimexFicheServiceData.TypeCard.Value])) {
             RectTransform addressTr = RectTr.Find("Type").GetComponent<RectTransform>();
             addressTr.gameObject.gameObject.SetActive(true);
             addressTr.GetComponent<Text>().text = CurrentData.ContentNode[DrarimexFicheServiceData.TypeCard.Value];
