@@ -34,6 +34,7 @@ public class WeatherTest
     public void EvlalinPanelAndPopupShowTheForecast()
     {
         Kiosk.Boot("Evlalin");
+        Kiosk.TapAttractAway();
         Transform lPanel = GameObject.Find("EvlalinCanvas(Clone)/Evlalin_Weather(Clone)").transform;
         Transform lMain = lPanel.Find("Iceberg/QuickInfos/Main");
         Assert.True(Engine.RunUntil(() => lMain.GetComponent<RotationLoader>() == null, 100));
