@@ -23,7 +23,7 @@ public class FicheEvlalinTest
         return Object.FindObjectOfType<T>();
     }
 
-    // Ce que fait le bouton Retour sur une popup (la barre de navigation ne paraît qu'avec les fils d'Ariane des menus)
+    // Ce que fait le bouton Retour sur une popup
     static void Back()
     {
         BaseApplication.GetInstance().MenuMgr.NavigateTo("ClosePopup");

@@ -168,6 +168,8 @@ public class FicheJalrobexTest
         foreach (DataNode lPoint in lFiche.CurrentData.Children)
             Assert.True(lPoint.MapObject.gameObject.activeInHierarchy, lPoint.Id);
         DataNode lSouth = lFiche.CurrentData.Children[1];
+        lFiche.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 0; // la liste des POI, en bas de la fiche
+        Engine.Run(2);
         Assert.True(Engine.Click(lRows.GetChild(1).gameObject));
         Engine.Run(60);
         Assert.True(Vector3.Distance(lSouth.MapObject.GetCamPositionToViewObject(), App.CameraMgr.transform.position) < 0.01f);
