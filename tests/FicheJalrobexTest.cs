@@ -68,7 +68,9 @@ public class FicheJalrobexTest
         Assert.False(Active(lFiche, lContact + "PhoneLine"));
         Assert.False(Active(lFiche, lContact + "MailLine"));
         Assert.Equal(new[] { "langue_francais", "langue_anglais" }, Sprites(lFiche.transform.Find("InfosServiceBloc/Colonne2/LanguesBloc/LanguesEntries")));
-        Assert.False(Active(lFiche, "InfosServiceBloc/Colonne2/PaymentsBloc"));
+        Text[] lPayments = lFiche.transform.Find("InfosServiceBloc/Colonne2/PaymentsBloc/PaymentsEntries").GetComponentsInChildren<Text>();
+        Assert.Equal(new[] { "● Carte bancaire", "● Espèces" }, lPayments.Select(t => t.text));
+        Assert.Equal("Roboto-Light", lPayments[0].font.name);
         // Textes du bloc à la couleur que la fiche lui donne (Fiche_bloc-color) : ses enfants, pas sa racine
         Assert.Equal(new Color(230 / 255f, 240 / 255f, 245 / 255f), lFiche.transform.Find(lContact + "AddressLine/Text").GetComponent<Text>().color);
 
