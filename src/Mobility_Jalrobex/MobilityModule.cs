@@ -8,10 +8,10 @@ using UnityEngine;
 
 public class MobilityModule : MonoBehaviour, IModule
 {
-    public const string preprodUrl = "https://preprod-api.instant-system.com/v3/networks/5";
-    public const string preprodKey = "YOUR_PREPROD_API_KEY";
-    public const string prodUrl = "https://api.instant-system.com/v3/networks/5";
-    public const string prodKey = "YOUR_PROD_API_KEY";
+    public static string preprodUrl => ConfigurationManager.GetInstantSystem("IS_preprod_url", "https://preprod-api.instant-system.com/v3/networks/5");
+    public static string preprodKey => ConfigurationManager.GetInstantSystem("IS_preprod_key", "YOUR_PREPROD_API_KEY");
+    public static string prodUrl => ConfigurationManager.GetInstantSystem("IS_prod_url", "https://api.instant-system.com/v3/networks/5");
+    public static string prodKey => ConfigurationManager.GetInstantSystem("IS_prod_key", "YOUR_PROD_API_KEY");
     public const string URLStart = "/mobility";
     public const string prefabSuffix = "_Mobility";
 

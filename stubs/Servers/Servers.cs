@@ -13,6 +13,7 @@ public static class Servers
         lServers.Add(new WeatherServer(8768));
         lServers.Add(new OpenCloseServer(8769));
         lServers.Add(new MailServer(MailServer.DefaultFolder(), 2525));
+        lServers.Add(new InstantSystemServer(8767));
         return lServers;
     }
 

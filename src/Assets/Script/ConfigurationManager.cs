@@ -486,6 +486,13 @@ public class ConfigurationManager
         return (string)GetValue("office_mail");
     }
 
+    // Réglage du service Instant System (IS_prod_url, IS_preprod_url, IS_prod_key, IS_preprod_key), sinon sa valeur par défaut
+    public static string GetInstantSystem(string key, string defaultValue)
+    {
+        JSONNode value = GetValue(key);
+        return value != null ? value.Value : defaultValue;
+    }
+
     public static string GetSmtpHost()
     {
         JSONNode host = GetValue("smtp_host");

@@ -97,6 +97,9 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         [NonSerialized] List<Toggle> m_Toggles;
+        [SerializeField] bool m_AllowSwitchOff;
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
 
         internal List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
 
@@ -107,12 +110,12 @@ namespace UnityEngine.UI
 
         public IEnumerable<Toggle> ActiveToggles() => Toggles.Where(t => t.isOn);
 
-        // As Unity does when the group starts: exactly one toggle on (switching off is not allowed).
+        // As Unity does when the group starts: at most one toggle on, exactly one unless switching off is allowed.
         protected override void Start()
         {
             var on = ActiveToggles().ToList();
             if (on.Count > 1) foreach (var t in on.Skip(1)) t.isOn = false;
-            else if (on.Count == 0 && Toggles.Count > 0) Toggles[0].isOn = true;
+            else if (on.Count == 0 && Toggles.Count > 0 && !m_AllowSwitchOff) Toggles[0].isOn = true;
             base.Start();
         }
     }

@@ -9,7 +9,7 @@ public class AutoCompleteAdress : MonoBehaviour, ISelectHandler
 {
     public SearchAdressInfo CurrentInfo { get; private set; }
 
-    string cLocalSearch = "https://preprod-api.instant-system.com/v3/networks/5/places?search={0}&key=PREPROD_API_KEY";
+    string cLocalSearch = MobilityModule.preprodUrl + "/places?search={0}&key=" + MobilityModule.preprodKey;
     public Transform ListResult;
     public Transform loadingInfo;
 
@@ -24,7 +24,7 @@ public class AutoCompleteAdress : MonoBehaviour, ISelectHandler
     {
         if (ConfigurationManager.GetModuleActivation("IS_Places_prod"))
         {
-            cLocalSearch = "https://api.instant-system.com/v3/networks/5/places?search={0}&key=PROD_API_KEY";
+            cLocalSearch = MobilityModule.prodUrl + "/places?search={0}&key=" + MobilityModule.prodKey;
         }
 
         resetButton = transform.Find("Reset").gameObject;

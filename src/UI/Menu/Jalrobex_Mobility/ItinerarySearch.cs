@@ -132,10 +132,10 @@ public class ItinerarySearch : MonoBehaviour
         string sDeparture = Departure.CurrentInfo.GpsCoord.x.ToString("0.000").Replace(",", ".") + "," + Departure.CurrentInfo.GpsCoord.y.ToString("0.000").Replace(",", ".");
         string sDestination = Destination.CurrentInfo.GpsCoord.x.ToString("0.000").Replace(",", ".") + "," + Destination.CurrentInfo.GpsCoord.y.ToString("0.000").Replace(",", ".");
 
-        string cLocalJourneys = "https://preprod-api.instant-system.com/v3/networks/5/journeys?key=PREPROD_API_KEY";
+        string cLocalJourneys = MobilityModule.preprodUrl + "/journeys?key=" + MobilityModule.preprodKey;
         if (ConfigurationManager.GetModuleActivation("IS_Journeys_prod"))
         {
-            cLocalJourneys = "https://api.instant-system.com/v3/networks/5/journeys?key=PROD_API_KEY";
+            cLocalJourneys = MobilityModule.prodUrl + "/journeys?key=" + MobilityModule.prodKey;
         }
 
         string dataFinal = dataTemplateDeparture;
@@ -156,7 +156,7 @@ public class ItinerarySearch : MonoBehaviour
         string chain = "[";
         foreach (Toggle t in ToggleGrp.ActiveToggles())
         {
-            chain += t.name;
+            chain += "\"" + t.name + "\"";
             chain += ",";
         }
 

@@ -38,7 +38,7 @@ public abstract class MapObject
             return null;
         }
 
-        MapObject[] lCandidates = { new Point(), new MultiPoint(), new Track(), new MultiTrack(), new Zone(), new Object3D(), new StopPoint(), new StopArea() };
+        MapObject[] lCandidates = { new Point(), new MultiPoint(), new Track(), new MultiTrack(), new Zone(), new Object3D(), new StopPoint(), new StopArea(), new DirectionLine() };
         foreach (MapObject lMapObject in lCandidates)
         {
             if (lMapObject.JSONNodeIsValidToCreateInstance(pWorldNode))

@@ -40,8 +40,8 @@ public class ItineraryMenuItem : MonoBehaviour
         Color c = new Color(0.95f, 0.95f, 0.95f);
 
         BusFI.GetComponent<Image>().color = c;
-        BusFI.GetComponent<Image>().color = c;
-        BusFI.GetComponent<Image>().color = c;
+        WalkFI.GetComponent<Image>().color = c;
+        BikeFI.GetComponent<Image>().color = c;
 
         CameraManager lCamMgr = BaseApplication.GetInstance().CameraMgr;
         Vector3[] lCoords = new Vector3[CurrentItinerary.WorldPoints.Length + 2];
@@ -67,8 +67,8 @@ public class ItineraryMenuItem : MonoBehaviour
         Color c = Color.white;
 
         BusFI.GetComponent<Image>().color = c;
-        BusFI.GetComponent<Image>().color = c;
-        BusFI.GetComponent<Image>().color = c;
+        WalkFI.GetComponent<Image>().color = c;
+        BikeFI.GetComponent<Image>().color = c;
 
         if (isOpen)
         {

@@ -256,10 +256,10 @@ public class FicheDirection : MonoBehaviour, IMenu<SimpleMenuItemStyle, SimpleMe
 
         transform.Find("Timesheet/Date/Text").GetComponent<Text>().text = ((DateTime)pDate).ToString("dd MMMM yyyy");
 
-        string endUrl = "https://preprod-api.instant-system.com/v3/networks/5/lines/{0}/stopAreas/{1}/timesheets?key=YOUR_PREPROD_API_KEY" + sDate;
+        string endUrl = MobilityModule.preprodUrl + "/lines/{0}/stopAreas/{1}/timesheets?key=" + MobilityModule.preprodKey + sDate;
 
         if (ConfigurationManager.GetModuleActivation("IS_Timesheet_prod", false))
-            endUrl = "https://api.instant-system.com/v3/networks/5/lines/{0}/stopAreas/{1}/timesheets?key=YOUR_PROD_API_KEY" + sDate;
+            endUrl = MobilityModule.prodUrl + "/lines/{0}/stopAreas/{1}/timesheets?key=" + MobilityModule.prodKey + sDate;
 
         string url = string.Format(endUrl, lineId, stopId);
         StartCoroutine(WebRequestUtils.SendRequest(url, "GET", "", OnTimesheet));
@@ -268,10 +268,10 @@ public class FicheDirection : MonoBehaviour, IMenu<SimpleMenuItemStyle, SimpleMe
 
     public void GetSchedule(string stopId)
     {
-        string endUrl = "https://preprod-api.instant-system.com/v3/networks/5/stopAreas/{0}/schedules?key=YOUR_PREPROD_API_KEY";
+        string endUrl = MobilityModule.preprodUrl + "/stopAreas/{0}/schedules?key=" + MobilityModule.preprodKey;
 
         if (ConfigurationManager.GetModuleActivation("IS_Schedules_prod", false))
-            endUrl = "https://api.instant-system.com/v3/networks/5/stopAreas/{0}/schedules?key=YOUR_PROD_API_KEY";
+            endUrl = MobilityModule.prodUrl + "/stopAreas/{0}/schedules?key=" + MobilityModule.prodKey;
 
         string url = string.Format(endUrl, stopId);
         StartCoroutine(WebRequestUtils.SendRequest(url, "GET", "", OnSchedule));
@@ -327,7 +327,7 @@ public class FicheDirection : MonoBehaviour, IMenu<SimpleMenuItemStyle, SimpleMe
         GameObject line = Instantiate(Resources.Load<GameObject>("SchedulesLine"));
         line.GetComponent<Image>().color = color++ % 2 == 0 ? Color.white : new Color(0.98f, 0.98f, 0.98f);
         line.transform.SetParent(timeParent);
-        line.GetComponentInChildren<Text>().text = value;
+        line.GetComponentInChildren<Text>(true).text = value;
     }
 
     void FirstLineClicked()
