@@ -151,10 +151,17 @@ public class InstantSystemServer : LocalServer
                     lLegs.Add(new Leg { Mode = d.Line.Mode, From = lStops[0], To = lStops[lStops.Count - 1], Start = lTrip + lToI, End = lTrip + lToJ, Distance = lStops.Skip(1).Select((s, k) => Distance(lStops[k], s)).Sum(), Points = lStops, Direction = d });
                     if (lWalkOut >= 1)
                         lLegs.Add(new Leg { Mode = "WALK", From = d.Stops[j].Stop, To = pTo, Start = lTrip + lToJ, End = lTrip + lToJ + lOut, Distance = lWalkOut, Points = new List<Place> { d.Stops[j].Stop, pTo } });
-                    if (lBest == null || (pArrival ? lLegs[0].Start > lBest[0].Start : lLegs[lLegs.Count - 1].End < lBest[lBest.Count - 1].End))
+                    if (lBest == null || Better(lLegs, lBest, pArrival))
                         lBest = lLegs;
                 }
         return lBest;
+    }
+
+    // Arrivée au plus tôt, puis départ au plus tard (l'inverse pour une heure d'arrivée)
+    static bool Better(List<Leg> a, List<Leg> b, bool pArrival)
+    {
+        int lEarlierEnd = b[b.Count - 1].End.CompareTo(a[a.Count - 1].End), lLaterStart = a[0].Start.CompareTo(b[0].Start);
+        return pArrival ? lLaterStart > 0 || lLaterStart == 0 && lEarlierEnd > 0 : lEarlierEnd > 0 || lEarlierEnd == 0 && lLaterStart > 0;
     }
 
     // Mode principal en tête (la marche en dernier)
