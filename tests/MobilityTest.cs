@@ -107,6 +107,7 @@ public class MobilityTest
         var lCorners = new Vector3[4];
         ((RectTransform)Find("Background")).GetWorldCorners(lCorners);
         Assert.Equal((1420f, 1920f), (lCorners[0].x, lCorners[2].x));
+        Assert.False(Utils.PositionIsOverUIObject(new Vector2(1000, 540)));
         Assert.False(Find("Background/BackAndHomeButton").gameObject.activeSelf);
 
         Tap("Background/MainButtons/ItineraryButton");
@@ -235,6 +236,15 @@ public class MobilityTest
         Assert.True(lItinerary.Paths.All(p => p.TrackGO.activeSelf) && lItinerary.startObj.activeSelf && lItinerary.endObj.activeSelf);
         Assert.Equal(new Color(227 / 255f, 5 / 255f, 27 / 255f), lItinerary.Paths[1].TrackGO.GetComponent<MeshRenderer>().material.color);
         Assert.True(Module().LastResearch.Where(i => i != lItinerary).All(i => !i.startObj.activeSelf));
+        // Un tap sur la ligne cadre son trajet
+        CameraManager lCam = BaseApplication.GetInstance().CameraMgr;
+        bool Framed() => lItinerary.WorldPoints.Select(p => lCam.WorldToScreenPoint(p)).All(p => p.z > 0 && new Rect(0, 0, 1920, 1080).Contains(p));
+        Engine.Run(60);
+        lCam.transform.rotation = Quaternion.Euler(30, 180, 0);
+        Engine.Step();
+        Assert.False(Framed());
+        Tap(lBus, 90);
+        Assert.True(Framed());
         Assert.True(File.Exists("result.json"));
         Assert.Empty(Engine.Errors);
     }
