@@ -31,6 +31,8 @@ public static class Kiosk
         WeatherInfos.CurrentWeather = null;
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
+        foreach (System.Type lList in new[] { typeof(DrarimexFicheList), typeof(DrarimexMenuList) }) // leurs lignes en stock meurent avec la scène
+            ((System.Collections.IDictionary)lList.GetField("MenuItemStock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Player.UseTemplate(pTemplate);
         Player.Boot();
         Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());

@@ -28,15 +28,29 @@ public class RoutesTest
         return lModule.GetStringOfSmallesZoneValue(pNode, pRange, pProfile, pTransport);
     }
 
-    // Trajet de JourneyModule vers pNode, comme le demande un bouton de l'onglet « Comment s'y rendre »
-    static JourneyModule.Journey Route(DataNode pNode, TransportProfile pProfile)
+    static Transform Goto(Component pFiche) => pFiche.transform.Find("Tabs/GotoTab/Viewport/GotoTabContent");
+
+    static string Value(Component pFiche, string pMode) => Goto(pFiche).Find("Distances/" + pMode + "/Value").GetComponent<UnityEngine.UI.Text>().text;
+
+    // La fiche de pUrl, ouverte comme le fait sa ligne de liste, sur son onglet « Comment s'y rendre »
+    static T OpenGoto<T>(string pUrl) where T : Component
     {
-        Assert.True(BaseApplication.GetModule(out JourneyModule lModule));
-        JourneyModule.Journey? lJourney = null;
-        lModule.StartCoroutine(lModule.GetTrackFromDefaultCenter(pNode, pProfile, j => lJourney = j));
-        Assert.True(Engine.RunUntil(() => lJourney != null, 100));
-        return lJourney.Value;
+        BaseApplication.GetInstance().MenuMgr.NavigateTo(pUrl);
+        Engine.Run(60);
+        T lFiche = UnityEngine.Object.FindObjectOfType<T>();
+        Tap(lFiche.transform.Find("Tabs/Buttons/GotoButton"));
+        return lFiche;
     }
+
+    static void Tap(Transform pButton)
+    {
+        Assert.True(Engine.Click(pButton.gameObject), pButton.name);
+        Engine.Run(30);
+    }
+
+    // Le trajet d'un mode tel que la fiche le garde (walkJourney, cycleJourney, carJourney)
+    static JourneyModule.Journey Journey(Component pFiche, string pMode) =>
+        (JourneyModule.Journey)pFiche.GetType().GetField(pMode + "Journey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pFiche);
 
     // Longueur (m) d'un tracé Lambert 93, repassé en WGS84
     static double Length(GPSCoords[] pPath)
@@ -53,54 +67,96 @@ public class RoutesTest
     }
 
     [Fact]
-    public void BootMakesSixIsochronesOnceAndLabelsThePlaces()
+    public void BootMakesSixIsochronesOnceAndTheGotoTabShowsTheirLabels()
     {
+        foreach (string lMode in new[] { "foot-walking", "cycling-regular", "driving-car" })
+            Forget("maison_lac_" + lMode + ".json");
         Kiosk.Boot("Departemental");
         Directory.Delete(Cache("Isochrones"), true);
         int lBefore = Ors.Requests;
         Kiosk.Boot("Departemental");
         Assert.Equal(6, Directory.GetFiles(Cache("Isochrones"), "999802_6543282_*.json").Length);
         Assert.Equal(lBefore + 6, Ors.Requests);
-        // La Maison du lac est à 2,2 km du kiosque : 26 min à 5 km/h
-        Assert.Equal("A moins de 1h00", Label(Node("maison_lac"), IsochroneRangeType.Time, TransportProfile.FootWalking));
+
+        // La Maison du lac est à 2,2 km du kiosque : 26 min à pied (5 km/h), 9 min à vélo (15 km/h), 3 min en voiture (40 km/h)
+        DrarimexFicheService lFiche = OpenGoto<DrarimexFicheService>("/departement/loisirs/maison_lac");
+        Assert.Equal(1, lFiche.transform.Find("Tabs/GotoTab").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal("12 route du Lac\n74000 Lacville", Goto(lFiche).Find("Adresse/AddressText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(new[] { "A moins de 1h00", "A moins de 10min", "A moins de 5min", "A moins de 5km" }, new[] { "Walk", "Cycle", "Car", "Distance" }.Select(m => Value(lFiche, m)));
 
         Kiosk.Boot("Departemental");
         Assert.Equal(lBefore + 6, Ors.Requests);
-        Assert.Equal("A moins de 1h00", Label(Node("maison_lac"), IsochroneRangeType.Time, TransportProfile.FootWalking));
         Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void WalkRouteFollowsTheServerPathAndIsCached()
+    public void ModeTapsDrawTheServerRoutesAndReopeningReadsTheirCache()
     {
-        Forget("maison_lac_foot-walking.json");
+        foreach (string lMode in new[] { "foot-walking", "driving-car" })
+            Forget("maison_lac_" + lMode + ".json");
         Kiosk.Boot("Departemental");
+        DrarimexFicheService lFiche = OpenGoto<DrarimexFicheService>("/departement/loisirs/maison_lac");
         int lBefore = Ors.Requests;
-        JourneyModule.Journey lWalk = Route(Node("maison_lac"), TransportProfile.FootWalking);
+        Transform lWalk = Goto(lFiche).Find("Distances/Walk"), lCar = Goto(lFiche).Find("Distances/Car");
+        Tap(lWalk);
         Assert.Equal(lBefore + 1, Ors.Requests);
-        Assert.Equal("_", lWalk.gameObject.name);
-        GPSCoords[] lPath = lWalk.Direction.DirectionPath_Lambert93.ToArray();
+        JourneyModule.Journey lRoute = Journey(lFiche, "walk");
+        Assert.True(lRoute.gameObject.activeSelf);
+        Assert.Equal("_", lRoute.gameObject.name);
+        // Le tracé du serveur, du kiosque à la Maison du lac : sa longueur, sa durée à 5 km/h
+        GPSCoords[] lPath = lRoute.Direction.DirectionPath_Lambert93.ToArray();
         Assert.Equal(new Vector2(999802, 6543282), lPath[0].ToVector2());
         Assert.True((lPath[lPath.Length - 1].ToVector2() - new Vector2(998603, 6541456)).magnitude < 1);
-        Assert.True(Math.Abs(Length(lPath) - lWalk.Distance) < 5, Length(lPath) + " " + lWalk.Distance);
-        Assert.True(Math.Abs(lWalk.Distance / (5 / 3.6f) - lWalk.Duration) < 1, lWalk.Duration.ToString());
-        Assert.Equal(BaseApplication.GetInstance().CoordSystem.GPSToWorld(lPath[1]).x, lWalk.Points[1].x, 3);
+        Assert.True(Math.Abs(Length(lPath) - lRoute.Distance) < 5, Length(lPath) + " " + lRoute.Distance);
+        Assert.True(Math.Abs(lRoute.Distance / (5 / 3.6f) - lRoute.Duration) < 1, lRoute.Duration.ToString());
+        Assert.Equal(Utils.SecondDurationToString(lRoute.Duration), Value(lFiche, "Walk"));
+        Assert.Matches(@" min$", Value(lFiche, "Walk"));
+        Assert.Equal((lRoute.Distance / 1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + "km", Value(lFiche, "Distance"));
+        Assert.Equal(new Color(230 / 255f, 120 / 255f, 0), lWalk.Find("Icon").GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Equal(new Color(0, 90 / 255f, 160 / 255f), lCar.Find("Icon").GetComponent<UnityEngine.UI.Image>().color);
 
-        // Une seconde demande relit le fichier du trajet
-        JourneyModule.Journey lAgain = Route(Node("maison_lac"), TransportProfile.FootWalking);
-        Assert.Equal(lBefore + 1, Ors.Requests);
-        Assert.Equal(lWalk.Distance, lAgain.Distance);
+        // La voiture : un trajet de plus, celui à pied caché ; de nouveau à pied : sans requête
+        Tap(lCar);
+        Assert.Equal(lBefore + 2, Ors.Requests);
+        Assert.True(Journey(lFiche, "car").gameObject.activeSelf);
+        Assert.False(lRoute.gameObject.activeSelf);
+        CameraManager lCamera = BaseApplication.GetInstance().CameraMgr;
+        Assert.True(Engine.RunUntil(() => lCamera.Mode == CamMode.Basic, 120));
+        Vector3 lAboveTheWalk = lCamera.CenteringCoordsOn(lRoute.Points);
+        Tap(lWalk);
+        Assert.Equal(lBefore + 2, Ors.Requests);
+        Assert.True(lRoute.gameObject.activeSelf);
+        Assert.True(Engine.RunUntil(() => lCamera.Mode == CamMode.Basic, 120)); // la caméra vole au-dessus du trajet
+        Assert.True((lCamera.GetPos() - lAboveTheWalk).magnitude < 0.01f, lCamera.GetPos() + " " + lAboveTheWalk);
+        Assert.False(Journey(lFiche, "car").gameObject.activeSelf);
+
+        // L'onglet Description cache les trajets, la fermeture de la fiche les détruit
+        Tap(lFiche.transform.Find("Tabs/Buttons/DescriptionButton"));
+        Assert.False(lRoute.gameObject.activeSelf);
+        BaseApplication.GetInstance().MenuMgr.NavigateTo("/departement/loisirs");
+        Engine.Run(60);
+        Assert.False(lRoute.gameObject);
+
+        // Rouverte, la fiche relit les trajets de leurs fichiers
+        lFiche = OpenGoto<DrarimexFicheService>("/departement/loisirs/maison_lac");
+        Assert.Equal(Utils.SecondDurationToString(lRoute.Duration), Value(lFiche, "Walk"));
+        Assert.Equal((Journey(lFiche, "car").Distance / 1000).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " km", Value(lFiche, "Distance"));
+        Tap(Goto(lFiche).Find("Distances/Walk"));
+        Assert.Equal(lBefore + 2, Ors.Requests);
         Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void HikeRouteEndsAtTheTrackStart()
     {
-        Forget("tour_lac_cycling-regular.json");
+        Forget("tour_lac_foot-walking.json");
         Kiosk.Boot("Departemental");
-        JourneyModule.Journey lRide = Route(Node("tour_lac"), TransportProfile.CyclingRegular);
-        GPSCoords lEnd = lRide.Direction.DirectionPath_Lambert93.Last();
+        DrarimexFicheRando lFiche = OpenGoto<DrarimexFicheRando>("/departement/randonnees/tour_lac");
+        Assert.Equal("A plus de 1h15 à pied", Value(lFiche, "Walk")); // un tracé n'a pas de zone
+        Tap(Goto(lFiche).Find("Distances/Walk"));
+        GPSCoords lEnd = Journey(lFiche, "walk").Direction.DirectionPath_Lambert93.Last();
         Assert.True((lEnd.ToVector2() - new Vector2(998485, 6541328)).magnitude < 1, lEnd.ToString());
+        Assert.Matches(@"^\d+ min$", Value(lFiche, "Walk"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -115,6 +171,14 @@ public class RoutesTest
         Assert.Equal("A moins de 5km en voiture", Label(Node("maison_lac"), IsochroneRangeType.Distance, TransportProfile.DrivingCar, true));
         Assert.Equal("A plus de 1h15 à vélo", Label(Node("tour_lac"), IsochroneRangeType.Time, TransportProfile.CyclingRegular, true));
         Assert.Equal("A plus de 30km", Label(Node("tour_lac"), IsochroneRangeType.Distance, TransportProfile.FootWalking));
+
+        // La fiche service générique (FicheServiceBase) en fait son bloc TimeToGo
+        DataNode lNode = new DataNode("maison", "/departement/maison", SimpleJSON.JSON.Parse("{\"behaviour\":{\"main\":{\"template\":\"FicheServiceBase\"}}}"), "Maison");
+        lNode.MapObject = Node("maison_lac").MapObject;
+        var lFiche = (FicheServiceBase)BaseApplication.GetInstance().MenuMgr.CreateMenu(lNode, BaseApplication.GetInstance().MainCanvas.transform);
+        Engine.Run(10);
+        Assert.Equal("A moins de 1h00 à pied\nA moins de 10min en vélo\nA moins de 5min en voiture", lFiche.transform.Find("TimeToGo/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Empty(Engine.Errors);
     }
 
     // Isochrones refaites avec une autre configuration (le cache statique vidé, comme au démarrage)
