@@ -75,14 +75,14 @@ public class RoutesTest
         Directory.Delete(Cache("Isochrones"), true);
         int lBefore = Ors.Requests;
         Kiosk.Boot("Departemental");
-        Assert.Equal(6, Directory.GetFiles(Cache("Isochrones"), "999802_6543282_*.json").Length);
+        Assert.Equal(6, Directory.GetFiles(Cache("Isochrones"), "999564_6542904_*.json").Length);
         Assert.Equal(lBefore + 6, Ors.Requests);
 
-        // La Maison du lac est à 2,2 km du kiosque : 26 min à pied (5 km/h), 9 min à vélo (15 km/h), 3 min en voiture (40 km/h)
+        // La Maison du lac est à 1,7 km du kiosque : 21 min à pied (5 km/h), 7 min à vélo (15 km/h), 3 min en voiture (40 km/h)
         DrarimexFicheService lFiche = OpenGoto<DrarimexFicheService>("/departement/loisirs/maison_lac");
         Assert.Equal(1, lFiche.transform.Find("Tabs/GotoTab").GetComponent<CanvasGroup>().alpha);
         Assert.Equal("12 route du Lac\n74000 Lacville", Goto(lFiche).Find("Adresse/AddressText").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal(new[] { "A moins de 1h00", "A moins de 10min", "A moins de 5min", "A moins de 5km" }, new[] { "Walk", "Cycle", "Car", "Distance" }.Select(m => Value(lFiche, m)));
+        Assert.Equal(new[] { "A moins de 25min", "A moins de 10min", "A moins de 5min", "A moins de 5km" }, new[] { "Walk", "Cycle", "Car", "Distance" }.Select(m => Value(lFiche, m)));
 
         Kiosk.Boot("Departemental");
         Assert.Equal(lBefore + 6, Ors.Requests);
@@ -105,7 +105,7 @@ public class RoutesTest
         Assert.Equal("_", lRoute.gameObject.name);
         // Le tracé du serveur, du kiosque à la Maison du lac : sa longueur, sa durée à 5 km/h
         GPSCoords[] lPath = lRoute.Direction.DirectionPath_Lambert93.ToArray();
-        Assert.Equal(new Vector2(999802, 6543282), lPath[0].ToVector2());
+        Assert.Equal(new Vector2(999564, 6542904), lPath[0].ToVector2());
         Assert.True((lPath[lPath.Length - 1].ToVector2() - new Vector2(998603, 6541456)).magnitude < 1);
         Assert.True(Math.Abs(Length(lPath) - lRoute.Distance) < 5, Length(lPath) + " " + lRoute.Distance);
         Assert.True(Math.Abs(lRoute.Distance / (5 / 3.6f) - lRoute.Duration) < 1, lRoute.Duration.ToString());
@@ -164,20 +164,20 @@ public class RoutesTest
     public void LabelsForEachRangeAndTransport()
     {
         Kiosk.Boot("Departemental");
-        // Le Balcon de Chamonix est à 370 m du kiosque, la Maison du lac à 2,2 km ; le Tour du lac est un tracé (sans zone)
-        Assert.Equal("A moins de 5min", Label(Node("balcon_chamonix"), IsochroneRangeType.Time, TransportProfile.FootWalking));
+        // Le Balcon de Chamonix est à 450 m du kiosque, la Maison du lac à 1,7 km ; le Tour du lac est un tracé (sans zone)
+        Assert.Equal("A moins de 10min", Label(Node("balcon_chamonix"), IsochroneRangeType.Time, TransportProfile.FootWalking));
         Assert.Equal("A moins de 500m à pied", Label(Node("balcon_chamonix"), IsochroneRangeType.Distance, TransportProfile.FootWalking, true));
         Assert.Equal("A moins de 10min à vélo", Label(Node("maison_lac"), IsochroneRangeType.Time, TransportProfile.CyclingRegular, true));
         Assert.Equal("A moins de 5km en voiture", Label(Node("maison_lac"), IsochroneRangeType.Distance, TransportProfile.DrivingCar, true));
         Assert.Equal("A plus de 1h15 à vélo", Label(Node("tour_lac"), IsochroneRangeType.Time, TransportProfile.CyclingRegular, true));
         Assert.Equal("A plus de 30km", Label(Node("tour_lac"), IsochroneRangeType.Distance, TransportProfile.FootWalking));
 
-        // La fiche service générique (FicheServiceBase) en fait son bloc TimeToGo
-        DataNode lNode = new DataNode("maison", "/departement/maison", SimpleJSON.JSON.Parse("{\"behaviour\":{\"main\":{\"template\":\"FicheServiceBase\"}}}"), "Maison");
-        lNode.MapObject = Node("maison_lac").MapObject;
+        // Un lieu à 3 km à l'ouest, dans la fiche service générique (FicheServiceBase) : son bloc TimeToGo
+        DataNode lNode = new DataNode("ouest", "/departement/ouest", SimpleJSON.JSON.Parse("{\"behaviour\":{\"main\":{\"template\":\"FicheServiceBase\"}}}"), "Ouest");
+        lNode.MapObject = MapObject.CreateMapObject(SimpleJSON.JSON.Parse("{\"type\":\"Point\",\"coordinates\":[996564,6542904]}"), lNode, null);
         var lFiche = (FicheServiceBase)BaseApplication.GetInstance().MenuMgr.CreateMenu(lNode, BaseApplication.GetInstance().MainCanvas.transform);
         Engine.Run(10);
-        Assert.Equal("A moins de 1h00 à pied\nA moins de 10min en vélo\nA moins de 5min en voiture", lFiche.transform.Find("TimeToGo/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("A moins de 1h00 à pied\nA moins de 15min en vélo\nA moins de 5min en voiture", lFiche.transform.Find("TimeToGo/Text").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Empty(Engine.Errors);
     }
 
@@ -205,20 +205,20 @@ public class RoutesTest
     public void WithoutServerNothingIsCachedAndWithoutIsoCoordTheKioskIsTheCentre()
     {
         Kiosk.Boot("Departemental");
-        string lConfig = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config", "Departemental", "config.json")).Replace("\"iso_coord\":[999802,6543282],", "");
-        foreach (string lFile in Directory.GetFiles(Cache("Isochrones"), "999787_6543259_*"))
+        string lConfig = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config", "Departemental", "config.json")).Replace("\"iso_coord\":[999564,6542904],", "");
+        foreach (string lFile in Directory.GetFiles(Cache("Isochrones"), "999550_6542881_*"))
             File.Delete(lFile);
 
         Setup(lConfig.Replace("127.0.0.1:8766", "127.0.0.1:9"));
-        Assert.Empty(Directory.GetFiles(Cache("Isochrones"), "999787_6543259_*"));
+        Assert.Empty(Directory.GetFiles(Cache("Isochrones"), "999550_6542881_*"));
         Assert.Equal("A plus de 1h15", Label(Node("maison_lac"), IsochroneRangeType.Time, TransportProfile.FootWalking));
 
         Setup(lConfig);
-        Assert.Equal(6, Directory.GetFiles(Cache("Isochrones"), "999787_6543259_*").Length);
-        string lAnswer = File.ReadAllText(Path.Combine(Cache("Isochrones"), "999787_6543259_time_foot-walking.json"));
+        Assert.Equal(6, Directory.GetFiles(Cache("Isochrones"), "999550_6542881_*").Length);
+        string lAnswer = File.ReadAllText(Path.Combine(Cache("Isochrones"), "999550_6542881_time_foot-walking.json"));
         SimpleJSON.JSONNode lCenter = SimpleJSON.JSON.Parse(lAnswer)["features"][0]["properties"]["center"];
         GPSCoords lCentre = Conversion.WGS84ToLambert93(new GPSCoords(lCenter[0].AsFloat, lCenter[1].AsFloat));
-        Assert.True((lCentre.ToVector2() - new Vector2(999787, 6543259)).magnitude < 1, lCentre.ToString());
+        Assert.True((lCentre.ToVector2() - new Vector2(999550, 6542881)).magnitude < 1, lCentre.ToString());
         Assert.Empty(Engine.Errors);
     }
 }
