@@ -371,6 +371,8 @@ public abstract class BaseApplication : MonoBehaviour
 
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
+        DrarimexMenuList.ClearStock();
+        DrarimexFicheList.ClearStock();
         SceneManager.LoadScene("SelectTemplate");
     }
 

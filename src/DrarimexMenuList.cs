@@ -26,6 +26,14 @@ public class DrarimexMenuList : MonoBehaviour, IMenu<DrarimexMenuListStyle, Drar
     protected List<IMenu<InfosEnum, InfosEnum>> mCurrentItems = new List<IMenu<InfosEnum, InfosEnum>>();
     private static Dictionary<String, List<IMenu<InfosEnum, InfosEnum>>> MenuItemStock = new Dictionary<string, List<IMenu<InfosEnum, InfosEnum>>>();
 
+    /// <summary>
+    /// Clear all stock
+    /// </summary>
+    public static void ClearStock()
+    {
+        MenuItemStock.Clear();
+    }
+
     private int columnCount = 3;
     private Vector2 spacing;
     private Vector2 cellSize;

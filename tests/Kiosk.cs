@@ -26,6 +26,8 @@ public static class Kiosk
         WeatherInfos.CurrentWeather = null;
         SimpleListMenu.ClearSavePosition();
         SimpleListMenu.ClearStock();
+        DrarimexMenuList.ClearStock();
+        DrarimexFicheList.ClearStock();
         Player.UseTemplate(pTemplate);
         Player.Boot();
         Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());

@@ -27,6 +27,7 @@ public class MapPointsTest
     {
         Vector2 lPosition = App.CameraMgr.WorldToScreenPoint(pObject.transform.position);
         Engine.SetMouse(lPosition, false);
+        Engine.Step(); // Input.mousePosition au point tapé, comme TouchManager le voit
         App.MenuMgr.OnTouchClick(lPosition);
         Engine.Run(40);
     }

@@ -84,6 +84,7 @@ public class UIOnOffToggle : MonoBehaviour
 		{
 			UpdateColors ();
 			saveValue = mSlider.value;
+			mValueChanged = Input.GetMouseButton (0);
 		}
 	}
 

@@ -36,6 +36,14 @@ public class DrarimexFicheList : MonoBehaviour, IMenu<DrarimexFicheListStyle, Dr
 
     static private Dictionary<string, List<IMenu<InfosEnum, InfosEnum>>> MenuItemStock = new Dictionary<string, List<IMenu<InfosEnum, InfosEnum>>>();
 
+    /// <summary>
+    /// Clear all stock
+    /// </summary>
+    public static void ClearStock()
+    {
+        MenuItemStock.Clear();
+    }
+
     private int menuHeight = 690;
     private int maxItemByPage = 12;
     private RectOffset scrollOffset;

@@ -123,7 +123,7 @@ public class DepartementalMenuManager : MenuManager
         if (navigating) return;
         if (switchCoroutine != null) StopCoroutine(switchCoroutine);
 
-        IsFullSize = !IsFullSize;
+        IsFullSize = !menuFullSize;
 
         if (IsFullSize)
             StartCoroutine(SwitchSizeMenu(new Vector2(1000, 1080) * ScreenScale));

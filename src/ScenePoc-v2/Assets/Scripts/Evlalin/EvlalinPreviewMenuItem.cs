@@ -120,7 +120,7 @@ public class EvlalinPreviewMenuItem : MonoBehaviour, IMenu<EvlalinPreviewMenuIte
 
     void Update()
     {
-        if (mImage != null && mImage.texture == null && IsVisible())
+        if (mImage != null && mImage.texture == null && textureID != null && IsVisible())
         {
             var texturePath = MediaManager.GetInstance().GetTextureFilePath(textureID);
             StartCoroutine(TexturesUtils.TextureFromFile_Coroutine(texturePath, mImage, OnImageLoaded));
