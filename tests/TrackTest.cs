@@ -124,7 +124,7 @@ public class TrackTest
         Click("LanguageSelector/InvisibleButton");
         Click("LanguageSelector/Languages/Button(Clone)");
         Assert.True(BaseApplication.GetModule(out TrackModule lModule));
-        Assert.Equal(new[] { "/ete/randos/tour_lac", "/ete/randos/boucle" }, lModule.mAllTracks.Keys.Select(n => n.Url));
+        Assert.Equal(new[] { "/ete/randos/tour_lac", "/ete/randos/boucle", "/ete/randos/tour_cretes", "/ete/randos/circuit" }, lModule.mAllTracks.Keys.Select(n => n.Url));
         foreach (var lPair in lModule.mAllTracks)
         {
             Assert.Same(lPair.Key, Node(lPair.Key.Url, "en"));
