@@ -263,16 +263,6 @@ public class InstantSystemServer : LocalServer
 
     static string Format(DateTime pTime) => pTime.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 
-    static void Reply(HttpListenerContext pContext, int pStatus, object pBody)
-    {
-        byte[] lBody = JsonSerializer.SerializeToUtf8Bytes(pBody);
-        pContext.Response.StatusCode = pStatus;
-        pContext.Response.ContentType = "application/json; charset=utf-8";
-        pContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
-    }
-
-    static double Number(string pText) => double.Parse(pText, CultureInfo.InvariantCulture);
-
     static int Minutes(string pTime) => int.Parse(pTime.Split(':')[0]) * 60 + int.Parse(pTime.Split(':')[1]);
 
     static IEnumerable<string[]> Rows(string pFile, [CallerFilePath] string pSource = "") =>

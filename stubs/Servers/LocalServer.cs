@@ -44,5 +44,8 @@ public abstract class LocalServer : IDisposable
         pContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
     }
 
+    // Nombre des fichiers de données (point décimal)
+    protected static double Number(string pText) => double.Parse(pText, System.Globalization.CultureInfo.InvariantCulture);
+
     public void Dispose() => mListener.Close();
 }

@@ -21,7 +21,7 @@ public static class Servers
     static void Main(string[] pArgs)
     {
         StartAll(pArgs.Length > 0 ? pArgs[0] : ContentServer.DefaultDataFolder());
-        Console.WriteLine("Local servers started on 127.0.0.1 (content: 8765)");
+        Console.WriteLine("Local servers started on 127.0.0.1: content 8765, ORS 8766, Instant System 8767, weather 8768, open/close 8769, mail 2525");
         Thread.Sleep(Timeout.Infinite);
     }
 }

@@ -87,7 +87,5 @@ public class WeatherServer : LocalServer
         return new { city = new { name = pPlace.Name }, list = lList };
     }
 
-    static double Number(string pText) => double.Parse(pText, CultureInfo.InvariantCulture);
-
     static string DataFile([CallerFilePath] string pSource = "") => Path.ChangeExtension(pSource, ".csv");
 }
