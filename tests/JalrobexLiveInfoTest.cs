@@ -5,16 +5,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Kiosk;
 
 public class JalrobexLiveInfoTest
 {
     static Transform Canvas => GameObject.Find("JalrobexCanvas(Clone)").transform;
-
-    static void Tap(Transform pTarget)
-    {
-        Assert.True(Engine.Click(pTarget.gameObject));
-        Engine.Run(30);
-    }
 
     static string Sprite(Transform pImage) => pImage.GetComponent<Image>().sprite.name;
 

@@ -39,6 +39,13 @@ public static class Kiosk
     }
 
     // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
+    // Un tap sur un objet de l'écran, puis le temps que l'écran réponde
+    public static void Tap(Component pTarget, int pFrames = 30)
+    {
+        Assert.True(Engine.Click(pTarget.gameObject), pTarget.name);
+        Engine.Run(pFrames);
+    }
+
     public static void TapAttractAway() => Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
 }
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using ORS;
 using UnityEngine;
 using Xunit;
+using static Kiosk;
 
 public class RoutesTest
 {
@@ -40,12 +41,6 @@ public class RoutesTest
         T lFiche = UnityEngine.Object.FindObjectOfType<T>();
         Tap(lFiche.transform.Find("Tabs/Buttons/GotoButton"));
         return lFiche;
-    }
-
-    static void Tap(Transform pButton)
-    {
-        Assert.True(Engine.Click(pButton.gameObject), pButton.name);
-        Engine.Run(30);
     }
 
     // Le trajet d'un mode tel que la fiche le garde (walkJourney, cycleJourney, carJourney)

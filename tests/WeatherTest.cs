@@ -5,16 +5,11 @@ using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Kiosk;
 
 public class WeatherTest
 {
     static string Text(Transform pRoot, string pPath) => pRoot.Find(pPath).GetComponent<Text>().text;
-
-    static void Tap(Transform pTarget)
-    {
-        Assert.True(Engine.Click(pTarget.gameObject));
-        Engine.Run(15);
-    }
 
     [Fact]
     public void DepartementalWidgetShowsTheNearestPlaceAndWidens()
