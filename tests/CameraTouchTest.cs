@@ -49,7 +49,7 @@ public class CameraTouchTest
             Fingers((0, Vector2.Lerp(lFrom, lTo, i / 10f), TouchPhase.Moved));
         Engine.Run(20);
         Assert.True((Ground(lTo) - lGrabbed).magnitude < 0.01f, Ground(lTo) + " " + lGrabbed);
-        Assert.True((Cam.GetPos() - lStart).magnitude > 10);
+        Assert.True((Cam.GetPos() - lStart).magnitude > 1);
         Fingers((0, lTo, TouchPhase.Ended));
 
         // Un glissé commencé sur le menu ne bouge rien

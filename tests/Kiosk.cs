@@ -36,9 +36,10 @@ public static class Kiosk
         Player.UseTemplate(pTemplate);
         Player.Boot();
         Assert.True(Player.RunBoot(pMaxFrames, false), "boot of " + pTemplate + " did not end:\n" + Engine.Dump());
+        // L'accueil vole jusqu'au « vous êtes ici » (YouAreHerePOI) : la carte est prête une fois le vol fini
+        Engine.RunUntil(() => BaseApplication.GetInstance().CameraMgr.Mode != CamMode.GoTo, 2000);
     }
 
-    // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
     // Un tap sur un objet de l'écran, puis le temps que l'écran réponde
     public static void Tap(Component pTarget, int pFrames = 30)
     {
@@ -46,6 +47,7 @@ public static class Kiosk
         Engine.Run(pFrames);
     }
 
+    // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
     public static void TapAttractAway() => Assert.True(Engine.Click(GameObject.Find("DynamicScreenCanvas(Clone)/Background/TransparentButton")));
 }
 

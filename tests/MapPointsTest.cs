@@ -128,7 +128,7 @@ public class MapPointsTest
         Assert.Equal(new Vector2(300, 60), lPopup.RectTr.rect.size);
         Assert.Equal((Vector2)App.CameraMgr.WorldToScreenPoint(lBelvedere.transform.position) + new Vector2(0, 60), lPopup.RectTr.anchoredPosition);
         // Un déplacement de la carte de plus de 10 % de la largeur de l'écran la ferme
-        App.CameraMgr.Translate(App.CameraMgr.transform.right * (lBelvedere.transform.position - App.CameraMgr.transform.position).magnitude / 2);
+        App.CameraMgr.Translate(-App.CameraMgr.transform.right * (lBelvedere.transform.position - App.CameraMgr.transform.position).magnitude / 2);
         Engine.Run(10);
         Assert.Null(App.MainCanvas.GetComponentInChildren<NamePopup>());
         // Ouverte depuis sa ligne, un tap la ferme
@@ -187,6 +187,23 @@ public class MapPointsTest
         Assert.DoesNotContain("Église", Engine.Dump());
         Assert.DoesNotContain("Cluster(Clone)", Engine.Dump());
         Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+    }
+
+    [Fact]
+    public void HomeFliesToTheKiosk()
+    {
+        Kiosk.Boot("Jalrobex");
+        NavigateTo("/ete/patrimoine");
+        App.CameraMgr.Translate(App.CameraMgr.transform.right * 20);
+        NavigateTo("/");
+        Assert.True(Engine.RunUntil(() => App.CameraMgr.Mode == CamMode.Basic, 2000));
+        // « vous êtes ici » au centre de la vue de la carte
+        YouAreHerePOI lModule;
+        Assert.True(BaseApplication.GetModule(out lModule));
+        Rect lView = App.CameraMgr.RectView;
+        Vector2 lCenter = new Vector2((lView.x + lView.width / 2) * Screen.width, (lView.y + lView.height / 2) * Screen.height);
+        Assert.True(((Vector2)App.CameraMgr.WorldToScreenPoint(lModule.WorldCoordinates) - lCenter).magnitude < 2, App.CameraMgr.WorldToScreenPoint(lModule.WorldCoordinates) + " " + lCenter);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
