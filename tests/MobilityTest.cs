@@ -362,6 +362,16 @@ public class MobilityTest
         Tap(lArrival.Find("Reset"), 2);
         Assert.Equal("", lArrival.GetComponent<InputField>().text);
         Assert.Null(lArrival.GetComponent<AutoCompleteAdress>().CurrentInfo);
+
+        // La date prise au calendrier (lundi en tête) : mois suivant, 21e case, Valider
+        Tap(lArrival.parent.Find("Date/FakeButton"), 2);
+        Transform lCalendar = lArrival.parent.parent.GetComponentInChildren<Calendar>().transform;
+        Tap(lCalendar.Find("MonthAndYearSelector/Next"), 2);
+        Tap(lCalendar.Find("DaysGrid").GetChild(20), 2);
+        Tap(lCalendar.Find("Validate"), 2);
+        DateTime lFirst = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
+        Assert.Equal(lFirst.AddDays(20 - ((int)lFirst.DayOfWeek + 6) % 7).ToString("dd MMMM yyyy"), Text(lArrival.parent, "Date/FakeButton/FullDate/Label"));
+        Assert.Null(lArrival.parent.parent.GetComponentInChildren<Calendar>());
     }
 
     [Fact]
