@@ -9,12 +9,12 @@ using Xunit;
 
 public class DownloadModuleTest
 {
-    // Ce que fait FicheRando.Init à l'ouverture de la fiche.
+    // La fiche rando ouverte : FicheRando.Init donne son nœud au module.
     static DownloadModule Open(string pId)
     {
+        BaseApplication.GetInstance().MenuMgr.NavigateTo(DataManager.GetInstance().GetNode(pId).Url);
+        Engine.Run(40);
         Assert.True(BaseApplication.GetModule(out DownloadModule lModule));
-        lModule.SetData(DataManager.GetInstance().GetNode(pId));
-        Engine.Run(2);
         return lModule;
     }
 
