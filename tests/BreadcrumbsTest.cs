@@ -17,10 +17,7 @@ public class BreadcrumbsTest
         Assert.Equal(new[] { "Accueil", "Randonnées" }, lBar.Find("BreadcrumbMenu").GetComponentsInChildren<Text>().Select(t => t.text));
         Assert.Equal(180, lBar.rect.height);
 
-        // Le haut du bouton Retour (le bas est sous le widget météo)
-        Vector3[] lBack = new Vector3[4];
-        ((RectTransform)lBar.Find("NavigationsButtons/Back")).GetWorldCorners(lBack);
-        Assert.True(Engine.Click(new Vector2((lBack[0].x + lBack[2].x) / 2, lBack[2].y - 15)));
+        Assert.True(Engine.Click(lBar.Find("NavigationsButtons/Back").gameObject));
         Engine.Run(60);
         Assert.Equal("/home", Tap.Url);
         Assert.Equal(0, lBar.Find("BreadcrumbMenu").childCount);

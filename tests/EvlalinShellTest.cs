@@ -11,13 +11,7 @@ public class EvlalinShellTest
 
     static string Text(Component pCard, string pPath) => pCard.transform.Find(pPath).GetComponent<Text>().text;
 
-    // Le haut du bouton Retour (le bas est sous le widget météo)
-    static void Back()
-    {
-        Vector3[] lBack = new Vector3[4];
-        ((RectTransform)GameObject.Find(Canvas + "/MainMenu/BreadcrumbPart/NavigationsButtons/Back").transform).GetWorldCorners(lBack);
-        Assert.True(Engine.Click(new Vector2((lBack[0].x + lBack[2].x) / 2, lBack[2].y - 15)));
-    }
+    static void Back() => Assert.True(Engine.Click(GameObject.Find(Canvas + "/MainMenu/BreadcrumbPart/NavigationsButtons/Back")));
 
     [Fact]
     public void PatrimoineCardsOnTwoRowsOpenTheirFicheAndBackClosesIt()

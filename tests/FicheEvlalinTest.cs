@@ -23,10 +23,10 @@ public class FicheEvlalinTest
         return Object.FindObjectOfType<T>();
     }
 
-    // Ce que fait le bouton Retour sur une popup
+    // Le bouton Retour, une popup ouverte
     static void Back()
     {
-        BaseApplication.GetInstance().MenuMgr.NavigateTo("ClosePopup");
+        Assert.True(Engine.Click(GameObject.Find("EvlalinCanvas(Clone)/MainMenu/BreadcrumbPart/NavigationsButtons/Back")));
         Engine.Run(40);
     }
 
