@@ -1,4 +1,4 @@
-// Gabarit DemoCom : l'accueil liste les univers ; un univers (Empty) ouvre son gabarit et le bouton retour ramène à DemoCom.
+// Gabarit DemoCom : l'accueil liste les univers et passe sa vidéo ; un univers (Empty) ouvre son gabarit et le bouton retour ramène à DemoCom.
 using UnityEngine;
 using Xunit;
 
@@ -24,5 +24,15 @@ public class DemoComBootTest
         Assert.Contains("\"Borne vide\"", Engine.Dump());
         Assert.False(DataDownloader.ignoreDownload);
         Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+    }
+
+    [Fact]
+    public void DemoComHomePlaysItsVideo()
+    {
+        Kiosk.Boot("DemoCom");
+        Assert.Contains("Video | texture: | video DemoCom.mp4 (playing)", Engine.Dump());
+        var lVideo = GameObject.Find("DemoComCanvas(Clone)/Evlarel/Video").GetComponent<UnityEngine.Video.VideoPlayer>();
+        Assert.Equal(500, lVideo.targetTexture.width);
+        Assert.Same(lVideo.targetTexture, lVideo.GetComponent<UnityEngine.UI.RawImage>().texture);
     }
 }

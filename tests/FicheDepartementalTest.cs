@@ -55,7 +55,6 @@ public class FicheDepartementalTest
         Assert.Equal("04 50 11 22 33", Text(lFiche, lContent + "FirstInfos/Column1/Phone/PhoneValue"));
         Assert.Equal("Entrée 3 €, gratuit pour les moins de 6 ans", Text(lFiche, lContent + "SecondInfos/Column1/PricesText"));
         Assert.Equal("Français • Anglais • Italien", Text(lFiche, lContent + "SecondInfos/Column2/LanguageValue"));
-        Assert.Equal(2, Find(lFiche, lContent + "MediaViewer/GridPart").childCount);
 
         DrarimexQRPopup lPopup = Tap(lFiche, lContent + "FirstInfos/Column1/Web/WebButton");
         Assert.Equal(LanguageManager.GetValue("DrarimexQRCodePopup_Web"), lPopup.transform.Find("Description").GetComponent<Text>().text);
@@ -72,12 +71,42 @@ public class FicheDepartementalTest
         Assert.Empty(Engine.Errors);
     }
 
-    // La ligne Type montre le type, et seulement quand il y en a un.
+    // La galerie de la Maison du lac : ses images en grille, la première dans Full, celle touchée y passe ; elle suit le menu réduit et rouvert.
     [Fact]
-    public void TypeLineFollowsTheType()
+    public void ServiceGalleryShowsTheTappedImageAndFollowsTheMenuSize()
+    {
+        DrarimexFicheService lFiche = Open<DrarimexFicheService>("/departement/loisirs/maison_lac");
+        Transform lViewer = Find(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/MediaViewer");
+        RectTransform lGrid = (RectTransform)lViewer.Find("GridPart");
+        Assert.Equal(2, lGrid.childCount);
+        RectTransform lSecond = (RectTransform)lGrid.GetChild(1);
+        Assert.Equal(new Vector2(120, 0), lSecond.anchoredPosition);
+        Assert.Equal(new Vector2(105, 68), lSecond.sizeDelta);
+        Assert.Equal(1, lSecond.GetComponent<CanvasGroup>().alpha);
+        RawImage lMain = lViewer.Find("Full").GetComponentInChildren<RawImage>();
+        Assert.Equal(800, lMain.texture.width);
+        Assert.True(Engine.Click(lSecond.gameObject));
+        Assert.Equal(400, lMain.texture.width);
+
+        Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
+        Engine.Run(30);
+        Assert.Equal(new Vector2(290, 270), lGrid.sizeDelta);
+        Assert.Equal(new Vector2(90, 60), lSecond.sizeDelta);
+        Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
+        Engine.Run(30);
+        Assert.Equal(new Vector2(470, 270), lGrid.sizeDelta);
+        Assert.Equal(new Vector2(500, 0), lGrid.anchoredPosition);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // La ligne Type montre le type, et seulement quand il y en a un ; la galerie garde 12 images au plus.
+    [Fact]
+    public void TypeLineFollowsTheTypeAndTheGalleryStopsAtTwelve()
     {
         Kiosk.Boot("Departemental");
-        Assert.False(Find(Create<DrarimexFicheService>("{\"address\":\"1 rue du Lac\"}"), "Type").gameObject.activeSelf);
+        var lNoType = Create<DrarimexFicheService>("{\"address\":\"1 rue du Lac\",\"images\":[" + string.Join(",", Enumerable.Repeat("\"lac\"", 13)) + "]}");
+        Assert.False(Find(lNoType, "Type").gameObject.activeSelf);
+        Assert.Equal(12, Find(lNoType, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/MediaViewer/GridPart").childCount);
         DrarimexFicheService lFiche = Create<DrarimexFicheService>("{\"type\":\"Musée\"}");
         Assert.Equal("Musée", Text(lFiche, "Type"));
         Assert.False(Find(lFiche, "AdressLine").gameObject.activeSelf);

@@ -59,7 +59,6 @@ public class FicheJalrobexTest
         Assert.Equal("Exposition", Text(lFiche, "TitleLine/nameLine/nom"));
         Assert.Equal("Musée", Text(lFiche, "TitleLine/typeLine/type"));
         Assert.False(Active(lFiche, "TitleLine/typeLine/notation"));
-        Assert.Equal(3, lFiche.GetComponentInChildren<ImageViewer>().itemsFather.childCount);
         Assert.False(Active(lFiche, "Photo"));
 
         string lContact = "InfosServiceBloc/Colonne1/ContactBloc/";
@@ -81,6 +80,61 @@ public class FicheJalrobexTest
         Assert.Equal("Famille", lFiche.GetComponentInChildren<ImageAndTextGridBloc>().GetComponentInChildren<Text>().text);
         Assert.Equal(new[] { "label_famille" }, Sprites(lFiche.GetComponentInChildren<ImageAndTextGridBloc>().transform));
         Assert.Equal(180, lFiche.transform.Find("QRCode/QR").GetComponent<Image>().sprite.texture.width);
+        Assert.Empty(Engine.Errors);
+    }
+
+    // Le bandeau de l'exposition : la vidéo d'abord (16:10, image 300), les images à sa hauteur ; une flèche défile tant qu'on la tient.
+    // Un média touché s'ouvre en plein écran (la vidéo, puis les images à leur taille), où droite et gauche bouclent.
+    [Fact]
+    public void ExhibitionStripScrollsAndOpensItsMediaFullScreen()
+    {
+        Kiosk.Boot("Jalrobex");
+        ImageViewer lViewer = Open<FicheServiceBase>("/ete/patrimoine", "Exposition").GetComponentInChildren<ImageViewer>();
+        RectTransform lItems = lViewer.itemsFather;
+        Assert.Equal(3, lItems.childCount);
+        UIVideoPlayer lVideo = lItems.GetChild(0).GetComponent<UIVideoPlayer>();
+        Assert.Equal(300, lVideo.Player.frame);
+        Assert.Equal(281 * 1.6f, ((RectTransform)lVideo.transform).rect.width, 1);
+        Assert.Equal("ImageViewer_play", lVideo.transform.Find("Play").GetComponent<Image>().sprite.name);
+        Assert.Equal("lac", lItems.GetChild(1).name);
+        Assert.Equal(new Vector2(281 * 4 / 3f, 281), ((RectTransform)lItems.GetChild(1)).rect.size);
+        Assert.Equal(new Vector2(400, 200), ((RectTransform)lItems.GetChild(2)).rect.size);
+
+        ScrollRect lScroll = lViewer.GetComponentInChildren<ScrollRect>();
+        var lCorners = new Vector3[4];
+        ((RectTransform)lViewer.rightButton.transform).GetWorldCorners(lCorners);
+        Vector2 lRight = (lCorners[0] + lCorners[2]) * 0.5f;
+        Engine.SetMouse(lRight, true);
+        Engine.Run(20);
+        Engine.SetMouse(lRight, false);
+        Engine.Run(2);
+        float lMoved = lScroll.horizontalNormalizedPosition;
+        Assert.InRange(lMoved, 0.05f, 0.2f);
+        Engine.Run(10);
+        Assert.Equal(lMoved, lScroll.horizontalNormalizedPosition, 3);
+
+        Assert.True(Engine.Click(lItems.GetChild(0).gameObject));
+        FullScreenImages lFull = Object.FindObjectOfType<FullScreenImages>();
+        Engine.Run(5);
+        Assert.True(lFull.video.gameObject.activeSelf);
+        Assert.False(lFull.imageView.gameObject.activeSelf);
+        Assert.EndsWith("intro.mp4", lFull.video.Player.url);
+        Assert.True(Engine.Click(lFull.right.gameObject));
+        Engine.Run(25);
+        Assert.Equal("lac", lFull.imageView.texture.name);
+        Assert.Equal(new Vector2(800, 600), lFull.imageView.rectTransform.sizeDelta);
+        Assert.True(Engine.Click(lFull.right.gameObject));
+        Engine.Run(25);
+        Assert.Equal(new Vector2(400, 200), lFull.imageView.rectTransform.sizeDelta);
+        Assert.True(Engine.Click(lFull.right.gameObject));
+        Engine.Run(5);
+        Assert.True(lFull.video.gameObject.activeSelf);
+        Assert.True(Engine.Click(lFull.left.gameObject));
+        Engine.Run(25);
+        Assert.True(lFull.imageView.gameObject.activeSelf);
+        Assert.Equal("chapelle", lFull.imageView.texture.name);
+        Assert.True(Engine.Click(lFull.close.gameObject));
+        Assert.False(lFull.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
