@@ -6,7 +6,7 @@ namespace UnityEngine
     public static partial class Engine
     {
         // Presses (one frame) and releases (next frame) the left mouse button at the centre of target's rect;
-        // true if the press hit target or one of its descendants.
+        // true if the press hit target or one of its descendants. A point off the screen reaches nothing, as on a touch screen.
         public static bool Click(GameObject target)
         {
             if (!(target.transform is RectTransform rt) || !target.activeInHierarchy) return false;
@@ -21,6 +21,7 @@ namespace UnityEngine
         // The hit is judged before the release, which may destroy it (a button closing its panel or changing the scene).
         static bool Press(Vector2 position, Transform target)
         {
+            if (position.x < 0 || position.y < 0 || position.x >= Screen.width || position.y >= Screen.height) return false;
             EventSystem.s_LastPressHit = null;
             SetMouse(position, true);
             Step();
