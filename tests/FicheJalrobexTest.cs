@@ -38,9 +38,14 @@ public class FicheJalrobexTest
     public void HistoryPageShowsItsTextAndLeavesNothing()
     {
         Kiosk.Boot("Jalrobex");
-        Assert.NotNull(Open<FicheStatique>("/ete/patrimoine", "Histoire"));
+        FicheStatique lFiche = Open<FicheStatique>("/ete/patrimoine", "Histoire");
         Assert.Contains("Le village est né au bord du lac", Engine.Dump());
-        Assert.NotNull(Object.FindObjectOfType<HTMLCreator>());
+        // La page commence en haut à gauche de la fiche : la ligne du texte est dans sa zone, à l'écran.
+        Vector3[] lZone = new Vector3[4], lRow = new Vector3[4];
+        lFiche.RectTr.GetWorldCorners(lZone);
+        ((RectTransform)Object.FindObjectOfType<HTMLCreator>().table.transform.GetChild(0)).GetWorldCorners(lRow);
+        Assert.True(Vector3.Distance(lZone[1], lRow[1]) < 0.1f, lRow[1].ToString());
+        Assert.InRange(lRow[0].y, lZone[0].y, Mathf.Min(lZone[1].y, Screen.height));
         Home();
         App.MenuMgr.NavigateTo("/ete/patrimoine");
         Engine.Run(40);
