@@ -67,21 +67,27 @@ public class JalrobexListsTest
         Tap.On(Canvas, "Sentiers");
         ScrollRect lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
         Transform lPages = lScroll.content;
-        Assert.Equal(2, lPages.childCount);
+        Assert.Equal(3, lPages.childCount);
         Assert.Equal(Mathf.FloorToInt(((RectTransform)lPages).rect.height / 60), lPages.GetChild(0).childCount);
-        Assert.Equal(new[] { "1", "2" }, GameObject.Find(Canvas).GetComponentInChildren<Paging>().GetComponentsInChildren<Text>().Select(t => t.text));
+        Paging lBar = GameObject.Find(Canvas).GetComponentInChildren<Paging>();
+        Assert.Equal(new[] { "1", "2", "3" }, lBar.GetComponentsInChildren<Text>().Select(t => t.text));
 
         Tap.On(Canvas, "2", 30);
-        Assert.Equal(1, lScroll.normalizedPosition.x, 2);
+        Assert.Equal(0.5f, lScroll.normalizedPosition.x, 2);
         Rect lChip = ((RectTransform)Tap.Find(Canvas, "2").transform).rect;
         Assert.Equal(30, lChip.width, 1);
         Assert.Equal(60, lChip.height, 1);
-        Tap.On(Canvas, "Sentier 20");
-        Assert.Equal("/ete/sentiers/sentier_20", Tap.Url);
+        // La dernière ligne de la page (Sentier 24) est au-dessus de la barre des pages.
+        Vector3[] lRow = new Vector3[4], lBarCorners = new Vector3[4];
+        ((RectTransform)Tap.Find(Canvas, "Sentier 24").transform).GetWorldCorners(lRow);
+        ((RectTransform)lBar.transform).GetWorldCorners(lBarCorners);
+        Assert.True(lRow[0].y >= lBarCorners[1].y, lRow[0].y + " < " + lBarCorners[1].y);
+        Tap.On(Canvas, "Sentier 24");
+        Assert.Equal("/ete/sentiers/sentier_24", Tap.Url);
         Back();
         Engine.Run(60);
         lScroll = GameObject.Find(Canvas).GetComponentInChildren<ScrollWithSwipe>();
-        Assert.Equal(1, lScroll.normalizedPosition.x, 2);
+        Assert.Equal(0.5f, lScroll.normalizedPosition.x, 2);
         Assert.Contains("ItemName | \"Sentier 25\"", Engine.Dump());
 
         // Un glissé vers la droite revient à la première page.
