@@ -162,14 +162,14 @@ public class MobilityTest
         Assert.Equal(70, ((RectTransform)lLine).rect.height);
         Tap(lLine.Find("FakeButton"));
         Assert.Equal(70 + 2 * 55 + 5, ((RectTransform)lLine).rect.height);
-        Tap(lLine.Find("Directions").Cast<Transform>().First(d => d.GetComponentInChildren<Text>().text == "Direction Gare"), 90);
+        Tap(lLine.Find("Directions").Cast<Transform>().First(d => d.GetComponentInChildren<Text>().text == "Direction Lac"), 90);
 
         Transform lFiche = Find(cZone + "Jalrobex_NetworkMenu(Clone)/Scroll View/Viewport/FicheDirection(Clone)");
-        Assert.Equal(new[] { "1", "Ligne 1", "Direction Gare" }, new[] { "FirstLine/LineBackground/Text", "FirstLine/LineName", "FirstLine/Direction" }.Select(p => Text(lFiche, p)));
-        Assert.Equal(new[] { "Lac", "Chapelle", "Mairie", "Gare" }, lFiche.Find("Scroll View/Viewport/Content").Cast<Transform>().Select(s => s.GetComponentInChildren<Text>().text));
+        Assert.Equal(new[] { "1", "Ligne 1", "Direction Lac" }, new[] { "FirstLine/LineBackground/Text", "FirstLine/LineName", "FirstLine/Direction" }.Select(p => Text(lFiche, p)));
+        Assert.Equal(new[] { "Gare", "Mairie", "Chapelle", "Lac" }, lFiche.Find("Scroll View/Viewport/Content").Cast<Transform>().Select(s => s.GetComponentInChildren<Text>().text));
         Assert.Equal(4, GameObject.Find("StopPointModule").transform.Cast<Transform>().Count(s => s.name == "StopPoint(Clone)" && s.gameObject.activeSelf));
-        Assert.Equal(new[] { "Lac", "Chapelle", "Mairie", "Gare" }, GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<StopPointPopup>().Select(p => p.GetComponentInChildren<Text>().text).Reverse());
-        DataNode lDirection = DataManager.GetInstance().GetNode("L1_gare");
+        Assert.Equal(new[] { "Gare", "Mairie", "Chapelle", "Lac" }, GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<StopPointPopup>().Select(p => p.GetComponentInChildren<Text>().text).Reverse());
+        DataNode lDirection = DataManager.GetInstance().GetNode("L1_lac");
         Assert.Equal(new[] { lDirection.Url }, GameObject.Find("DirectionModule").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
         Assert.Equal(new Color(227 / 255f, 5 / 255f, 27 / 255f), lDirection.MapObject.gameObject.GetComponent<MeshRenderer>().material.color);
         Assert.True((BaseApplication.GetInstance().CameraMgr.GetPos() - lDirection.MapObject.GetCamPositionToViewObject()).magnitude < 1);
