@@ -68,6 +68,7 @@ public class KeyboardCalendarTest
         Kiosk.Boot("Jalrobex");
         Calendar lCalendar = Calendar.Create(new DateTime(2025, 1, 15));
         lCalendar.transform.SetParent(Canvas, false);
+        ((RectTransform)lCalendar.transform).anchoredPosition = new Vector2(100, -540); // comme ses appelants : depuis le coin haut gauche
         DateTime? lValidated = null;
         lCalendar.Validated = d => lValidated = d;
         Engine.Run(1);

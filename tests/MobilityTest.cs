@@ -10,6 +10,7 @@ using Xunit;
 public class MobilityTest
 {
     const string cZone = "Background/MenuZone/";
+    const string cList = "JalrobexCanvas(Clone)/Dropdown List";
 
     static Transform Panel => GameObject.Find("JalrobexCanvas(Clone)/Jalrobex_Mobility(Clone)").transform;
 
@@ -95,6 +96,24 @@ public class MobilityTest
             Engine.SetTouches(new Touch { fingerId = 0, position = lScreen, phase = lPhase });
             Engine.Step();
         }
+    }
+
+    // Une liste déroulante : un tap l'ouvre par-dessus tout, un tap sur l'option la choisit et la referme
+    static void Choose(Transform pDropdown, string pOption)
+    {
+        Tap(pDropdown, 2);
+        Tap(GameObject.Find(cList).GetComponentsInChildren<Toggle>().Single(t => t.GetComponent<Text>().text == pOption).transform, 2);
+        Assert.Null(GameObject.Find(cList));
+    }
+
+    // Au calendrier (lundi en tête) : mois suivant, 21e case, Valider ; le jour choisi
+    static DateTime PickDay(Transform pCalendar)
+    {
+        Tap(pCalendar.Find("MonthAndYearSelector/Next"), 2);
+        Tap(pCalendar.Find("DaysGrid").GetChild(20), 2);
+        Tap(pCalendar.Find("Validate"), 60);
+        DateTime lFirst = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
+        return lFirst.AddDays(20 - ((int)lFirst.DayOfWeek + 6) % 7);
     }
 
     static Transform Row(Transform pResults, string pInfo) =>
@@ -205,8 +224,12 @@ public class MobilityTest
         Assert.Equal("<b>8h</b>\t\t05\t35", lRows[2]);
         Assert.All(lRows, r => Assert.Matches(@"^<b>\d+h</b>\t\t05(\t35)?$", r));
 
+        // Un autre jour pris au calendrier : ses horaires sont demandés
         Tap(lTimes.Find("Date"), 5);
-        Assert.NotNull(lFiche.Find("Calendar(Clone)"));
+        DateTime lDay = default;
+        lRequests = Requests(() => lDay = PickDay(lFiche.Find("Calendar(Clone)")));
+        Assert.EndsWith("&date=" + lDay.ToString("yyyy-MM-dd") + "T00%3A00%3A00%2B01%3A00", lRequests.Single());
+        Assert.Equal(lDay.ToString("dd MMMM yyyy"), Text(lTimes, "Date/Text"));
         Tap(lFiche.Find("FirstLine"));
         Assert.False(lTimes.gameObject.activeSelf);
         Assert.Empty(Engine.Errors);
@@ -347,14 +370,21 @@ public class MobilityTest
 
         Pick(TypeGar(lForm), "Gare");
         Tap(lForm.Find("Modes/BIKE"), 2);
-        lForm.Find("Horaire/DepartOrArrival").GetComponent<Dropdown>().value = 1;
-        lForm.Find("Horaire/Hours").GetComponent<Dropdown>().value = 8;
-        lForm.Find("Horaire/Minutes").GetComponent<Dropdown>().value = 6;
-        string lWhen = DateTime.Now.AddMinutes(5).Date.AddHours(8.5).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
+        Choose(lForm.Find("Horaire/DepartOrArrival"), "Arrivée à");
+        Choose(lForm.Find("Horaire/Hours"), "9h");
+        Choose(lForm.Find("Horaire/Minutes"), "00");
+        Tap(lForm.Find("Horaire/Minutes"), 2);
+        Assert.True(Engine.Click(new Vector2(700, 500))); // à côté : la liste se referme sans rien choisir
+        Assert.Null(GameObject.Find(cList));
+        Tap(lForm.Find("Date/FakeButton"), 2);
+        DateTime lDay = PickDay(lForm.parent.GetComponentInChildren<Calendar>().transform);
+        Assert.Equal(lDay.ToString("dd MMMM yyyy"), Text(lForm, "Date/FakeButton/FullDate/Label"));
+        Assert.Null(lForm.parent.GetComponentInChildren<Calendar>());
+        string lWhen = lDay.AddHours(9).ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
         Assert.EndsWith(",\"arrivalDateTime\": \"" + lWhen + "\",\"modes\": [\"BIKE\"]}", Requests(() => Results(1)).Single());
         Transform lPage = Find(cZone + "Jalrobex_ResultsItinerary(Clone)");
         Assert.Equal(new[] { "BIKE" }, lPage.Find("ModesLine").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
-        Assert.EndsWith("> 08:30", Text(Row(lPage, "FirstInfoBIKE"), "FirstInfoBIKE/Time"));
+        Assert.EndsWith("> 09:00", Text(Row(lPage, "FirstInfoBIKE"), "FirstInfoBIKE/Time"));
 
         Tap("Background/BackAndHomeButton/BackButton", 60);
         Transform lArrival = Find(cZone + "Jalrobex_FindItinerary(Clone)/SearchPart/Arrivee");
@@ -362,16 +392,6 @@ public class MobilityTest
         Tap(lArrival.Find("Reset"), 2);
         Assert.Equal("", lArrival.GetComponent<InputField>().text);
         Assert.Null(lArrival.GetComponent<AutoCompleteAdress>().CurrentInfo);
-
-        // La date prise au calendrier (lundi en tête) : mois suivant, 21e case, Valider
-        Tap(lArrival.parent.Find("Date/FakeButton"), 2);
-        Transform lCalendar = lArrival.parent.parent.GetComponentInChildren<Calendar>().transform;
-        Tap(lCalendar.Find("MonthAndYearSelector/Next"), 2);
-        Tap(lCalendar.Find("DaysGrid").GetChild(20), 2);
-        Tap(lCalendar.Find("Validate"), 2);
-        DateTime lFirst = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
-        Assert.Equal(lFirst.AddDays(20 - ((int)lFirst.DayOfWeek + 6) % 7).ToString("dd MMMM yyyy"), Text(lArrival.parent, "Date/FakeButton/FullDate/Label"));
-        Assert.Null(lArrival.parent.parent.GetComponentInChildren<Calendar>());
     }
 
     [Fact]

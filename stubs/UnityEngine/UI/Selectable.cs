@@ -198,7 +198,9 @@ namespace UnityEngine.UI
         internal override string DumpInfo() => "\"" + m_Text + "\"";
     }
 
-    public class Dropdown : Selectable
+    // As in Unity: a tap shows the options in a copy of the inactive Template child (its Toggle item copied per option), on top of the
+    // root canvas above a blocker covering the screen; a tap on an option sets value and closes the list, a tap elsewhere only closes it.
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -209,6 +211,8 @@ namespace UnityEngine.UI
 
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
+        [SerializeField] RectTransform m_Template;
+        [NonSerialized] GameObject m_List, m_Blocker;
 
         // As in Unity: ignored while there are no options, otherwise clamped to them.
         public int value
@@ -219,6 +223,58 @@ namespace UnityEngine.UI
                 if (value == m_Value || m_Options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
             }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) Show();
+        }
+
+        public void Show()
+        {
+            if (m_List != null || m_Template == null) return;
+            var root = transform;
+            while (root.m_Parent != null) root = root.m_Parent;
+            m_Blocker = new GameObject("Blocker", typeof(RectTransform), typeof(Image), typeof(Button));
+            var blocker = (RectTransform)m_Blocker.transform;
+            blocker.SetParent(root, false);
+            blocker.anchorMin = Vector2.zero;
+            blocker.anchorMax = Vector2.one;
+            blocker.sizeDelta = Vector2.zero;
+            m_Blocker.GetComponent<Button>().onClick.AddListener(Hide);
+            // The list keeps the template's place on the screen
+            var c = new Vector3[4];
+            m_Template.GetWorldCorners(c);
+            m_List = Instantiate(m_Template.gameObject, root);
+            m_List.name = "Dropdown List";
+            var list = (RectTransform)m_List.transform;
+            list.anchorMin = list.anchorMax = list.pivot = Vector2.zero;
+            list.sizeDelta = c[2] - c[0];
+            list.position = c[0];
+            var item = m_List.GetComponentInChildren<Toggle>(true);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var option = Instantiate(item, item.transform.m_Parent);
+                option.GetComponentInChildren<Text>(true).text = m_Options[i].text;
+                option.isOn = i == m_Value;
+                option.onValueChanged.AddListener(on => { value = index; Hide(); });
+            }
+            item.gameObject.SetActive(false);
+            m_List.SetActive(true);
+        }
+
+        public void Hide()
+        {
+            Destroy(m_List);
+            Destroy(m_Blocker);
+            m_List = m_Blocker = null;
+        }
+
+        protected override void OnDisable()
+        {
+            Hide();
+            base.OnDisable();
         }
 
         internal override string DumpInfo() => m_Value < m_Options.Count ? "\"" + m_Options[m_Value].text + "\"" : null;
