@@ -194,6 +194,15 @@ public class FicheJalrobexTest
         Assert.True(Engine.Click(lSimulation.mProfil.transform.Find("Play").gameObject));
         Assert.True(Engine.RunUntil(() => lSimulation.isPlaying, 300));
         Assert.Same(lSimulation.transform, lSimulation.walker.parent);
+        // Le panneau, à côté de celui de la mobilité : le profil, Pause et Arrêter se touchent
+        Kiosk.Tap(lSimulation.mProfil);
+        Kiosk.Tap(lSimulation.mProfil.transform.Find("Pause"));
+        Assert.True(lSimulation.GetComponent<SimulationModuleV2>().Paused);
+        Kiosk.Tap(lSimulation.mProfil.transform.Find("Stop"));
+        Assert.False(lSimulation.isPlaying);
+        Assert.True(Engine.RunUntil(() => App.CameraMgr.alignmentCompleted, 300)); // la caméra revenue, on relance
+        Assert.True(Engine.Click(lSimulation.mProfil.transform.Find("Play").gameObject));
+        Assert.True(Engine.RunUntil(() => lSimulation.isPlaying, 300));
         Home();
         Assert.Null(Object.FindObjectOfType<FicheRando>());
         Assert.False(lSimulation.mProfil.gameObject.activeSelf);
