@@ -57,6 +57,12 @@ public class FicheEvlalinTest
         Assert.Equal("chapelle", lSecond.texture.name);
         Assert.Equal(1, lSecond.color.a);
         Assert.Equal(new Color(0, 90 / 255f, 120 / 255f), lChips.GetChild(1).GetComponent<Image>().color);
+        // Suivante puis Précédente, touchées, changent l'image montrée (la dernière du masque)
+        Transform lMask = Find(lFiche, "RightPart/Mask");
+        Kiosk.Tap(Find(lFiche, "RightPart/ImagesButtons/NextButton"));
+        Assert.Equal("lac", lMask.GetChild(1).GetComponent<RawImage>().texture.name);
+        Kiosk.Tap(Find(lFiche, "RightPart/ImagesButtons/PreviousButton"));
+        Assert.Equal("chapelle", lMask.GetChild(1).GetComponent<RawImage>().texture.name);
 
         Back();
         Assert.Null(Object.FindObjectOfType<EvlalinSimpleFiche>());
