@@ -71,7 +71,7 @@ public class FicheDepartementalTest
         Assert.Empty(Engine.Errors);
     }
 
-    // La galerie de la Maison du lac : ses images en grille, la première dans Full, celle touchée y passe ; elle suit le menu réduit et rouvert.
+    // La galerie de la Maison du lac : ses images en grille, la première dans Full (ajustée au cadre), celle touchée y passe ; elle suit le menu réduit et rouvert.
     [Fact]
     public void ServiceGalleryShowsTheTappedImageAndFollowsTheMenuSize()
     {
@@ -85,6 +85,7 @@ public class FicheDepartementalTest
         Assert.Equal(1, lSecond.GetComponent<CanvasGroup>().alpha);
         RawImage lMain = lViewer.Find("Full").GetComponentInChildren<RawImage>();
         Assert.Equal(800, lMain.texture.width);
+        Assert.Equal(new Vector2(480, 360), lMain.rectTransform.rect.size); // ajustée au cadre de 480×270 dès l'ouverture
         Assert.True(Engine.Click(lSecond.gameObject));
         Assert.Equal(400, lMain.texture.width);
 

@@ -140,6 +140,7 @@ public class DrarimexMediaViewer : MonoBehaviour, IResizable
         }
 
         yield return lGrp.DoAnimation();
+        Utils.FitRectTr(MainMediaRaw, MainMedia);
     }
 
     IEnumerator callFitRect(float animDuration, RectTransform rectFit)
