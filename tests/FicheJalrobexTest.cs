@@ -70,8 +70,10 @@ public class FicheJalrobexTest
         Text[] lPayments = lFiche.transform.Find("InfosServiceBloc/Colonne2/PaymentsBloc/PaymentsEntries").GetComponentsInChildren<Text>();
         Assert.Equal(new[] { "● Carte bancaire", "● Espèces" }, lPayments.Select(t => t.text));
         Assert.Equal("Roboto-Light", lPayments[0].font.name);
-        // Textes du bloc à la couleur que la fiche lui donne (Fiche_bloc-color) : ses enfants, pas sa racine
-        Assert.Equal(new Color(230 / 255f, 240 / 255f, 245 / 255f), lFiche.transform.Find(lContact + "AddressLine/Text").GetComponent<Text>().color);
+        // Textes des blocs à la couleur des textes de bloc (Fiche_textBloc_color), lisibles sur le fond des blocs (Fiche_bloc-color)
+        Assert.Equal(new Color(230 / 255f, 240 / 255f, 245 / 255f), lFiche.transform.Find(lContact.TrimEnd('/')).GetComponent<Image>().color);
+        Assert.All(new[] { lContact + "AddressLine/Text", "InfosServiceBloc/Colonne2/LanguesBloc/LanguesTitle/Text", "InfosServiceBloc/Colonne2/PaymentsBloc/PaymentsEntries" },
+            p => Assert.Equal(new Color(0, 90 / 255f, 120 / 255f), lFiche.transform.Find(p).GetComponentInChildren<Text>().color));
 
         Assert.Equal("Tous les jours de 10h à 18h", Text(lFiche, "Ouverture_TitleAndTextBloc/Text"));
         Assert.Equal("Entrée libre", Text(lFiche, "Tarif_TitleAndTextBloc/Text"));

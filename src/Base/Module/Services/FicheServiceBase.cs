@@ -72,7 +72,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
 
         Color bg_color = pStyle.GetColor(FicheBaseStyle.FicheBackgroundColor);
         TextColor = pStyle.GetColor(FicheBaseStyle.FicheTextColor);
-        TextBlocColor = pData.Behaviour.MainStyle.GetColor(FicheBaseStyle.FicheBlocColor);
+        TextBlocColor = pData.Behaviour.MainStyle.GetColor(FicheBaseStyle.FicheTextBlocColor);
 
         GetComponentInChildren<Image>().color = bg_color;
         alpha = bg_color.a;
