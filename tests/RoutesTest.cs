@@ -141,10 +141,13 @@ public class RoutesTest
         Assert.Empty(Engine.Errors);
     }
 
+    // Le trajet d'une rando finit au départ de son tracé ; une fiche du ski (son seul contenu : sa position) a ses trois trajets
     [Fact]
-    public void HikeRouteEndsAtTheTrackStart()
+    public void HikeRouteEndsAtTheTrackStartAndSkiFichesGetTheirThreeRoutes()
     {
         Forget("tour_lac_foot-walking.json");
+        foreach (string lMode in new[] { "foot-walking", "cycling-regular", "driving-car" })
+            Forget("domaine_aiguilles_" + lMode + ".json");
         Kiosk.Boot("Departemental");
         DrarimexFicheRando lFiche = OpenGoto<DrarimexFicheRando>("/departement/randonnees/tour_lac");
         Assert.Equal("A plus de 1h15 à pied", Value(lFiche, "Walk")); // un tracé n'a pas de zone
@@ -152,6 +155,14 @@ public class RoutesTest
         GPSCoords lEnd = Journey(lFiche, "walk").Direction.DirectionPath_Lambert93.Last();
         Assert.True((lEnd.ToVector2() - new Vector2(998485, 6541328)).magnitude < 1, lEnd.ToString());
         Assert.Matches(@"^\d+ min$", Value(lFiche, "Walk"));
+
+        DrarimexFicheService lSki = OpenGoto<DrarimexFicheService>("/departement/ski/domaine_aiguilles");
+        foreach (string lMode in new[] { "Walk", "Cycle", "Car" })
+        {
+            Tap(Goto(lSki).Find("Distances/" + lMode));
+            Assert.True(Journey(lSki, lMode.ToLower()).gameObject.activeSelf, lMode);
+            Assert.Matches(@"^[1-9]\d* min$", Value(lSki, lMode));
+        }
         Assert.Empty(Engine.Errors);
     }
 
