@@ -1,4 +1,5 @@
-// Gabarit DemoCom : l'accueil liste les univers et passe sa vidéo ; un univers (Empty) ouvre son gabarit et le bouton retour ramène à DemoCom.
+// Gabarit DemoCom : l'accueil liste les univers et passe sa vidéo ; un univers (Empty) ouvre son gabarit et le bouton retour ramène à DemoCom ;
+// les univers sont en français seulement (Station Jalrobex).
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,18 @@ public class DemoComBootTest
         Assert.Null(GameObject.Find("BackCanvas(Clone)"));
         Assert.Contains("\"Borne vide\"", Engine.Dump());
         Assert.False(DataDownloader.ignoreDownload);
+
+        // Station Jalrobex, en français seulement (sans sélecteur de langue) : sa liste, une fiche, Start
+        const string lJalrobex = "JalrobexCanvas(Clone)";
+        Assert.True(Engine.Click(GameObject.Find("DemoComCanvas(Clone)/Universes/Jalrobex")));
+        Assert.True(Player.RunBoot(20000, false));
+        Assert.Null(GameObject.Find(lJalrobex + "/LanguageSelector"));
+        Tap.On(lJalrobex, "Randonnées");
+        Tap.On(lJalrobex, "Tour des crêtes");
+        Assert.NotNull(Object.FindObjectOfType<FicheRando>());
+        Kiosk.Tap(GameObject.Find(lJalrobex + "/Menu/NavigationButtons/HomeButton").transform);
+        Kiosk.Tap(GameObject.Find(lJalrobex + "/Home/Start").transform);
+        Assert.Equal("/ete/randos", Tap.Url);
         Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 
