@@ -36,7 +36,7 @@ public class DemoComBootTest
         Kiosk.Tap(GameObject.Find(lJalrobex + "/Menu/NavigationButtons/HomeButton").transform);
         Kiosk.Tap(GameObject.Find(lJalrobex + "/Home/Start").transform);
         Assert.Equal("/ete/randos", Tap.Url);
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -13,6 +13,6 @@ public class EmptyBootTest
         Assert.Equal(new[] { "Lieux", "Activités" }, DataManager.GetInstance().GetAllNode("fr").FindAll(n => n.Url.LastIndexOf('/') == 0).ConvertAll(n => n.Name));
         LanguageManager.GetInstance().SetLanguage("en");
         Assert.Equal("en", LanguageManager.CurrentLanguage);
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle
+        Assert.Empty(Engine.Errors);
     }
 }

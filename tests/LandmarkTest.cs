@@ -26,7 +26,7 @@ public class LandmarkTest
         BaseApplication.GetInstance().CameraMgr.transform.position = new Vector3(0, 400, 0);
         Engine.Run(45);
         Assert.Equal(new[] { 0f, 0f, 1f }, Alphas(lGroup));
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object")));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -18,13 +18,17 @@ public class Object3DTest
         Assert.Equal(42, lRefuge.GetComponent<MeshFilter>().mesh.triangles.Length);
         Assert.True(lRefuge.activeSelf);
         Assert.False(lRefugeEn.activeSelf);
-        Assert.True(GameObject.Find("Object3DModule/FAIL_Ruine").activeSelf);
-        Assert.Equal(new[] { "Fail with creation of 3D object: Ruine", "Fail with creation of 3D object: Ruin" }, Engine.Errors);
 
         LanguageManager.GetInstance().SetLanguage("en");
         BaseApplication.GetInstance().Disp3D.ShowAll();
         Assert.False(lRefuge.activeSelf);
         Assert.True(lRefugeEn.activeSelf);
+
+        // Un Mesh sans modèle (donnée du test) : un objet vide "FAIL_<nom>" et une erreur
+        var lRuin = new DataNode("ruine", "/lieux/ruine", SimpleJSON.JSON.Parse("{\"behaviour\":{\"world\":{\"geometry\":{\"type\":\"Mesh\",\"coordinates\":[1300,4900]}}}}"), "Ruine");
+        Assert.True(BaseApplication.GetModule(out Object3DModule lModule));
+        Assert.Equal("FAIL_Ruine", MapObject.CreateMapObject(lRuin.Behaviour.WorldNode, lRuin, lRuin.Behaviour.WorldStyle).CreateGameObject(lModule).name);
+        Assert.Equal(new[] { "Fail with creation of 3D object: Ruine" }, Engine.Errors);
     }
 
     [Fact]
