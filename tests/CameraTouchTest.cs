@@ -12,7 +12,7 @@ public class CameraTouchTest
     static CameraManager Cam => BaseApplication.GetInstance().CameraMgr;
 
     // Une frame avec ces doigts (id, position, phase)
-    static void Fingers(params (int id, Vector2 at, TouchPhase phase)[] pFingers)
+    internal static void Fingers(params (int id, Vector2 at, TouchPhase phase)[] pFingers)
     {
         Engine.SetTouches(pFingers.Select(f => new Touch { fingerId = f.id, position = f.at, phase = f.phase }).ToArray());
         Engine.Step();
@@ -197,6 +197,9 @@ public class CameraTouchTest
         Assert.True(Engine.RunUntil(() => Cam.Mode == CamMode.GoTo, 30));
         Engine.Run(60);
         Assert.Equal(CamMode.Basic, Cam.Mode);
+        // la chapelle reste au centre de la vue (0.2 + 0.5 / 2) : le centre de la caméra est pris sur le sol dès le démarrage
+        Vector3 lChapelle = DataManager.GetInstance().GetNode("/ete/patrimoine/chapelle").MapObject.WorldCoordinates;
+        Assert.True(((Vector2)Cam.WorldToScreenPoint(lChapelle) - new Vector2(0.45f * 1920, 0.45f * 1080)).magnitude < 1, Cam.WorldToScreenPoint(lChapelle).ToString());
         lMenus.NavigateTo("/ete/randos");
         Engine.Run(30);
         Assert.Equal("/ete/randos", lMenus.CurrentUrl);

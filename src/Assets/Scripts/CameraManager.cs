@@ -11,7 +11,7 @@ public class CameraManager : MonoBehaviour
     public float maxAltitude = 100.0f;
 
     float dampeningSmoothTime = 0.8f;
-    Vector3 lastCamCenterPosition = Vector3.zero;
+    Vector3 lastCamCenterPosition = Vector3.up * float.MaxValue; // far from any position: the first CamCenterOnMap casts a ray on the terrain
     bool m_CubeMapNeedUpdate = true;
 
     Camera cam;
