@@ -158,8 +158,8 @@ public class MapPointsTest
         Assert.True(Billboard("/lieux/lac").activeSelf);
         TapMap(lCluster);
         Assert.False(lCluster.activeSelf);
-        Assert.True(Billboard("/lieux/eglise").activeSelf);
-        Assert.True(Billboard("/lieux/mairie").activeSelf);
+        foreach (string lUrl in new[] { "/lieux/eglise", "/lieux/mairie" }) // montrés, à l'écran
+            Assert.True(Billboard(lUrl).activeSelf && App.CameraMgr.ObjectIsVisible(Billboard(lUrl).transform), App.CameraMgr.WorldToScreenPoint(Billboard(lUrl).transform.position).ToString());
         StringWriter lLog = new StringWriter();
         TextWriter lOut = Console.Out;
         Console.SetOut(lLog);

@@ -9,6 +9,9 @@ public class ClusterClick : MonoBehaviour
 	public void OnSelection()
 	{
 		CameraManager lCam = BaseApplication.GetInstance().CameraMgr;
-		lCam.GoTo(lCam.CenteringCoordsOn(members));
+		Vector3 lTarget = lCam.CenteringCoordsOn(members);
+		// pas sous les 0,5 au-dessus du sol que garde la caméra (ApplyTerrainCollision) : reculée dans son axe, elle les voit encore tous
+		float lUnder = BaseApplication.GetInstance().WorldMng.GetTerrainAltitudeUnder(lTarget) + 0.5f - lTarget.y;
+		lCam.GoTo(lTarget + lCam.transform.forward * Mathf.Max(lUnder, 0) / lCam.transform.forward.y);
 	}
 }
