@@ -166,6 +166,16 @@ public class MapPointsTest
         try { TapMap(Billboard("/lieux/eglise")); }
         finally { Console.SetOut(lOut); }
         Assert.Contains("Navigate to : /lieux/eglise", lLog.ToString());
+        // Deux pincements (doigts rapprochés) : la caméra remonte, le regroupement revient
+        for (int k = 0; k < 2; k++)
+        {
+            for (int i = 0; i <= 10; i++)
+                CameraTouchTest.Fingers((0, new Vector2(560 + 30 * i, 540), i == 0 ? TouchPhase.Began : TouchPhase.Moved), (1, new Vector2(1360 - 30 * i, 540), i == 0 ? TouchPhase.Began : TouchPhase.Moved));
+            CameraTouchTest.Fingers((0, new Vector2(860, 540), TouchPhase.Ended), (1, new Vector2(1060, 540), TouchPhase.Ended));
+            Engine.Run(20);
+        }
+        Assert.True(lCluster.activeSelf);
+        Assert.Contains("Count | \"2\"", Engine.Dump());
         Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 

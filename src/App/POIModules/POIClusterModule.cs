@@ -88,7 +88,7 @@ public class POIClusterModule : POIModule
         List<Vector3> lMembers = new List<Vector3>();
         HideMembers(pCluster, lMembers);
         lGO.GetComponent<ClusterClick>().members = lMembers;
-        lGO.GetComponentInChildren<TextMeshPro>().text = pCluster.activeDescendantLeavesCounter.ToString();
+        lGO.GetComponentInChildren<TextMeshPro>(true).text = pCluster.activeDescendantLeavesCounter.ToString();
         lGO.transform.position = pPosition;
         lGO.transform.localScale = Vector3.one / Mathf.Max(PixelsFor44Units(pPosition) / 11f, 1);
         lGO.SetActive(true);
