@@ -158,14 +158,24 @@ public class MapPointsTest
         Assert.True(Billboard("/lieux/lac").activeSelf);
         TapMap(lCluster);
         Assert.False(lCluster.activeSelf);
-        Assert.True(Billboard("/lieux/eglise").activeSelf);
-        Assert.True(Billboard("/lieux/mairie").activeSelf);
+        foreach (string lUrl in new[] { "/lieux/eglise", "/lieux/mairie" }) // montrés, à l'écran
+            Assert.True(Billboard(lUrl).activeSelf && App.CameraMgr.ObjectIsVisible(Billboard(lUrl).transform), App.CameraMgr.WorldToScreenPoint(Billboard(lUrl).transform.position).ToString());
         StringWriter lLog = new StringWriter();
         TextWriter lOut = Console.Out;
         Console.SetOut(lLog);
         try { TapMap(Billboard("/lieux/eglise")); }
         finally { Console.SetOut(lOut); }
         Assert.Contains("Navigate to : /lieux/eglise", lLog.ToString());
+        // Deux pincements (doigts rapprochés) : la caméra remonte, le regroupement revient
+        for (int k = 0; k < 2; k++)
+        {
+            for (int i = 0; i <= 10; i++)
+                CameraTouchTest.Fingers((0, new Vector2(560 + 30 * i, 540), i == 0 ? TouchPhase.Began : TouchPhase.Moved), (1, new Vector2(1360 - 30 * i, 540), i == 0 ? TouchPhase.Began : TouchPhase.Moved));
+            CameraTouchTest.Fingers((0, new Vector2(860, 540), TouchPhase.Ended), (1, new Vector2(1060, 540), TouchPhase.Ended));
+            Engine.Run(20);
+        }
+        Assert.True(lCluster.activeSelf);
+        Assert.Contains("Count | \"2\"", Engine.Dump());
         Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
     }
 
