@@ -104,6 +104,7 @@ public class MobilityTest
         Tap(pDropdown, 2);
         Tap(GameObject.Find(cList).GetComponentsInChildren<Toggle>().Single(t => t.GetComponent<Text>().text == pOption).transform, 2);
         Assert.Null(GameObject.Find(cList));
+        Assert.Equal(pOption, Text(pDropdown, "Label"));
     }
 
     // Au calendrier (lundi en tête) : mois suivant, 21e case, Valider ; le jour choisi

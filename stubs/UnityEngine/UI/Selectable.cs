@@ -212,9 +212,10 @@ namespace UnityEngine.UI
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] RectTransform m_Template;
+        [SerializeField] Text m_CaptionText;
         [NonSerialized] GameObject m_List, m_Blocker;
 
-        // As in Unity: ignored while there are no options, otherwise clamped to them.
+        // As in Unity: ignored while there are no options, otherwise clamped to them; the caption shows the chosen option.
         public int value
         {
             get => m_Value;
@@ -222,7 +223,15 @@ namespace UnityEngine.UI
             {
                 if (value == m_Value || m_Options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
             }
+        }
+
+        protected override void Start() => RefreshShownValue();
+
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText != null && m_Value < m_Options.Count) m_CaptionText.text = m_Options[m_Value].text;
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
