@@ -46,6 +46,7 @@ public class FicheJalrobexTest
         ((RectTransform)Object.FindObjectOfType<HTMLCreator>().table.transform.GetChild(0)).GetWorldCorners(lRow);
         Assert.True(Vector3.Distance(lZone[1], lRow[1]) < 0.1f, lRow[1].ToString());
         Assert.InRange(lRow[0].y, lZone[0].y, Mathf.Min(lZone[1].y, Screen.height));
+        Assert.Equal(lZone[2].x, lRow[2].x, 1); // et sur toute sa largeur (un texte de largeur nulle ne se lit pas)
         Home();
         App.MenuMgr.NavigateTo("/ete/patrimoine");
         Engine.Run(40);
