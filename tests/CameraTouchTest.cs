@@ -169,7 +169,7 @@ public class CameraTouchTest
         Vector2 lOnTrack = Cam.WorldToScreenPoint(new Vector3(5, 0, 30));
         Assert.Contains("Navigate to : /activites", Tap(lOnTrack));
         Assert.DoesNotContain("Navigate to", Tap(lOnTrack + new Vector2(0, 100)));
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -176,7 +176,7 @@ public class MapPointsTest
         }
         Assert.True(lCluster.activeSelf);
         Assert.Contains("Count | \"2\"", Engine.Dump());
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -196,7 +196,7 @@ public class MapPointsTest
         Assert.True(lHere.activeInHierarchy);
         Assert.DoesNotContain("Église", Engine.Dump());
         Assert.DoesNotContain("Cluster(Clone)", Engine.Dump());
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -245,6 +245,6 @@ public class MapPointsTest
         try { TapMap(lLac.MapObject.gameObject); }
         finally { Console.SetOut(lOut); }
         Assert.DoesNotContain("Navigate to", lLog.ToString());
-        Assert.Empty(Engine.Errors.FindAll(e => !e.StartsWith("Fail with creation of 3D object"))); // la ruine sans modèle d'Empty
+        Assert.Empty(Engine.Errors);
     }
 }
