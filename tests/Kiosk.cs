@@ -1,8 +1,11 @@
 // Démarrage du kiosque pour les tests : un processus neuf à chaque fois (état statique remis à zéro), serveurs locaux partagés.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -45,6 +48,67 @@ public static class Kiosk
     {
         Assert.True(Engine.Click(pTarget.gameObject), pTarget.name);
         Engine.Run(pFrames);
+    }
+
+    // Ce que lit un visiteur d'un panneau : ses textes affichés, mesurés comme le moteur les mesure (0,5 × taille un caractère,
+    // 1,2 × taille une ligne, placés dans leur rect selon leur alignement), à l'écart l'un de l'autre et des icônes : les images
+    // visibles qui ne les portent pas et ne couvrent pas tout leur bloc (un fond). Ce qu'un masque cache ne compte pas.
+    public static void AssertReadable(Component pPanel)
+    {
+        var lTexts = pPanel.GetComponentsInChildren<Graphic>().Where(g => g.enabled && (g is Text || g is TMP_Text) && Shown(g).Trim() != "")
+            .Select(g => (Text: g, Box: Seen(g, Box(g)))).Where(t => t.Box.width > 0 && t.Box.height > 0).ToList();
+        var lIcons = pPanel.GetComponentsInChildren<Image>().Where(i => i.enabled && i.color.a > 0)
+            .Select(i => (Icon: i, Box: Seen(i, World(i.rectTransform, i.rectTransform.rect)))).ToList();
+        var lFound = new List<string>();
+        for (int i = 0; i < lTexts.Count; i++)
+        {
+            var (lText, lBox) = lTexts[i];
+            RectTransform lParent = lText.transform.parent as RectTransform ?? lText.rectTransform;
+            Rect lBloc = World(lParent, lParent.rect);
+            lFound.AddRange(lTexts.Skip(i + 1).Where(t => Cross(lBox, t.Box)).Select(t => Shown(lText) + " " + lBox + " on " + Shown(t.Text) + " " + t.Box));
+            lFound.AddRange(lIcons.Where(c => !lText.transform.IsChildOf(c.Icon.transform) && Cross(lBox, c.Box) && !(c.Box.xMin <= lBloc.xMin + 0.5f
+                && c.Box.yMin <= lBloc.yMin + 0.5f && c.Box.xMax >= lBloc.xMax - 0.5f && c.Box.yMax >= lBloc.yMax - 0.5f)).Select(c => Shown(lText) + " " + lBox + " under " + c.Icon.name + " " + c.Box));
+        }
+        Assert.True(lFound.Count == 0, string.Join("\n", lFound));
+    }
+
+    // La part d'un rect que laissent voir les masques au-dessus de lui
+    static Rect Seen(Component pPart, Rect pBox)
+    {
+        for (Transform lMask = pPart.transform; lMask != null; lMask = lMask.parent)
+        {
+            if (!(lMask.GetComponent<Mask>() is Mask lOn && lOn.enabled)) continue;
+            Rect m = World((RectTransform)lMask, ((RectTransform)lMask).rect);
+            float x = Mathf.Max(pBox.xMin, m.xMin), y = Mathf.Max(pBox.yMin, m.yMin);
+            pBox = new Rect(x, y, Mathf.Max(0, Mathf.Min(pBox.xMax, m.xMax) - x), Mathf.Max(0, Mathf.Min(pBox.yMax, m.yMax) - y));
+        }
+        return pBox;
+    }
+
+    static string Shown(Graphic pText) => pText is Text t ? t.text : ((TMP_Text)pText).text;
+
+    static bool Cross(Rect a, Rect b) => Mathf.Min(a.xMax, b.xMax) - Mathf.Max(a.xMin, b.xMin) > 0.5f && Mathf.Min(a.yMax, b.yMax) - Mathf.Max(a.yMin, b.yMin) > 0.5f;
+
+    // La place du texte à l'écran : sa mesure (coupée à la largeur du rect s'il passe à la ligne), au coin, bord ou centre de son alignement.
+    static Rect Box(Graphic pText)
+    {
+        Rect lRect = pText.rectTransform.rect;
+        bool lWrap = !(pText is Text t) || t.horizontalOverflow == HorizontalWrapMode.Wrap;
+        float lSize = pText is Text u ? u.fontSize : ((TMP_Text)pText).fontSize;
+        string lShown = System.Text.RegularExpressions.Regex.Replace(Shown(pText), "<[^>]*>", "");
+        TextGenerationSettings lSettings = pText is Text v ? v.GetGenerationSettings(lRect.size) : new TextGenerationSettings { fontSize = (int)lSize, lineSpacing = 1, generationExtents = lRect.size };
+        float w = lShown.Split('\n').Max(l => l.Length) * 0.5f * lSize, h = new TextGenerator().GetPreferredHeight(lShown, lSettings);
+        if (lWrap) w = Mathf.Min(w, lRect.width);
+        int lAlign = pText is Text a ? (int)a.alignment : (int)((TMP_Text)pText).alignment;
+        int lColumn = pText is Text ? lAlign % 3 : (lAlign & 2) != 0 ? 1 : (lAlign & 4) != 0 ? 2 : 0;
+        int lRow = pText is Text ? lAlign / 3 : (lAlign & 0x200) != 0 ? 1 : (lAlign & 0x400) != 0 ? 2 : 0;
+        return World(pText.rectTransform, new Rect(lRect.xMin + (lRect.width - w) * lColumn / 2f, lRect.yMax - h - (lRect.height - h) * lRow / 2f, w, h));
+    }
+
+    static Rect World(RectTransform pTransform, Rect pLocal)
+    {
+        Vector3 a = pTransform.TransformPoint(pLocal.min), b = pTransform.TransformPoint(pLocal.max);
+        return new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
     }
 
     // Evlalin démarre sous son écran d'attente (DynamicScreenModule) : un toucher le cache, comme le ferait un visiteur.
