@@ -172,6 +172,7 @@ public class FicheJalrobexTest
     {
         Kiosk.Boot("Jalrobex");
         FicheRando lFiche = Open<FicheRando>("/ete/randos", "Tour des crêtes");
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("Tour des crêtes", Text(lFiche, "TitleLine/Title"));
         Assert.Equal("12,5<size=40>km</size>", Text(lFiche, "InfosRandoBloc/Colonne1/DistanceBloc/DistanceContent"));
         Assert.Equal("4h30", Text(lFiche, "InfosRandoBloc/Colonne2/TimeBloc/TimeContent"));
@@ -229,6 +230,7 @@ public class FicheJalrobexTest
         App.MenuMgr.NavigateTo("/ete/randos/circuit");
         Engine.Run(60);
         FicheCircuit lFiche = Object.FindObjectOfType<FicheCircuit>();
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("Aller-retour", Text(lFiche, "FirstLine/TypeTrajet_ImageAndTextEntry/Text"));
         Assert.Equal("trajet_aller_retour", lFiche.transform.Find("FirstLine/TypeTrajet_ImageAndTextEntry/Image").GetComponent<Image>().sprite.name);
         Assert.True(BaseApplication.GetModule(out SimulationModule lSimulation));
