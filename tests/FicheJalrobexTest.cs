@@ -62,6 +62,7 @@ public class FicheJalrobexTest
     {
         Kiosk.Boot("Jalrobex");
         FicheServiceBase lFiche = Open<FicheServiceBase>("/ete/patrimoine", "Exposition");
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("Exposition", Text(lFiche, "TitleLine/nameLine/nom"));
         Assert.Equal("Musée", Text(lFiche, "TitleLine/typeLine/type"));
         Assert.False(Active(lFiche, "TitleLine/typeLine/notation"));
