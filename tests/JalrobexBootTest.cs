@@ -20,8 +20,10 @@ public class JalrobexBootTest
         Assert.Contains("ItemName | \"Randonnées\"", lHome);
         Assert.Contains("ItemName | \"Patrimoine\"", lHome);
         Assert.Contains("ItemName | \"Tour du lac\"", Show("Home/FirstMenu/FirstMenuItem(Clone)"));
+        Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/Menu/NavigationButtons").transform);
         Show("Menu/NavigationButtons/HomeButton");
         Show("LanguageSelector/InvisibleButton");
+        Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/LanguageSelector").transform);
         lHome = Show("LanguageSelector/Languages/Button(Clone)");
         Assert.Contains("ItemName | \"Hikes\"", lHome);
         Assert.Contains("ItemName | \"Heritage\"", lHome);
