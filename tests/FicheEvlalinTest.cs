@@ -47,6 +47,7 @@ public class FicheEvlalinTest
         Assert.Equal(2, lBlocs.Find("Langues/Grid").childCount);
         Assert.False(lBlocs.Find("Equipement").gameObject.activeSelf);
         Assert.False(lBlocs.Find("Paiement").gameObject.activeSelf);
+        Kiosk.AssertReadable(lFiche);
 
         Transform lChips = Find(lFiche, "RightPart/ImagesButtons/ImagesChipParent");
         Assert.Equal(2, lChips.childCount);
