@@ -93,6 +93,7 @@ public class FicheEvlalinTest
         Assert.True(Find(lFiche, "RightPart/PauseSimulation").gameObject.activeSelf);
         Text lElevation = lFiche.GetComponentsInChildren<Text>().Single(t => t.name == "ElevationText");
         Assert.Equal("0 m", lElevation.text); // NoTerrain : altitude 0
+        Kiosk.AssertReadable(lFiche);
 
         Assert.True(Engine.Click(Find(lFiche, "RightPart/StopSimulation").gameObject));
         Assert.False(lSimulation.isPlaying);
