@@ -41,6 +41,7 @@ public class WeatherTest
         Assert.Equal("Chamonix-Mont-Blanc", Text(lPanel, "Body/Header/Title"));
         Assert.Equal(DateTime.Now.AddDays(4).ToString("dddd"), Text(lPanel, "Body/Previsions/D+4/Text"));
         Assert.Matches(@"^-?\d+°$", Text(lPanel, "Body/Previsions/D+4/Temp"));
+        AssertReadable(lPanel);
 
         Tap(GameObject.Find("EvlalinCanvas(Clone)/WeatherZone").transform);
         Transform lPopup = GameObject.Find("EvlalinCanvas(Clone)/EvlalinWeatherPopup(Clone)").transform;
@@ -48,6 +49,7 @@ public class WeatherTest
         foreach (Transform lHour in lPopup.Find("Background/NextHoursWeather"))
             Assert.Matches(@"^\d+ km/h$", Text(lHour, "Temp"));
         Assert.Matches(@"^-?\d+°$", Text(lPopup, "Background/NextDaysWeather/Day4/Temp"));
+        AssertReadable(lPopup);
         Tap(lPopup);
         Assert.Null(GameObject.Find("EvlalinCanvas(Clone)/EvlalinWeatherPopup(Clone)"));
         Assert.Empty(Engine.Errors);
