@@ -47,6 +47,7 @@ public class FicheEvlalinTest
         Assert.Equal(2, lBlocs.Find("Langues/Grid").childCount);
         Assert.False(lBlocs.Find("Equipement").gameObject.activeSelf);
         Assert.False(lBlocs.Find("Paiement").gameObject.activeSelf);
+        Kiosk.AssertReadable(lFiche);
 
         Transform lChips = Find(lFiche, "RightPart/ImagesButtons/ImagesChipParent");
         Assert.Equal(2, lChips.childCount);
@@ -92,6 +93,7 @@ public class FicheEvlalinTest
         Assert.True(Find(lFiche, "RightPart/PauseSimulation").gameObject.activeSelf);
         Text lElevation = lFiche.GetComponentsInChildren<Text>().Single(t => t.name == "ElevationText");
         Assert.Equal("0 m", lElevation.text); // NoTerrain : altitude 0
+        Kiosk.AssertReadable(lFiche);
 
         Assert.True(Engine.Click(Find(lFiche, "RightPart/StopSimulation").gameObject));
         Assert.False(lSimulation.isPlaying);
