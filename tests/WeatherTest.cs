@@ -22,6 +22,7 @@ public class WeatherTest
         Assert.Equal(new Vector2(320, 120), ((RectTransform)lWidget).sizeDelta);
         Tap(lWidget.Find("InvisibleButton"));
         Assert.Equal(((RectTransform)lWidget.Find("FullInfos")).sizeDelta, ((RectTransform)lWidget).sizeDelta);
+        Kiosk.AssertReadable(lWidget);
         Assert.Empty(Engine.Errors);
     }
 
