@@ -29,16 +29,20 @@ public class DepartementalShellTest
         Tap.On(Canvas, "Le département");
         Assert.Equal(4, Items<DrarimexMenuListItem>().Length);
         Assert.All(Items<DrarimexMenuListItem>(), i => Assert.Equal(new Vector2(288, 288), Size(i)));
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/ZoneMenu").transform);
 
         Click("MainMenu/ResizeMenuButton");
         Assert.Equal(308, Width("MainMenu"));
         Assert.All(Items<DrarimexMenuListItem>(), i => Assert.Equal(new Vector2(288, 134), Size(i)));
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/ZoneMenu").transform);
         Assert.Equal(new Rect(0.2f, 0.1f, 0.65f, 0.8f), BaseApplication.GetInstance().CameraMgr.RectView);
         Assert.True(BaseApplication.GetModule(out DynamicCompassModule lCompass));
         Assert.Equal(new Rect(308, 0, 1612, 75), lCompass.displayRect);
 
         Tap.On(Canvas, "Randonnées");
         Assert.Equal(2, GameObject.Find(Canvas + "/MainMenu/BreadcrumbZone").transform.childCount);
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/ZoneMenu").transform);
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/BreadcrumbZone").transform);
         Tap.On(Canvas, "Le département"); // le fil d'Ariane se touche
         Assert.Equal("/departement", Tap.Url);
 
@@ -104,10 +108,13 @@ public class DepartementalShellTest
         DrarimexFicheListItem[] lHikes = Items<DrarimexFicheListItem>().OrderBy(i => i.RectTr.anchoredPosition.x).ToArray();
         Assert.Equal(new[] { "Tour du lac", "Chemin de la cascade", "Montée au refuge" }, lHikes.Select(i => i.CurrentData.Name));
         Assert.All(lHikes, i => Assert.Equal(new Vector2(215, 210), Size(i)));
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/ZoneMenu").transform);
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/BreadcrumbZone").transform);
         Assert.Equal("Liste", GameObject.Find(Canvas + "/MainMenu/ZoneMenu/DrarimexFicheList(Clone)/SwitchMosaicList/Text").GetComponent<Text>().text);
 
         Click("MainMenu/ZoneMenu/DrarimexFicheList(Clone)/SwitchMosaicList");
         Assert.All(lHikes, i => Assert.Equal(new Vector2(215, 50), Size(i)));
+        Kiosk.AssertReadable(GameObject.Find(Canvas + "/MainMenu/ZoneMenu").transform);
         Assert.Equal("Mosaïque", GameObject.Find(Canvas + "/MainMenu/ZoneMenu/DrarimexFicheList(Clone)/SwitchMosaicList/Text").GetComponent<Text>().text);
 
         Tap.On(Canvas, "Tour du lac");
