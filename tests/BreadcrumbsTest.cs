@@ -51,7 +51,7 @@ public class BreadcrumbsTest
         Engine.Run(30);
         Transform lArrow = lZone.GetChild(1).Find("Arrow");
         Assert.Equal(180, lArrow.eulerAngles.z, 1);
-        Assert.Equal(0, ((RectTransform)lZone.GetChild(0)).rect.width);
+        Assert.Equal(0, ((RectTransform)lZone.GetChild(0).Find("IconBg")).rect.width); // le parent n'a plus d'icône, son nom reste lisible avant la flèche
         Assert.True(Engine.Click(lArrow.gameObject));
         Engine.Run(60);
         Assert.Equal("/departement", Tap.Url);
