@@ -46,6 +46,7 @@ public class FicheDepartementalTest
     {
         DrarimexFicheService lFiche = Open<DrarimexFicheService>("/departement/loisirs/maison_lac");
         Assert.Equal("Maison du lac", Text(lFiche, "Title"));
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("Base de loisirs", Text(lFiche, "Type"));
         Assert.Equal("74000 Lacville", Text(lFiche, "AdressLine/Text"));
         Assert.Equal(new[] { true, true, true }, new[] { "Description", "Services", "Goto" }.Select(t => Find(lFiche, "Tabs/Buttons/" + t + "Button").gameObject.activeSelf)); // Goto : IsochroneModule et JourneyModule
@@ -63,6 +64,7 @@ public class FicheDepartementalTest
         Assert.True(Engine.Click(Find(lFiche, "Tabs/Buttons/ServicesButton").gameObject));
         Engine.Run(20);
         Assert.Equal(1, Find(lFiche, "Tabs/ServicesTab").GetComponent<CanvasGroup>().alpha);
+        Kiosk.AssertReadable(lFiche);
         RectTransform lServices = (RectTransform)Find(lFiche, "Tabs/ServicesTab/Viewport/VerticalLayout/Services");
         Assert.Equal(new[] { "Wifi", "Parking", "Location de vélos" }, lServices.GetComponentsInChildren<Text>().Select(t => t.text));
         Assert.Equal(new[] { new Vector2(0, 0), new Vector2(245, 0), new Vector2(490, 0) }, lServices.Cast<RectTransform>().Select(r => r.anchoredPosition));
@@ -92,6 +94,7 @@ public class FicheDepartementalTest
         Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
         Engine.Run(30);
         Assert.Equal(new Vector2(290, 270), lGrid.sizeDelta);
+        Kiosk.AssertReadable(lFiche); // la fiche dans le menu réduit
         Assert.Equal(new Vector2(90, 60), lSecond.sizeDelta);
         Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
         Engine.Run(30);

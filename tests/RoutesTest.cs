@@ -76,6 +76,7 @@ public class RoutesTest
         // La Maison du lac est à 1,7 km du kiosque : 21 min à pied (5 km/h), 7 min à vélo (15 km/h), 3 min en voiture (40 km/h)
         DrarimexFicheService lFiche = OpenGoto<DrarimexFicheService>("/departement/loisirs/maison_lac");
         Assert.Equal(1, lFiche.transform.Find("Tabs/GotoTab").GetComponent<CanvasGroup>().alpha);
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("12 route du Lac\n74000 Lacville", Goto(lFiche).Find("Adresse/AddressText").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(new[] { "A moins de 25min", "A moins de 10min", "A moins de 5min", "A moins de 5km" }, new[] { "Walk", "Cycle", "Car", "Distance" }.Select(m => Value(lFiche, m)));
 
