@@ -123,6 +123,7 @@ public class FicheDepartementalTest
     {
         DrarimexFicheRando lFiche = Open<DrarimexFicheRando>("/departement/randonnees/tour_lac");
         Assert.Equal("Tour du lac", Text(lFiche, "Title"));
+        Kiosk.AssertReadable(lFiche);
         Assert.True(Find(lFiche, "Tabs/Buttons/DescriptionButton").gameObject.activeSelf);
         Assert.True(Find(lFiche, "Tabs/Buttons/GotoButton").gameObject.activeSelf);
 

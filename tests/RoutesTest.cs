@@ -151,6 +151,7 @@ public class RoutesTest
             Forget("domaine_aiguilles_" + lMode + ".json");
         Kiosk.Boot("Departemental");
         DrarimexFicheRando lFiche = OpenGoto<DrarimexFicheRando>("/departement/randonnees/tour_lac");
+        Kiosk.AssertReadable(lFiche);
         Assert.Equal("A plus de 1h15 à pied", Value(lFiche, "Walk")); // un tracé n'a pas de zone
         Tap(Goto(lFiche).Find("Distances/Walk"));
         GPSCoords lEnd = Journey(lFiche, "walk").Direction.DirectionPath_Lambert93.Last();
