@@ -19,6 +19,7 @@ public class JalrobexBootTest
         string lHome = Engine.Dump();
         Assert.Contains("ItemName | \"Randonnées\"", lHome);
         Assert.Contains("ItemName | \"Patrimoine\"", lHome);
+        Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/Home").transform);
         Assert.Contains("ItemName | \"Tour du lac\"", Show("Home/FirstMenu/FirstMenuItem(Clone)"));
         Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/Menu/NavigationButtons").transform);
         Show("Menu/NavigationButtons/HomeButton");
