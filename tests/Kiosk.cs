@@ -66,8 +66,8 @@ public static class Kiosk
             RectTransform lParent = lText.transform.parent as RectTransform ?? lText.rectTransform;
             Rect lBloc = World(lParent, lParent.rect);
             lFound.AddRange(lTexts.Skip(i + 1).Where(t => Cross(lBox, t.Box)).Select(t => Shown(lText) + " " + lBox + " on " + Shown(t.Text) + " " + t.Box));
-            lFound.AddRange(lIcons.Where(c => !lText.transform.IsChildOf(c.Icon.transform) && Cross(lBox, c.Box) && !(c.Box.xMin <= lBloc.xMin + 0.5f
-                && c.Box.yMin <= lBloc.yMin + 0.5f && c.Box.xMax >= lBloc.xMax - 0.5f && c.Box.yMax >= lBloc.yMax - 0.5f)).Select(c => Shown(lText) + " " + lBox + " under " + c.Icon.name + " " + c.Box));
+            lFound.AddRange(lIcons.Where(c => !lText.transform.IsChildOf(c.Icon.transform) && Cross(lBox, c.Box) && !Covers(c.Box, lBloc))
+                .Select(c => Shown(lText) + " " + lBox + " under " + c.Icon.name + " " + c.Box));
         }
         Assert.True(lFound.Count == 0, string.Join("\n", lFound));
     }
@@ -87,21 +87,25 @@ public static class Kiosk
 
     static string Shown(Graphic pText) => pText is Text t ? t.text : ((TMP_Text)pText).text;
 
+    static bool Covers(Rect a, Rect b) => a.xMin <= b.xMin + 0.5f && a.yMin <= b.yMin + 0.5f && a.xMax >= b.xMax - 0.5f && a.yMax >= b.yMax - 0.5f;
+
     static bool Cross(Rect a, Rect b) => Mathf.Min(a.xMax, b.xMax) - Mathf.Max(a.xMin, b.xMin) > 0.5f && Mathf.Min(a.yMax, b.yMax) - Mathf.Max(a.yMin, b.yMin) > 0.5f;
 
     // La place du texte à l'écran : sa mesure (coupée à la largeur du rect s'il passe à la ligne), au coin, bord ou centre de son alignement.
     static Rect Box(Graphic pText)
     {
         Rect lRect = pText.rectTransform.rect;
-        bool lWrap = !(pText is Text t) || t.horizontalOverflow == HorizontalWrapMode.Wrap;
-        float lSize = pText is Text u ? u.fontSize : ((TMP_Text)pText).fontSize;
+        Text lText = pText as Text;
+        TMP_Text lPro = pText as TMP_Text;
+        bool lWrap = lText == null || lText.horizontalOverflow == HorizontalWrapMode.Wrap;
+        float lSize = lText != null ? lText.fontSize : lPro.fontSize;
         string lShown = System.Text.RegularExpressions.Regex.Replace(Shown(pText), "<[^>]*>", "");
-        TextGenerationSettings lSettings = pText is Text v ? v.GetGenerationSettings(lRect.size) : new TextGenerationSettings { fontSize = (int)lSize, lineSpacing = 1, generationExtents = lRect.size };
+        TextGenerationSettings lSettings = lText != null ? lText.GetGenerationSettings(lRect.size) : new TextGenerationSettings { fontSize = (int)lSize, lineSpacing = 1, generationExtents = lRect.size };
         float w = lShown.Split('\n').Max(l => l.Length) * 0.5f * lSize, h = new TextGenerator().GetPreferredHeight(lShown, lSettings);
         if (lWrap) w = Mathf.Min(w, lRect.width);
-        int lAlign = pText is Text a ? (int)a.alignment : (int)((TMP_Text)pText).alignment;
-        int lColumn = pText is Text ? lAlign % 3 : (lAlign & 2) != 0 ? 1 : (lAlign & 4) != 0 ? 2 : 0;
-        int lRow = pText is Text ? lAlign / 3 : (lAlign & 0x200) != 0 ? 1 : (lAlign & 0x400) != 0 ? 2 : 0;
+        int lAlign = lText != null ? (int)lText.alignment : (int)lPro.alignment;
+        int lColumn = lText != null ? lAlign % 3 : (lAlign & 2) != 0 ? 1 : (lAlign & 4) != 0 ? 2 : 0;
+        int lRow = lText != null ? lAlign / 3 : (lAlign & 0x200) != 0 ? 1 : (lAlign & 0x400) != 0 ? 2 : 0;
         return World(pText.rectTransform, new Rect(lRect.xMin + (lRect.width - w) * lColumn / 2f, lRect.yMax - h - (lRect.height - h) * lRow / 2f, w, h));
     }
 
