@@ -78,6 +78,27 @@ public class DepartementalShellTest
         Assert.Empty(Engine.Errors);
     }
 
+    // Plus d'entrées que le menu réduit n'en montre : la liste défile sous le doigt, vue à sa place seulement, jusqu'à la dernière
+    [Fact]
+    public void LongListScrollsToItsLastEntry()
+    {
+        Kiosk.Boot("Departemental");
+        DataNode lDepartement = DataManager.GetInstance().GetNode("departement");
+        lDepartement.Children.AddRange(lDepartement.Children.ToList());
+        Tap.On(Canvas, "Le département");
+        Click("MainMenu/ResizeMenuButton");
+        Transform lContent = Object.FindObjectOfType<DrarimexMenuList>().transform.Find("Viewport/Content");
+        Rect lList = Kiosk.Seen(lContent.parent);
+        DrarimexMenuListItem lLast = Items<DrarimexMenuListItem>().Last();
+        Assert.False(Engine.Click(lLast.gameObject)); // sous l'écran
+        Tap.Drag(new Vector2(lList.center.x, lList.yMin + 50), new Vector2(lList.center.x, lList.yMin + 650));
+        Assert.True(Kiosk.Seen(lContent).yMax <= lList.yMax);
+        Assert.True(Engine.Click(lLast.gameObject));
+        Engine.Run(60);
+        Assert.Equal("/departement/patrimoine", Tap.Url);
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void TilesShowTheirIconAndFichesTheirFirstPicture()
     {

@@ -41,6 +41,14 @@ public class FicheDepartementalTest
         return Object.FindObjectOfType<DrarimexQRPopup>();
     }
 
+    // Un doigt glissé de bas en haut sur l'onglet Description ; la place de l'onglet à l'écran
+    static Rect DragUp(Component pFiche)
+    {
+        Rect lTab = Kiosk.Seen(Find(pFiche, "Tabs/DescriptionTab"));
+        global::Tap.Drag(new Vector2(lTab.center.x, lTab.yMin + 100), new Vector2(lTab.center.x, lTab.yMin + 600));
+        return lTab;
+    }
+
     [Fact]
     public void ServiceSheetShowsDescriptionAndServices()
     {
@@ -96,6 +104,10 @@ public class FicheDepartementalTest
         Assert.Equal(new Vector2(290, 270), lGrid.sizeDelta);
         Kiosk.AssertReadable(lFiche); // la fiche dans le menu réduit
         Assert.Equal(new Vector2(90, 60), lSecond.sizeDelta);
+        RectTransform lLast = (RectTransform)Find(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/SecondInfos");
+        Assert.True(Kiosk.Seen(lLast).height < lLast.rect.height); // sous l'écran, jusqu'à ce qu'un doigt fasse défiler la description
+        DragUp(lFiche);
+        Assert.Equal(lLast.rect.height, Kiosk.Seen(lLast).height);
         Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
         Engine.Run(30);
         Assert.Equal(new Vector2(470, 270), lGrid.sizeDelta);
@@ -147,6 +159,13 @@ public class FicheDepartementalTest
         Assert.Equal("x2", lSpeed.text);
         Assert.True(Engine.Click(Find(lFiche, "ElevationProfil/ButtonZone/Deco/Stop").gameObject));
         Assert.False(lSimulation.isPlaying);
+
+        // Menu réduit : la description dépasse l'onglet ; un doigt la fait défiler, coupée à l'onglet, jusqu'au bouton PDF
+        Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
+        Engine.Run(60);
+        Rect lTab = DragUp(lFiche);
+        Assert.True(Kiosk.Seen(Find(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent")).yMax <= lTab.yMax); // vue dans l'onglet seulement
+        Assert.NotNull(Tap(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/InfosLine/DownloadButtons/PDFButton"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -62,8 +62,10 @@ public class FicheEvlalinTest
         Transform lMask = Find(lFiche, "RightPart/Mask");
         Kiosk.Tap(Find(lFiche, "RightPart/ImagesButtons/NextButton"));
         Assert.Equal("lac", lMask.GetChild(1).GetComponent<RawImage>().texture.name);
+        Kiosk.AssertOnTop(Find(lFiche, "BgLeft/Icon_Web/QRCode")); // sur son fond, l'image du diaporama coupée à son cadre
         Kiosk.Tap(Find(lFiche, "RightPart/ImagesButtons/PreviousButton"));
         Assert.Equal("chapelle", lMask.GetChild(1).GetComponent<RawImage>().texture.name);
+        Kiosk.AssertOnTop(Find(lFiche, "BgLeft/Icon_Web/QRCode"));
 
         Back();
         Assert.Null(Object.FindObjectOfType<EvlalinSimpleFiche>());
@@ -94,6 +96,8 @@ public class FicheEvlalinTest
         Text lElevation = lFiche.GetComponentsInChildren<Text>().Single(t => t.name == "ElevationText");
         Assert.Equal("0 m", lElevation.text); // NoTerrain : altitude 0
         Kiosk.AssertReadable(lFiche);
+        Kiosk.AssertOnTop(Find(lFiche, lInfos + "PDF/QRCode")); // peints sur leur fond
+        Kiosk.AssertOnTop(Find(lFiche, lInfos + "GPX/QRCode"));
 
         Assert.True(Engine.Click(Find(lFiche, "RightPart/StopSimulation").gameObject));
         Assert.False(lSimulation.isPlaying);

@@ -23,9 +23,15 @@ public class JalrobexBootTest
         Assert.Contains("ItemName | \"Tour du lac\"", Show("Home/FirstMenu/FirstMenuItem(Clone)"));
         Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/Menu/NavigationButtons").transform);
         Show("Menu/NavigationButtons/HomeButton");
+        Assert.True(Engine.RunUntil(() => BaseApplication.GetInstance().CameraMgr.Mode == CamMode.Basic, 2000)); // la caméra revenue à l'accueil
+        Transform lSelector = GameObject.Find("JalrobexCanvas(Clone)/LanguageSelector").transform;
+        Kiosk.AssertOnTop(lSelector.Find("Languages/Button/Language")); // fermé : FR seul vu, EN coupé
+        Assert.Equal(0, Kiosk.Seen(lSelector.Find("Languages/Button(Clone)")).width);
         Show("LanguageSelector/InvisibleButton");
-        Kiosk.AssertReadable(GameObject.Find("JalrobexCanvas(Clone)/LanguageSelector").transform);
+        Kiosk.AssertReadable(lSelector);
+        Kiosk.AssertOnTop(lSelector.Find("Languages/Button(Clone)/Language"));
         lHome = Show("LanguageSelector/Languages/Button(Clone)");
+        Assert.Equal(0, Kiosk.Seen(lSelector.Find("Languages/Button")).width); // EN choisi : FR coupé à son tour
         Assert.Contains("ItemName | \"Hikes\"", lHome);
         Assert.Contains("ItemName | \"Heritage\"", lHome);
         Assert.Contains("Summer | \"SUMMER\"", lHome);

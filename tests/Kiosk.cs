@@ -76,13 +76,36 @@ public static class Kiosk
     static Rect Seen(Component pPart, Rect pBox)
     {
         for (Transform lMask = pPart.transform; lMask != null; lMask = lMask.parent)
-        {
-            if (!(lMask.GetComponent<Mask>() is Mask lOn && lOn.enabled)) continue;
-            Rect m = World((RectTransform)lMask, ((RectTransform)lMask).rect);
-            float x = Mathf.Max(pBox.xMin, m.xMin), y = Mathf.Max(pBox.yMin, m.yMin);
-            pBox = new Rect(x, y, Mathf.Max(0, Mathf.Min(pBox.xMax, m.xMax) - x), Mathf.Max(0, Mathf.Min(pBox.yMax, m.yMax) - y));
-        }
+            if (lMask.GetComponent<Mask>() is Mask lOn && lOn.enabled)
+                pBox = Cut(pBox, World((RectTransform)lMask, ((RectTransform)lMask).rect));
         return pBox;
+    }
+
+    static Rect Cut(Rect a, Rect m)
+    {
+        float x = Mathf.Max(a.xMin, m.xMin), y = Mathf.Max(a.yMin, m.yMin);
+        return new Rect(x, y, Mathf.Max(0, Mathf.Min(a.xMax, m.xMax) - x), Mathf.Max(0, Mathf.Min(a.yMax, m.yMax) - y));
+    }
+
+    // Ce qu'un visiteur voit d'un objet de l'écran : la part que laissent ses masques, dans l'écran
+    public static Rect Seen(Component pPart)
+    {
+        RectTransform lRect = (RectTransform)pPart.transform;
+        return Seen(pPart, Cut(World(lRect, lRect.rect), new Rect(0, 0, Screen.width, Screen.height)));
+    }
+
+    // Un objet vu, qu'aucune image visible peinte après lui (hors de ses enfants) ne couvre, même en partie
+    public static void AssertOnTop(Component pPart)
+    {
+        Rect lSeen = Seen(pPart);
+        Transform lRoot = pPart.transform;
+        while (lRoot.parent != null) lRoot = lRoot.parent;
+        Transform[] lOrder = lRoot.GetComponentsInChildren<Transform>();
+        var lOver = lOrder.Skip(System.Array.IndexOf(lOrder, pPart.transform) + 1).Where(t => !t.IsChildOf(pPart.transform))
+            .SelectMany(t => t.GetComponents<Graphic>()).Where(g => (g is Image || g is RawImage) && g.enabled && g.color.a > 0
+                && !(g.GetComponent<Mask>() is Mask m && m.enabled && !m.showMaskGraphic) && Cross(Seen(g), lSeen))
+            .Select(g => g.name + " " + Seen(g)).ToList();
+        Assert.True(lSeen.width > 0 && lSeen.height > 0 && lOver.Count == 0, pPart.name + " " + lSeen + " under " + string.Join(", ", lOver));
     }
 
     static string Shown(Graphic pText) => pText is Text t ? t.text : ((TMP_Text)pText).text;
