@@ -69,6 +69,20 @@ public class FicheEvlalinTest
 
         Back();
         Assert.Null(Object.FindObjectOfType<EvlalinSimpleFiche>());
+
+        // Plus fournie, la fiche défile : ses blocs à part l'un de l'autre, le dernier amené au doigt dans le cadre
+        SimpleJSON.JSONNode lContent = DataManager.GetInstance().GetNode("office").ContentNode;
+        lContent["description"] = string.Join(" ", Enumerable.Repeat("Accueil, informations et billetterie pour le lac, la montagne et leurs sentiers.", 10));
+        lContent["equipment"] = SimpleJSON.JSON.Parse("[\"Parking\",\"Toilettes\",\"Accès handicapé\",\"Consigne\"]");
+        lContent["payment"] = SimpleJSON.JSON.Parse("[\"Carte bancaire\",\"Espèces\",\"Chèques vacances\"]");
+        Tap("Office de tourisme");
+        lFiche = Object.FindObjectOfType<EvlalinSimpleFiche>();
+        Kiosk.AssertReadable(lFiche);
+        Transform lLast = Find(lFiche, "RightPart/ScrollInfos/VerticalGroup/Ouvertures");
+        Assert.Equal(0, Kiosk.Seen(lLast).height);
+        Rect lArea = Kiosk.Seen(Find(lFiche, "RightPart/ScrollInfos"));
+        global::Tap.Drag(new Vector2(lArea.center.x, lArea.yMin + 30), new Vector2(lArea.center.x, lArea.yMin + 600));
+        Assert.Equal(((RectTransform)lLast).rect.height, Kiosk.Seen(lLast).height, 1);
         Assert.Empty(Engine.Errors);
     }
 

@@ -46,6 +46,7 @@ public class JalrobexListsTest
         int[] lOrder = new[] { "\"Jusqu'à 2h\"", "\"1h30\"", "\"Entre 2h et 4h\"", "\"3h\"", "\"Plusieurs jours\"", "\"2 jours\"" }.Select(s => lList.IndexOf(s)).ToArray();
         Assert.True(lOrder.All(i => i > 0) && lOrder.SequenceEqual(lOrder.OrderBy(i => i)), lList);
         Assert.DoesNotContain("4h et plus", lList);
+        Kiosk.AssertDrawnOn(GameObject.Find(Canvas).GetComponentsInChildren<Text>().Where(t => t.transform.parent.name == "Separator(Clone)" && t.text != "").ToArray());
 
         Tap.On(Canvas, "Boucles");
         RectTransform lZone = (RectTransform)GameObject.Find(Canvas).GetComponentInChildren<SimpleBreadcrumb>().transform.parent;

@@ -1,4 +1,5 @@
 // Gabarit Jalrobex, menu latéral : Start, onglets (dont l'onglet collant), en-tête, saison, partenaires, masquage, redirections.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -23,6 +24,7 @@ public class JalrobexShellTest
         Kiosk.Boot("Jalrobex");
         Click("Home/Start");
         Assert.Equal("/ete/randos", Tap.Url);
+        Kiosk.AssertDrawnOn(GameObject.Find(Canvas).GetComponentsInChildren<Button>().Where(b => b.name == "TabButton").Select(b => b.GetComponentInChildren<Text>()).ToArray());
         Tap.On(Canvas, "Tour des crêtes");
         Tap.On(Canvas, "Patrimoine");
         Assert.Equal("/ete/patrimoine", Tap.Url);

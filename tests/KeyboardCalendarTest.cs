@@ -30,6 +30,7 @@ public class KeyboardCalendarTest
     {
         InputField lField = Keyboard();
         Assert.True(FakeKeyboard.Instance.gameObject.activeSelf);
+        Kiosk.AssertDrawnOn(FakeKeyboard.Instance.GetComponentsInChildren<Text>());
         Assert.True(Key("A") && Key("TouchShift") && Key("B") && Key("Space") && Key("TouchEnter"));
         Assert.Equal("Ab ", lField.text);
         Assert.Equal("b", FakeKeyboard.Instance.transform.Find("B/Text").GetComponent<Text>().text);

@@ -72,6 +72,14 @@ public static class Kiosk
         Assert.True(lFound.Count == 0, string.Join("\n", lFound));
     }
 
+    // Des libellés peints sur ce qu'ils nomment : chaque texte, mesuré, tient dans le rect de son parent (case, touche, bouton, pastille)
+    public static void AssertDrawnOn(params Component[] pLabels)
+    {
+        var lOff = pLabels.Select(l => l.GetComponent<Text>()).Where(t => !Covers(World((RectTransform)t.transform.parent, ((RectTransform)t.transform.parent).rect), Box(t)))
+            .Select(t => t.text + " " + Box(t) + " off " + t.transform.parent.name).ToList();
+        Assert.True(lOff.Count == 0, string.Join("\n", lOff));
+    }
+
     // La part d'un rect que laissent voir les masques au-dessus de lui
     static Rect Seen(Component pPart, Rect pBox)
     {
@@ -115,7 +123,7 @@ public static class Kiosk
     static bool Cross(Rect a, Rect b) => Mathf.Min(a.xMax, b.xMax) - Mathf.Max(a.xMin, b.xMin) > 0.5f && Mathf.Min(a.yMax, b.yMax) - Mathf.Max(a.yMin, b.yMin) > 0.5f;
 
     // La place du texte à l'écran : sa mesure (coupée à la largeur du rect s'il passe à la ligne), au coin, bord ou centre de son alignement.
-    static Rect Box(Graphic pText)
+    public static Rect Box(Graphic pText)
     {
         Rect lRect = pText.rectTransform.rect;
         Text lText = pText as Text;

@@ -63,6 +63,7 @@ public class MobilityTest
     {
         Tap(pForm.Find("Arrivee"), 2);
         Assert.True(FakeKeyboard.Instance.gameObject.activeSelf);
+        Kiosk.AssertDrawnOn(FakeKeyboard.Instance.GetComponentsInChildren<Text>());
         foreach (string lKey in new[] { "G", "A", "R" })
             Assert.True(Engine.Click(FakeKeyboard.Instance.transform.Find(lKey).gameObject));
         Transform lResults = pForm.Find("Arrivee/Results");
@@ -107,11 +108,12 @@ public class MobilityTest
         Assert.Equal(pOption, Text(pDropdown, "Label"));
     }
 
-    // Au calendrier (lundi en tête) : mois suivant, 21e case, Valider ; le jour choisi
+    // Au calendrier (lundi en tête) : mois suivant, un tap sur le nombre de la 21e case, là où il est peint, Valider ; le jour choisi
     static DateTime PickDay(Transform pCalendar)
     {
         Tap(pCalendar.Find("MonthAndYearSelector/Next"), 2);
-        Tap(pCalendar.Find("DaysGrid").GetChild(20), 2);
+        Assert.True(Engine.Click(Kiosk.Box(pCalendar.Find("DaysGrid").GetChild(20).GetComponentInChildren<Text>()).center));
+        Engine.Run(2);
         Tap(pCalendar.Find("Validate"), 60);
         DateTime lFirst = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(1);
         return lFirst.AddDays(20 - ((int)lFirst.DayOfWeek + 6) % 7);
@@ -180,12 +182,14 @@ public class MobilityTest
         Assert.Equal("1", Text(lLine, "LineBackground/Text"));
         Assert.Equal(new Color(227 / 255f, 5 / 255f, 27 / 255f), lLine.Find("LineBackground").GetComponent<Image>().color);
         Assert.Equal(70, ((RectTransform)lLine).rect.height);
+        Kiosk.AssertDrawnOn(lLine.Find("LineBackground/Text"));
         Tap(lLine.Find("FakeButton"));
         Assert.Equal(70 + 2 * 55 + 5, ((RectTransform)lLine).rect.height);
         Tap(lLine.Find("Directions").Cast<Transform>().First(d => d.GetComponentInChildren<Text>().text == "Direction Lac"), 90);
 
         Transform lFiche = Find(cZone + "Jalrobex_NetworkMenu(Clone)/Scroll View/Viewport/FicheDirection(Clone)");
         Assert.Equal(new[] { "1", "Ligne 1", "Direction Lac" }, new[] { "FirstLine/LineBackground/Text", "FirstLine/LineName", "FirstLine/Direction" }.Select(p => Text(lFiche, p)));
+        Kiosk.AssertDrawnOn(lFiche.Find("FirstLine/LineBackground/Text"));
         Assert.Equal(new[] { "Gare", "Mairie", "Chapelle", "Lac" }, lFiche.Find("Scroll View/Viewport/Content").Cast<Transform>().Select(s => s.GetComponentInChildren<Text>().text));
         Assert.Equal(4, GameObject.Find("StopPointModule").transform.Cast<Transform>().Count(s => s.name == "StopPoint(Clone)" && s.gameObject.activeSelf));
         Assert.Equal(new[] { "Gare", "Mairie", "Chapelle", "Lac" }, GameObject.Find("JalrobexCanvas(Clone)").GetComponentsInChildren<StopPointPopup>().Select(p => p.GetComponentInChildren<Text>().text).Reverse());
@@ -224,6 +228,13 @@ public class MobilityTest
         Assert.Equal(16, lRows.Length);
         Assert.Equal("<b>8h</b>\t\t05\t35", lRows[2]);
         Assert.All(lRows, r => Assert.Matches(@"^<b>\d+h</b>\t\t05(\t35)?$", r));
+        Kiosk.AssertDrawnOn(lTimes.Find("Date/Text"));
+        // La grille s'ouvre sur 6h ; un doigt glissé vers le haut amène 21h dans le cadre
+        Transform lContent = lTimes.Find("Viewport/Content");
+        Assert.Equal((40f, 0f), (Kiosk.Seen(lContent.GetChild(0)).height, Kiosk.Seen(lContent.GetChild(15)).height));
+        Rect lView = Kiosk.Seen(lTimes.Find("Viewport"));
+        global::Tap.Drag(new Vector2(lView.center.x, lView.yMin + 30), new Vector2(lView.center.x, lView.yMin + 330));
+        Assert.Equal((0f, 40f), (Kiosk.Seen(lContent.GetChild(0)).height, Kiosk.Seen(lContent.GetChild(15)).height));
 
         // Un autre jour pris au calendrier : ses horaires sont demandés
         Tap(lTimes.Find("Date"), 5);
@@ -316,6 +327,7 @@ public class MobilityTest
         Color lSelected = new Color(0.95f, 0.95f, 0.95f);
         Assert.True(lBus.gameObject.activeSelf && !lBike.gameObject.activeSelf);
         Assert.Equal(lSelected, lBus.Find("FirstInfoBUS").GetComponent<Image>().color);
+        Kiosk.AssertDrawnOn(lBus.Find("FirstInfoBUS/LineInfos/Itinerary_LineInfo(Clone)/LineColor/Text"));
 
         Tap(lPage.Find("ModesLine/BIKE"), 10);
         Assert.True(lBike.gameObject.activeSelf && !lBus.gameObject.activeSelf && !lWalk.gameObject.activeSelf);
@@ -338,6 +350,7 @@ public class MobilityTest
         Assert.Equal(new[] { "ItineraryStep(Clone)", "ItineraryStep(Clone)", "ItineraryStep(Clone)", "ItineraryFinalStep(Clone)" }, lSteps.Select(s => s.name));
         Assert.Matches(@"^Marche \d+m$", Text(lSteps[0], "InfosTransport/Walk/Text"));
         Assert.Equal(new[] { "Arrêt Mairie", "1", "Lac - Gare", "Gare" }, new[] { "StartPoint", "InfosTransport/Bus/Number/Text", "InfosTransport/Bus/Name", "InfosTransport/Bus/Direction" }.Select(p => Text(lSteps[1], p)));
+        Kiosk.AssertDrawnOn(lSteps[1].Find("InfosTransport/Bus/Number/Text"));
         Assert.Equal("Arrêt Gare", Text(lSteps[2], "StartPoint"));
         Assert.Equal(new[] { Text(lBus, "FirstInfoBUS/Time").Substring(8), "Gare" }, new[] { Text(lSteps[3], "Hour"), Text(lSteps[3], "StartPoint") });
 
@@ -366,6 +379,7 @@ public class MobilityTest
     {
         Kiosk.Boot("Jalrobex");
         Transform lForm = Form();
+        Kiosk.AssertDrawnOn(new[] { "Modes/BUS/Label", "Modes/BIKE/Label", "Modes/WALK/Label", "Itinerary/Text", "Date/FakeButton/FullDate/Label" }.Select(lForm.Find).ToArray());
         Assert.Empty(Requests(() => Tap(lForm.Find("Itinerary"), 5)));
         Assert.Equal(new[] { "fail" }, Engine.Errors);
 
