@@ -88,10 +88,9 @@ public class DepartementalShellTest
         Tap.On(Canvas, "Le département");
         Click("MainMenu/ResizeMenuButton");
         Transform lContent = Object.FindObjectOfType<DrarimexMenuList>().transform.Find("Viewport/Content");
-        Rect lList = Kiosk.Seen(lContent.parent);
         DrarimexMenuListItem lLast = Items<DrarimexMenuListItem>().Last();
         Assert.False(Engine.Click(lLast.gameObject)); // sous l'écran
-        Tap.Drag(new Vector2(lList.center.x, lList.yMin + 50), new Vector2(lList.center.x, lList.yMin + 650));
+        Rect lList = Tap.DragUp(lContent.parent, 50, 650);
         Assert.True(Kiosk.Seen(lContent).yMax <= lList.yMax);
         Assert.True(Engine.Click(lLast.gameObject));
         Engine.Run(60);

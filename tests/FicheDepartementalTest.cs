@@ -41,14 +41,6 @@ public class FicheDepartementalTest
         return Object.FindObjectOfType<DrarimexQRPopup>();
     }
 
-    // Un doigt glissé de bas en haut sur l'onglet Description ; la place de l'onglet à l'écran
-    static Rect DragUp(Component pFiche)
-    {
-        Rect lTab = Kiosk.Seen(Find(pFiche, "Tabs/DescriptionTab"));
-        global::Tap.Drag(new Vector2(lTab.center.x, lTab.yMin + 100), new Vector2(lTab.center.x, lTab.yMin + 600));
-        return lTab;
-    }
-
     [Fact]
     public void ServiceSheetShowsDescriptionAndServices()
     {
@@ -106,7 +98,7 @@ public class FicheDepartementalTest
         Assert.Equal(new Vector2(90, 60), lSecond.sizeDelta);
         RectTransform lLast = (RectTransform)Find(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/SecondInfos");
         Assert.True(Kiosk.Seen(lLast).height < lLast.rect.height); // sous l'écran, jusqu'à ce qu'un doigt fasse défiler la description
-        DragUp(lFiche);
+        global::Tap.DragUp(Find(lFiche, "Tabs/DescriptionTab"), 100, 600);
         Assert.Equal(lLast.rect.height, Kiosk.Seen(lLast).height);
         Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
         Engine.Run(30);
@@ -163,7 +155,7 @@ public class FicheDepartementalTest
         // Menu réduit : la description dépasse l'onglet ; un doigt la fait défiler, coupée à l'onglet, jusqu'au bouton PDF
         Assert.True(Engine.Click(GameObject.Find("DepartementalMenu(Clone)/MainMenu/ResizeMenuButton")));
         Engine.Run(60);
-        Rect lTab = DragUp(lFiche);
+        Rect lTab = global::Tap.DragUp(Find(lFiche, "Tabs/DescriptionTab"), 100, 600);
         Assert.True(Kiosk.Seen(Find(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent")).yMax <= lTab.yMax); // vue dans l'onglet seulement
         Assert.NotNull(Tap(lFiche, "Tabs/DescriptionTab/Viewport/DescriptionTabContent/InfosLine/DownloadButtons/PDFButton"));
         Assert.Empty(Engine.Errors);

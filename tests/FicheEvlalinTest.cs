@@ -80,8 +80,7 @@ public class FicheEvlalinTest
         Kiosk.AssertReadable(lFiche);
         Transform lLast = Find(lFiche, "RightPart/ScrollInfos/VerticalGroup/Ouvertures");
         Assert.Equal(0, Kiosk.Seen(lLast).height);
-        Rect lArea = Kiosk.Seen(Find(lFiche, "RightPart/ScrollInfos"));
-        global::Tap.Drag(new Vector2(lArea.center.x, lArea.yMin + 30), new Vector2(lArea.center.x, lArea.yMin + 600));
+        global::Tap.DragUp(Find(lFiche, "RightPart/ScrollInfos"), 30, 600);
         Assert.Equal(((RectTransform)lLast).rect.height, Kiosk.Seen(lLast).height, 1);
         Assert.Empty(Engine.Errors);
     }

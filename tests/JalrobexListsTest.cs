@@ -28,6 +28,14 @@ public static class Tap
         Engine.Run(40);
     }
 
+    // Un doigt glissé vers le haut au milieu de ce qu'on voit d'une partie, de pFrom à pTo pixels au-dessus de son bas ; ce qu'on en voyait.
+    public static Rect DragUp(Component pPart, float pFrom, float pTo)
+    {
+        Rect lSeen = Kiosk.Seen(pPart);
+        Drag(new Vector2(lSeen.center.x, lSeen.yMin + pFrom), new Vector2(lSeen.center.x, lSeen.yMin + pTo));
+        return lSeen;
+    }
+
     public static string Url => BaseApplication.GetInstance().MenuMgr.CurrentUrl;
 }
 

@@ -75,8 +75,8 @@ public static class Kiosk
     // Des libellés peints sur ce qu'ils nomment : chaque texte, mesuré, tient dans le rect de son parent (case, touche, bouton, pastille)
     public static void AssertDrawnOn(params Component[] pLabels)
     {
-        var lOff = pLabels.Select(l => l.GetComponent<Text>()).Where(t => !Covers(World((RectTransform)t.transform.parent, ((RectTransform)t.transform.parent).rect), Box(t)))
-            .Select(t => t.text + " " + Box(t) + " off " + t.transform.parent.name).ToList();
+        var lOff = pLabels.Select(l => (Text: l.GetComponent<Text>(), Parent: (RectTransform)l.transform.parent)).Select(t => (t.Text, t.Parent, Box: Box(t.Text)))
+            .Where(t => !Covers(World(t.Parent, t.Parent.rect), t.Box)).Select(t => t.Text.text + " " + t.Box + " off " + t.Parent.name).ToList();
         Assert.True(lOff.Count == 0, string.Join("\n", lOff));
     }
 

@@ -232,8 +232,7 @@ public class MobilityTest
         // La grille s'ouvre sur 6h ; un doigt glissé vers le haut amène 21h dans le cadre
         Transform lContent = lTimes.Find("Viewport/Content");
         Assert.Equal((40f, 0f), (Kiosk.Seen(lContent.GetChild(0)).height, Kiosk.Seen(lContent.GetChild(15)).height));
-        Rect lView = Kiosk.Seen(lTimes.Find("Viewport"));
-        global::Tap.Drag(new Vector2(lView.center.x, lView.yMin + 30), new Vector2(lView.center.x, lView.yMin + 330));
+        global::Tap.DragUp(lTimes.Find("Viewport"), 30, 330);
         Assert.Equal((0f, 40f), (Kiosk.Seen(lContent.GetChild(0)).height, Kiosk.Seen(lContent.GetChild(15)).height));
 
         // Un autre jour pris au calendrier : ses horaires sont demandés
