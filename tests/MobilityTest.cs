@@ -349,7 +349,7 @@ public class MobilityTest
         Assert.Equal(new[] { "ItineraryStep(Clone)", "ItineraryStep(Clone)", "ItineraryStep(Clone)", "ItineraryFinalStep(Clone)" }, lSteps.Select(s => s.name));
         Assert.Matches(@"^Marche \d+m$", Text(lSteps[0], "InfosTransport/Walk/Text"));
         Assert.Equal(new[] { "Arrêt Mairie", "1", "Lac - Gare", "Gare" }, new[] { "StartPoint", "InfosTransport/Bus/Number/Text", "InfosTransport/Bus/Name", "InfosTransport/Bus/Direction" }.Select(p => Text(lSteps[1], p)));
-        Kiosk.AssertDrawnOn(lSteps[1].Find("InfosTransport/Bus/Number/Text"));
+        Kiosk.AssertDrawnOn(lSteps[0].Find("InfosTransport/Walk/Text"), lSteps[1].Find("InfosTransport/Bus/Number/Text"));
         Assert.Equal("Arrêt Gare", Text(lSteps[2], "StartPoint"));
         Assert.Equal(new[] { Text(lBus, "FirstInfoBUS/Time").Substring(8), "Gare" }, new[] { Text(lSteps[3], "Hour"), Text(lSteps[3], "StartPoint") });
 
