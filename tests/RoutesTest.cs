@@ -177,6 +177,7 @@ public class RoutesTest
         Assert.Equal("A moins de 500m à pied", Label(Node("balcon_chamonix"), IsochroneRangeType.Distance, TransportProfile.FootWalking, true));
         Assert.Equal("A moins de 10min à vélo", Label(Node("maison_lac"), IsochroneRangeType.Time, TransportProfile.CyclingRegular, true));
         Assert.Equal("A moins de 5km en voiture", Label(Node("maison_lac"), IsochroneRangeType.Distance, TransportProfile.DrivingCar, true));
+        Assert.Equal("A moins de " + 2.5 + "km à vélo", Label(Node("maison_lac"), IsochroneRangeType.Distance, TransportProfile.CyclingRegular, true));
         Assert.Equal("A plus de 1h15 à vélo", Label(Node("tour_lac"), IsochroneRangeType.Time, TransportProfile.CyclingRegular, true));
         Assert.Equal("A plus de 30km", Label(Node("tour_lac"), IsochroneRangeType.Distance, TransportProfile.FootWalking));
 

@@ -163,7 +163,7 @@ public class IsochroneModule : MonoBehaviour, IModule
                     if (bestVal < 1000)
                         str.Append(" " + bestVal + "m");
                     else
-                        str.Append(" " + (bestVal/1000) + "km");
+                        str.Append(" " + (bestVal/1000.0) + "km");
                 break;
             }
         }
