@@ -51,14 +51,17 @@ public class ViewNetworkState : IState
 
         if (lNode != null)
         {
-            if (currentMenu != null && currentMenu.CurrentData != lNode)
+            if (currentMenu == null || currentMenu.CurrentData != lNode)
             {
-                yield return currentMenu.OnClose();
-            }
-            currentMenu = BaseApplication.GetInstance().MenuMgr.CreateMenu(lNode, content, "");
-            if (currentMenu != null)
-            {
-                yield return currentMenu.OnOpen();
+                if (currentMenu != null)
+                {
+                    yield return currentMenu.OnClose();
+                }
+                currentMenu = BaseApplication.GetInstance().MenuMgr.CreateMenu(lNode, content, "");
+                if (currentMenu != null)
+                {
+                    yield return currentMenu.OnOpen();
+                }
             }
         }
         if (currentMenu != null)
