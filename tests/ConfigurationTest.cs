@@ -8,7 +8,7 @@ public class ConfigurationTest
     public void ReadsConfigAndTerrainData()
     {
         using TempData lData = new TempData("config/terrainData.txt", "# monde\nforestFilePath = forest.png\ndetail = 80\n",
-            "config/config.json", "{\"template\":\"Evlalin\",\"languages\":[\"fr\",\"en\"],\"POIModule\":false,\"JourneyModule\":true}");
+            "config/config.json", "{\"template\":\"Evlalin\",\"languages\":[\"fr\",\"en\"],\"POIModule\":false,\"JourneyModule\":true,\"nearPlane\":\"0.3\"}");
         typeof(ConfigurationManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Assert.Equal("Evlalin", ConfigurationManager.GetTemplate());
         Assert.Equal(new[] { "fr", "en" }, ConfigurationManager.GetLanguages());
@@ -19,5 +19,6 @@ public class ConfigurationTest
         Assert.Equal(15, ConfigurationManager.Timeout);
         Assert.Equal(Path.GetFullPath("forest.png"), ConfigurationManager.forestFilePath);
         Assert.Equal(80, ConfigurationManager.maxTileNbrToLoadPerFrame);
+        Assert.Equal(0.3f, ConfigurationManager.GetNearPlane());
     }
 }

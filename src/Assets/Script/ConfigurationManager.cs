@@ -1,5 +1,6 @@
 using SimpleJSON;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -341,12 +342,12 @@ public class ConfigurationManager
 
     public static float GetFarPlane()
     {
-        return float.Parse(GetValue("farPlane").Value.Replace(".", ","));
+        return float.Parse(GetValue("farPlane").Value.Replace(",", "."), CultureInfo.InvariantCulture);
     }
 
     public static float GetNearPlane()
     {
-        return float.Parse(GetValue("nearPlane").Value.Replace(".", ","));
+        return float.Parse(GetValue("nearPlane").Value.Replace(",", "."), CultureInfo.InvariantCulture);
     }
 
     #region snow
@@ -366,7 +367,7 @@ public class ConfigurationManager
             return null;
         }
 
-        if (float.TryParse(snowGradientLengthNode.Value.Replace(".", ","), out float tResVal))
+        if (float.TryParse(snowGradientLengthNode.Value.Replace(",", "."), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float tResVal))
         {
             return tResVal;
         }
@@ -392,7 +393,7 @@ public class ConfigurationManager
             return null;
         }
 
-        if (float.TryParse(snowHeightThresholdNode.Value.Replace(".", ","), out float tResVal))
+        if (float.TryParse(snowHeightThresholdNode.Value.Replace(",", "."), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float tResVal))
         {
             return tResVal;
         }
@@ -418,7 +419,7 @@ public class ConfigurationManager
             return null;
         }
 
-        if (float.TryParse(snowDarknessNode.Value.Replace(".", ","), out float tResVal))
+        if (float.TryParse(snowDarknessNode.Value.Replace(",", "."), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float tResVal))
         {
             return tResVal;
         }
