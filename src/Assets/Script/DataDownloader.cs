@@ -30,6 +30,7 @@ public class DataDownloader
     static IEnumerator DownloadLanguage(string language = "fr")
     {
         LoadingManager.SetInfo("Chargements des langues (" + language + ")");
+        noError = true;
          
         string jsonDirPath = Path.Combine(UnityEngine.Application.streamingAssetsPath, "json-" + language);
 
@@ -112,13 +113,14 @@ public class DataDownloader
                 yield return null;
             }
 
-            noError &= !lWWW.isHttpError && !lWWW.isNetworkError;
+            bool lSuccess = !lWWW.isHttpError && !lWWW.isNetworkError;
+            noError &= lSuccess;
 
             // Writing json files
             string today = DateTime.Now.ToString("yyyyMMdd");
             string filename = today + "_data_" + i + ".json";
 
-            if (noError)
+            if (lSuccess)
             {
                 LoadingManager.SetInfo("Ecritures des fichiers");
                 yield return null;
