@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public class WeatherMenu_Right : MonoBehaviour, IWeatherMenu
 {
     private bool isAnimating;
+    private Coroutine updateRoutine;
 
     //Style
     private Style WeatherStyle;
@@ -100,7 +101,7 @@ public class WeatherMenu_Right : MonoBehaviour, IWeatherMenu
 
         Body.SetActive(false);
 
-        StartCoroutine(UpdateInfo());
+        updateRoutine = StartCoroutine(UpdateInfo());
     }
 
     IEnumerator UpdateInfo()
@@ -190,12 +191,12 @@ public class WeatherMenu_Right : MonoBehaviour, IWeatherMenu
             }
 
             yield return new WaitForSeconds(60);
-            StartCoroutine(UpdateInfo());
+            updateRoutine = StartCoroutine(UpdateInfo());
         }
         else
         {
             yield return new WaitForSeconds(2);
-            StartCoroutine(UpdateInfo());
+            updateRoutine = StartCoroutine(UpdateInfo());
         }
     }
 
@@ -212,7 +213,9 @@ public class WeatherMenu_Right : MonoBehaviour, IWeatherMenu
             else
             {
                 StartCoroutine(OnOpen());
-                StartCoroutine(UpdateInfo());
+                if (updateRoutine != null)
+                    StopCoroutine(updateRoutine);
+                updateRoutine = StartCoroutine(UpdateInfo());
             }
         }
     }
