@@ -131,6 +131,8 @@ public class PagedListMenu : MonoBehaviour, IMenu<PagedListMenuStyle, PagedListM
 		int pageIndex = Mathf.RoundToInt(position.x * (Content.childCount - 1));
 		if (currentPage != pageIndex)
 		{
+			StopAllCoroutines();
+			switchingPage = false;
 			StartCoroutine(SetItemForPages(pageIndex));
 		}
 	}
@@ -211,11 +213,11 @@ public class PagedListMenu : MonoBehaviour, IMenu<PagedListMenuStyle, PagedListM
 			}
 			else
 			{
-				if (mMenusByPage[i].Count == 0)
+				if (mMenusByPage[i].Count < itemCountByPage)
 				{
 					int start = pageIndex * itemCountByPage + (i - pageIndex) * itemCountByPage;
 
-					for (int indexData = start; indexData < start + itemCountByPage && indexData < CurrentData.Children.Count; indexData++)
+					for (int indexData = start + mMenusByPage[i].Count; indexData < start + itemCountByPage && indexData < CurrentData.Children.Count; indexData++)
 					{
 						var lItem = CreateItem(CurrentData.Children[indexData], Content.GetChild(i));
 						mMenusByPage[i].Add(lItem);
