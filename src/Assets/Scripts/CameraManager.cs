@@ -115,7 +115,7 @@ public class CameraManager : MonoBehaviour
     {
         Vector3 radiusPoint ;        
 
-        world.RaycastOnTerrain(cam.ScreenPointToRay(lradiusVec), out radiusPoint);
+        world.RaycastOnTerrain(cam.ViewportPointToRay(lradiusVec), out radiusPoint);
         return Vector3.Distance(radiusPoint, CamCenterOnMap());
     }
 
@@ -123,7 +123,7 @@ public class CameraManager : MonoBehaviour
     {            
         Vector3 pos = cam.WorldToScreenPoint(pTr.position);
         
-        return (pos.x > 0 && pos.x < Screen.width && pos.y > 0 && pos.y < Screen.height);
+        return (pos.z > 0 && pos.x > 0 && pos.x < Screen.width && pos.y > 0 && pos.y < Screen.height);
     }
 
     public Camera GetCamera()
@@ -443,7 +443,7 @@ public class CameraManager : MonoBehaviour
 
     public void ForwardTranslate(float zoomValue, bool allowSlinding = true) 
     {        
-        transform.Translate(transform.forward * zoomValue);        
+        transform.Translate(transform.forward * zoomValue, Space.World);        
         ApplyTerrainCollision(minAltitudeAboveTerrain, allowSlinding);
         ApplyAreaLimits();
     }
