@@ -70,7 +70,7 @@ public class LandmarkModule : MonoBehaviour, IModule {
     }
 
     private float Radius() {
-        Vector3 screenPos = new Vector3(0, 0.5f, 0);
+        Vector3 screenPos = new Vector3(0, Screen.height * 0.5f, 0);
         Ray ray = cam.ScreenPointToRay(screenPos);
         float distance = 0;
         if (!mPlane.Raycast(ray, out distance)) {
@@ -101,7 +101,7 @@ public class LandmarkModule : MonoBehaviour, IModule {
                     mShow = true;
                     if (lZoom < 350f) {
                         if (!mLandmarksByDrarimex[d].Value[l].alwaysVisible) {
-                            float lMaxDist = lMaxDistance * (Mathf.Clamp((lDist / lRadius) * lRadius, 0.1f, 1f) * lZoomPercent);
+                            float lMaxDist = lMaxDistance * (Mathf.Clamp(Mathf.Sqrt(lDist) / lRadius, 0.1f, 1f) * lZoomPercent);
                             for (int j = 0; j < mLandmarksByDrarimex[d].Value[l].Neighbours.Length; ++j) {
                                 if (mLandmarksByDrarimex[d].Value[l].Neighbours[j].landmark.isVisible &&
                                     mLandmarksByDrarimex[d].Value[l].Neighbours[j].landmark.importance >= mLandmarksByDrarimex[d].Value[l].importance && mLandmarksByDrarimex[d].Value[l].Neighbours[j].distance < lMaxDist) {
