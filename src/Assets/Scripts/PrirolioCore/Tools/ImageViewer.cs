@@ -102,10 +102,13 @@ public class ImageViewer : MonoBehaviour
 		mPlayersAndFile.Clear();
         foreach (Button lButton in mItems)
         {
-            Sprite lSprite = lButton.image.sprite;
+            Sprite lSprite = lButton.image != null ? lButton.image.sprite : null;
             GameObject.Destroy(lButton.gameObject);
-            GameObject.Destroy(lSprite);
-            GameObject.Destroy(lSprite.texture);
+            if (lSprite != null)
+            {
+                GameObject.Destroy(lSprite);
+                GameObject.Destroy(lSprite.texture);
+            }
         }
         mItems.Clear();
         mVideos.Clear();
