@@ -297,7 +297,7 @@ public static class Geometry
             float sqrDist;
             if (lineStart.x == lineEnd.x && lineStart.z == lineEnd.z)
             {
-                Vector2 diff2 = new Vector2(lineEnd.x - lineStart.x, lineEnd.z - lineStart.z);
+                Vector2 diff2 = new Vector2(points[i].x - lineStart.x, points[i].z - lineStart.z);
                 sqrDist = Vector2.Dot(diff2, diff2);
             }
             else
