@@ -298,7 +298,7 @@ public class ZoneModule : AMapModule, INodeUpdateListener
         tileNames = tmpTilenames.ToArray();
 
         // Les zones des autres langues reprennent l'identifiant de leur jumelle française (même id de noeud)
-        foreach (var lNode in pData)
+        foreach (var lNode in pData ?? new List<DataNode>())
         {
             DataNode lTwin = DataManager.GetInstance().GetNode(lNode.Id, "fr");
             if (lNode.MapObject is Zone && !IdByDataNode.ContainsKey(lNode) && lTwin != null && IdByDataNode.ContainsKey(lTwin))
