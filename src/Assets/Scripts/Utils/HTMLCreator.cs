@@ -391,6 +391,7 @@ public class HTMLCreator : MonoBehaviour
             {
                 Debug.Log("HTMLCreator : Couldn't load sprite " + value + ".");
                 img.texture = Texture2D.whiteTexture;
+                images.Add((Texture2D)img.texture);
                 
             }
             
@@ -467,7 +468,7 @@ public class HTMLCreator : MonoBehaviour
             }
             else if (p.Count == 4)
             {
-                layoutGroup.padding = new RectOffset(p[0], p[1], p[2], p[3]);
+                layoutGroup.padding = new RectOffset(p[3], p[1], p[0], p[2]);
             }
         }
     }
