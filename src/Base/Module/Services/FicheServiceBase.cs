@@ -195,7 +195,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
                 if (style != null)
                 {
                     string valText = style.GetString(LabelStyle.Text);
-                    dictUI.Add(valText, style.GetSprite(LabelStyle.Icon));
+                    dictUI[valText] = style.GetSprite(LabelStyle.Icon);
                 }
             }
         }

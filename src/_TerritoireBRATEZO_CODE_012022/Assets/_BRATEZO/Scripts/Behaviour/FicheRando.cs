@@ -271,7 +271,7 @@ public class FicheRando : MonoBehaviour, IMenu<FicheRandoStyle, FicheRandoData>
                 && (lLabel.InfoExist(LabelStyle.Icon.Value))
                 && (lLabel.InfoExist(LabelStyle.Text.Value))) {
                 string lText = lLabel.GetString(LabelStyle.Text);
-                lLabels.Add(lText, lLabel.GetSprite(LabelStyle.Icon));
+                lLabels[lText] = lLabel.GetSprite(LabelStyle.Icon);
             }
         }
 
