@@ -338,7 +338,7 @@ public abstract class BaseApplication : MonoBehaviour
     }
     protected IEnumerator SetupDownloadModule(string pName, bool isActiveByDefault = true, string pLanguage = null)
     {
-        int resolution = Screen.width / 1920;
+        float resolution = Screen.width / 1920f;
         GameObject dlModuleGO = Instantiate(Resources.Load<GameObject>("DownloadModule"));
         dlModuleGO.transform.SetParent(MainCanvas.transform);
         dlModuleGO.GetComponent<RectTransform>().offsetMin = Vector2.zero;
