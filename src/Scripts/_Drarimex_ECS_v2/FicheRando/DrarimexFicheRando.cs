@@ -59,7 +59,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         currentStyle = pStyle;
 
         Vector2 targetSize = new Vector2(1000, 1080);
-        fullSize = ((RectTransform)pParent).rect.size.x == 1000;
+        fullSize = ((RectTransform)pParent).rect.size.x == 1000 * DepartementalMenuManager.ScreenScale;
         if (!fullSize)
         {
             targetSize = new Vector2(308, 1080);
@@ -74,7 +74,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         SetElevationProfil();
         SetStyles();
 
-        StartCoroutine(Resize(targetSize, 0));
+        StartCoroutine(Resize(targetSize * DepartementalMenuManager.ScreenScale, 0));
     }
 
     private void InitButtons()

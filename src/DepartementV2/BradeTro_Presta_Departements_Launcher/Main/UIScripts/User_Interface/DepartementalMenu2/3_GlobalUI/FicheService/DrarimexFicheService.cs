@@ -578,7 +578,7 @@ public class DrarimexFicheService : MonoBehaviour, IResizable, IMenu<DrarimexFic
         currentStyle = pStyle;
 
         Vector2 fullSize = new Vector2(1000, 1080);
-        this.fullSize = (pParent as RectTransform).rect.size.x == 1000;
+        this.fullSize = (pParent as RectTransform).rect.size.x == 1000 * DepartementalMenuManager.ScreenScale;
         if(!this.fullSize) {
             fullSize = new Vector2(308, 1080);
         }
@@ -591,7 +591,7 @@ public class DrarimexFicheService : MonoBehaviour, IResizable, IMenu<DrarimexFic
         SetStyles();
         SetLanguage();
 
-        StartCoroutine(Resize(fullSize, 0f));
+        StartCoroutine(Resize(fullSize * DepartementalMenuManager.ScreenScale, 0f));
     }
 
     private void InitButtons() {
