@@ -18,6 +18,8 @@ public class UIAnim_ChangeAlphaGroup : UIAnimation
 
     public override IEnumerator DoAnimation()
     {
+        if (Delay > 0f)
+            yield return new WaitForSecondsRealtime(Delay);
         float lStartTime = Time.time;
         float lTime = 0;
         float lStartAlpha = canvasGrp.alpha;

@@ -17,6 +17,8 @@ public class UIAnim_ChangeColor : UIAnimation
 
     public override IEnumerator DoAnimation()
     {
+        if (Delay > 0f)
+            yield return new WaitForSecondsRealtime(Delay);
         float lStartTime = Time.time;
         float lTime = 0;
         Color lStartColor = mImg.color;
