@@ -42,7 +42,7 @@ public class UIAnim_ChangeScale : UIAnimation
 
             if (lStartScale.x > TargetScale.x || lStartScale.y > TargetScale.y)
             {
-                lLerpScale = Vector2.Lerp(lStartScale, TargetScale, lTime);
+                lLerpScale = Vector3.Lerp(lStartScale, TargetScale, lTime);
             }
 
             if (lStartScale != TargetScale)
