@@ -299,7 +299,7 @@ namespace Terrain_AutoDDS{
 
         public IEnumerator BuildStaticData(){
             // free texture array slots, slot 0 holds the dummy data
-            for (int i = 1; i < textureArraySize - 1; i++) {
+            for (int i = 1; i < textureArraySize; i++) {
                 this.freeTexArrayIndices.Enqueue(i);
             }
 
@@ -429,7 +429,12 @@ namespace Terrain_AutoDDS{
                 
                 if (!this.ident2texarrayMapper.ContainsKey(ident)){
                     // Free up previously used slot 
+                    int requeuedCount = 0;
                     while(this.freeTexArrayIndices.Count <= 0){
+                        if (requeuedCount >= this.idCachedQueue.Count) {
+                            Debug.LogError("Cache size is too small: no texture array slot can be freed for " + nodes.Count + " nodes");
+                            return WorldModuleState.CacheSizeError;
+                        }
                         string cachedIdent = this.idCachedQueue.Dequeue();
                         
                         // may only Dequeue one but add two entries per for each iteration
@@ -439,6 +444,7 @@ namespace Terrain_AutoDDS{
                         } else {
                             // we need to add again
                             this.idCachedQueue.Enqueue(cachedIdent);
+                            requeuedCount += 1;
                         }
                     }
                     // by mapping ident to texarray idx it will take an free indice
@@ -462,42 +468,58 @@ namespace Terrain_AutoDDS{
         
         private void LoadRGBBytesFromFile(object obj) {
             string ident = obj as string;
-            string path = this.nodeStaticDataDict[ident].rgbPath;
-            if (path != "") {
-                using (FileStream sourceStream = new FileStream(path, FileMode.Open)) {
-                    sourceStream.Position = 128;
-                    using (BinaryReader reader = new BinaryReader(sourceStream)){
-                        this.rgbRequestsSyncDict.Add(ident, reader.ReadBytes((int)sourceStream.Length - 128));
+            try {
+                string path = this.nodeStaticDataDict[ident].rgbPath;
+                if (path != "") {
+                    using (FileStream sourceStream = new FileStream(path, FileMode.Open, FileAccess.Read)) {
+                        sourceStream.Position = 128;
+                        using (BinaryReader reader = new BinaryReader(sourceStream)){
+                            this.rgbRequestsSyncDict.Add(ident, reader.ReadBytes((int)sourceStream.Length - 128));
+                        }
                     }
+
+                    // Now for the TAG datatype
+                    path = this.nodeStaticDataDict[ident].tagPath;
+
+                    if (File.Exists(path)){
+                        this.tagRequestsSyncDict.Add(ident, File.ReadAllBytes(path));
+                    }else{
+                        this.tagRequestsSyncDict.Add(ident, this.dummyTagBytes);
+                    }
+
                 }
-
-                // Now for the TAG datatype
-                path = this.nodeStaticDataDict[ident].tagPath;
-
-                if (File.Exists(path)){
-                    this.tagRequestsSyncDict.Add(ident, File.ReadAllBytes(path));
-                }else{
+            } catch (System.Exception e) {
+                Debug.LogError("Could not read RGB/TAG data for " + ident + ": " + e.Message);
+                if (!this.rgbRequestsSyncDict.ContainsKey(ident)) {
+                    this.rgbRequestsSyncDict.Add(ident, this.ddsInfoAndData.imageDataBytes);
+                }
+                if (!this.tagRequestsSyncDict.ContainsKey(ident)) {
                     this.tagRequestsSyncDict.Add(ident, this.dummyTagBytes);
                 }
-
-            }
-            
-            
-            lock(counterSyncLock){
-                this.threadCounter +=1;
+            } finally {
+                lock(counterSyncLock){
+                    this.threadCounter +=1;
+                }
             }
         }
         
         private void LoadMNTBytesFromFile(object obj) {
             string ident = obj as string;
-            string hptah = this.nodeStaticDataDict[ident].hPath;
-            if (hptah != "") {
-                
-                this.hRequestsSyncDict.Add(ident, File.ReadAllBytes(hptah));
-            }
-            
-            lock(counterSyncLock){
-                this.threadCounter +=1;
+            try {
+                string hptah = this.nodeStaticDataDict[ident].hPath;
+                if (hptah != "") {
+                    
+                    this.hRequestsSyncDict.Add(ident, File.ReadAllBytes(hptah));
+                }
+            } catch (System.Exception e) {
+                Debug.LogError("Could not read heightmap data for " + ident + ": " + e.Message);
+                if (!this.hRequestsSyncDict.ContainsKey(ident)) {
+                    this.hRequestsSyncDict.Add(ident, this.dummyRawHeightmapBytes);
+                }
+            } finally {
+                lock(counterSyncLock){
+                    this.threadCounter +=1;
+                }
             }
         }
         
