@@ -27,4 +27,23 @@ public class ContentTest
         Assert.Equal("v", lA.Behaviour.MenuItemStyle.GetRaw("k"));
         Assert.Equal("SimpleListMenu", lA.Children[0].Behaviour.MainTemplate);
     }
+
+    // Une copie (copy_id) reprend le nœud de sa propre langue ; une copie d'un nœud absent est passée et le chargement continue
+    [Fact]
+    public void CopiesTakeTheNodeOfTheirLanguage()
+    {
+        string Menu(string pLake, string pEnd) => "{\"menu\":[{\"id\":\"a\",\"name\":\"" + pLake + "\"},{\"copy_id\":\"a\"},{\"copy_id\":\"absent\"},{\"id\":\"z\",\"name\":\"" + pEnd + "\"}]}";
+        using TempData lData = new TempData("config/terrainData.txt", "#", "config/config.json", "{\"template\":\"Empty\",\"languages\":[\"fr\",\"en\"]}",
+            "config/styles.json", "[{\"ref\":\"default\"}]", "styles/EmptyDefault_base.json", "[]", "json-fr/test.json", Menu("Lac", "Fin"), "json-en/test.json", Menu("Lake", "End"));
+        ConfigurationManager.ChangeConfiguration("");
+        Style.Reset();
+        DataManager.GetInstance().Reset();
+        bool lDone = false;
+        IEnumerator Load() { yield return DataManager.GetInstance().Setup(); lDone = true; }
+        CoroutineObject.GetInstance().StartCoroutine(Load());
+        Assert.True(Engine.RunUntil(() => lDone, 1000));
+        Assert.Equal("Lac", DataManager.GetInstance().GetNode("/a_", "fr").Name);
+        Assert.Equal("Lake", DataManager.GetInstance().GetNode("/a_", "en").Name);
+        Assert.Equal("End", DataManager.GetInstance().GetNode("z", "en").Name);
+    }
 }

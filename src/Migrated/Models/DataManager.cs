@@ -177,7 +177,7 @@ public class DataManager
         LoadingManager.SetInfo("Chargement des données : " + message + "," + pLanguage + " ");
         if (pInfo.Node["copy_id"] != null)
         {
-            DataNode nodeToCopy = GetNode((string)pInfo.Node["copy_id"]);
+            DataNode nodeToCopy = GetNode((string)pInfo.Node["copy_id"], pLanguage);
             DuplicateData(nodeToCopy, pInfo.URL, pLanguage, null);
         }
         else
@@ -248,7 +248,7 @@ public class DataManager
         LoadingManager.SetInfo("Chargement des données(" + percent.ToString("0%") + ")" + message + " ");
         if (pData["copy_id"] != null)
         {
-            DataNode nodeToCopy = GetNode((string)pData["copy_id"]);
+            DataNode nodeToCopy = GetNode((string)pData["copy_id"], pLanguage);
             DuplicateData(nodeToCopy, pUrl, pLanguage, pParent);
         }
         else
@@ -342,6 +342,11 @@ public class DataManager
 
     void DuplicateData(DataNode pNodeToCopy, string pUrl, string pLanguage, DataNode pParent)
     {
+        if (pNodeToCopy == null)
+        {
+            Debug.LogWarning("Copy source not found for item in " + pUrl + " (" + pLanguage + ")");
+            return;
+        }
         string idCopy = pNodeToCopy.Id + "_";
 
         string urlCopy = pUrl + "/" + idCopy;
