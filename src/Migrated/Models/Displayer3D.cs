@@ -88,7 +88,7 @@ public class Displayer3D
             {
                 if (!pNode.IgnoreDisplay3DChildren.Contains(pNode.Children[i].Id))
                 {
-                    ShowData(pNode.Children[i], true);
+                    ShowData(pNode.Children[i], true, false, id);
                 }
             }
         }
@@ -253,7 +253,7 @@ public class Displayer3D
         {
             for (int i = 0; i < pNode.Children.Count; ++i)
             {
-                HideData(pNode.Children[i], true);
+                HideData(pNode.Children[i], true, id);
             }
         }
     }
