@@ -177,6 +177,7 @@ public class MediaManager
         }
         Mesh lMesh = new Mesh();
         lMesh.name = Path.GetFileNameWithoutExtension(lFile);
+        lMesh.indexFormat = lVertices.Count > 65535 ? UnityEngine.Rendering.IndexFormat.UInt32 : UnityEngine.Rendering.IndexFormat.UInt16;
         lMesh.vertices = lVertices.ToArray();
         lMesh.uv = lVertexUVs.ToArray();
         lMesh.triangles = lTriangles.ToArray();

@@ -60,6 +60,7 @@ namespace UnityEngine
         public Vector2[] uv2 { get => (Vector2[])uv1.Clone(); set => uv1 = (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])col.Clone(); set => col = (Color[])value.Clone(); }
         public int[] triangles { get => (int[])tri.Clone(); set => tri = (int[])value.Clone(); }
+        public Rendering.IndexFormat indexFormat { get; set; }
 
         internal Mesh Copy(MeshFilter owner) =>
             new Mesh { v = v, n = n, tan = tan, uv0 = uv0, uv1 = uv1, col = col, tri = tri, name = name + " Instance", owner = owner };
@@ -222,4 +223,9 @@ namespace UnityEngine
             return go;
         }
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16, UInt32 }
 }
