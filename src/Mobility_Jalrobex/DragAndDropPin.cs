@@ -135,6 +135,11 @@ public class DragAndDropPin : MonoBehaviour, IDragHandler, IEndDragHandler, IBeg
 
     void OnItineraryComputed(bool pRequestError, string pResult)
     {
+        if (pRequestError)
+        {
+            Debug.LogWarning("Itinerary request failed: " + pResult);
+            return;
+        }
         MobilityModule lModule;
         if (BaseApplication.GetModule<MobilityModule>(out lModule))
         {
