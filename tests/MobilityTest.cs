@@ -442,12 +442,15 @@ public class MobilityTest
         var lItineraries = lModule.TextToItineraries("{\"from\":{\"lat\":45.9,\"lon\":6.12},\"to\":{\"lat\":45.91,\"lon\":6.13},\"journeys\":["
             + "{\"modes\":[\"TRAM\",\"WALK\"],\"arrivaldatetime\":\"2025-01-06T08:20:00\",\"realstartdatetime\":\"2025-01-06T08:00:00\",\"totaltime\":1200,\"paths\":[{\"mode\":\"TRAM\","
             + "\"shape\":\"_p~iF~ps|U_ulLnnqC\",\"startdatetime\":\"2025-01-06T08:05:00\",\"arrivaldatetime\":\"2025-01-06T08:15:00\",\"vehiclejourney\":{\"color\":\"00A651\"}}]},"
-            + "{\"modes\":[],\"arrivaldatetime\":\"2025-01-06T08:30:00\",\"realstartdatetime\":\"2025-01-06T08:00:00\",\"totaltime\":1800}]}");
+            + "{\"modes\":[],\"arrivaldatetime\":\"2025-01-06T08:30:00\",\"realstartdatetime\":\"2025-01-06T08:00:00\",\"totaltime\":1800},"
+            + "{\"modes\":[\"FERRY\",\"WALK\"],\"arrivaldatetime\":\"2025-01-06T08:40:00\",\"realstartdatetime\":\"2025-01-06T08:00:00\",\"totaltime\":2400}]}");
         Assert.Same(lItineraries, lModule.LastResearch);
         Assert.Equal(new[] { MobilityModule.Itinerary.Mode.BUS, MobilityModule.Itinerary.Mode.WALK }, lItineraries[0].Modes);
         Assert.Equal(MobilityModule.Itinerary.Mode.TRAM, lItineraries[0].Paths[0].Mode);
         Assert.Equal(new Color(0, 166 / 255f, 81 / 255f), lItineraries[0].Paths[0].Color);
         Assert.Equal((TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(10)), (lItineraries[0].TotalTime, lItineraries[0].Paths[0].TotalTime));
         Assert.Equal(new[] { MobilityModule.Itinerary.Mode.WALK }, lItineraries[1].Modes);
+        // Un mode que l'énumération ne connaît pas : UNKNOWN, les itinéraires restent lus
+        Assert.Equal(new[] { MobilityModule.Itinerary.Mode.UNKNOWN, MobilityModule.Itinerary.Mode.WALK }, lItineraries[2].Modes);
     }
 }

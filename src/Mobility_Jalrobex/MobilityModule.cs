@@ -160,7 +160,9 @@ public class MobilityModule : MonoBehaviour, IModule
 
                 for ( int m=0;m<lJourney["modes"].Count;m++)
                 {
-                    Itinerary.Mode lMod = (Itinerary.Mode)Enum.Parse(typeof(Itinerary.Mode), lJourney["modes"][m]);
+                    Itinerary.Mode lMod;
+                    if (!Enum.TryParse((string)lJourney["modes"][m], out lMod))
+                        lMod = Itinerary.Mode.UNKNOWN;
                     if (lMod == Itinerary.Mode.TRAM)
                         lMod = Itinerary.Mode.BUS;
                     lItiniary.Modes.Add(lMod);
