@@ -64,7 +64,11 @@ public class WebcamPopup : MonoBehaviour, IMenu<WebcamPopupStyle, WebcamPopupDat
 		Debug.Log("load : " + pFilePath);
 		UnityWebRequest lRequest = UnityWebRequestTexture.GetTexture(pFilePath);
 		yield return lRequest.SendWebRequest();
-		Texture2D lSpriteTexture = DownloadHandlerTexture.GetContent(lRequest);
+		Texture2D lSpriteTexture = string.IsNullOrEmpty(lRequest.error) ? DownloadHandlerTexture.GetContent(lRequest) : null;
+		if (lSpriteTexture == null)
+		{
+			yield break;
+		}
 
 		lSpriteTexture.filterMode = FilterMode.Bilinear;
 		Sprite lNewSprite = Sprite.Create(lSpriteTexture, new Rect(0, 0, lSpriteTexture.width, lSpriteTexture.height), new Vector2(0.5f, 0.5f));
@@ -129,6 +133,10 @@ public class WebcamPopup : MonoBehaviour, IMenu<WebcamPopupStyle, WebcamPopupDat
 	{
 		Sprite bckp_sprite = PanoImg.sprite;
 		PanoImg.sprite = null;
+		if (bckp_sprite != null)
+		{
+			Destroy(bckp_sprite.texture);
+		}
 		Destroy(bckp_sprite);
 		PanoImg.enabled = false;
 		PanoImg.rectTransform.anchoredPosition3D = Vector3.zero;
