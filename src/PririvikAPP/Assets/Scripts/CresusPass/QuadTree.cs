@@ -89,7 +89,7 @@ public class QuadTree
         for(int i = 1; i < ident.Length; i++)
         {
             char c = ident[i];
-            float offset = size * Mathf.Pow(0.5f, i);
+            float offset = size * Mathf.Pow(0.5f, i + 1);
             if(c == '0')
             {
                 x -= offset;
@@ -112,6 +112,6 @@ public class QuadTree
             }
         }
 
-        return new Bounds(new Vector3(x*0.5f, y*0.5f, z*0.5f), new Vector3(localSize, rootAABB.size.y, localSize));
+        return new Bounds(new Vector3(x, y, z), new Vector3(localSize, rootAABB.size.y, localSize));
     }
 }
