@@ -17,9 +17,22 @@ internal class FontManager {
                 Debug.LogError("Font file path contains unsupported characters");
                 return;
             }
-            LaunchCmd(string.Format("copy /Y \"{0}\" \"%WINDIR%\\Fonts\" ", fontFile));
-            FileInfo lFileInfo = new FileInfo(fontFile);
-            LaunchCmd(string.Format("reg add \"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts\" /v \"{0}\" /t REG_SZ /d \"{1}\" /f", Path.GetFileNameWithoutExtension(fontFile), lFileInfo.Name));
+            try
+            {
+                LaunchCmd(string.Format("copy /Y \"{0}\" \"%WINDIR%\\Fonts\" ", fontFile));
+                if (!File.Exists(fontDestination))
+                {
+                    Debug.LogError("Font file could not be copied to the fonts folder");
+                    return;
+                }
+                FileInfo lFileInfo = new FileInfo(fontFile);
+                LaunchCmd(string.Format("reg add \"HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts\" /v \"{0}\" /t REG_SZ /d \"{1}\" /f", Path.GetFileNameWithoutExtension(fontFile), lFileInfo.Name));
+            }
+            catch (System.ComponentModel.Win32Exception e)
+            {
+                Debug.LogError("Font installation was not permitted: " + e.Message);
+                return;
+            }
             Debug.LogWarning("Font installed but not visible before a computer or session restart");
         }
     }
@@ -37,6 +50,10 @@ internal class FontManager {
         startInfo.UseShellExecute = true;
         startInfo.Verb = "runas";
 
-        Process.Start(startInfo);
+        Process lProcess = Process.Start(startInfo);
+        if (lProcess != null)
+        {
+            lProcess.WaitForExit();
+        }
     }
 }
