@@ -38,7 +38,7 @@ public class TrackUtils
                 if (!skip && second)
                     skip = true;
                 else
-                    return (float)i / (float)track.Length;
+                    return ((i > 0 ? dummySegLengths[i - 1] : 0f) + (nearest - track[i]).magnitude) / TotalLength;
             }
         }
         return 0;
