@@ -54,6 +54,10 @@ public class SimpleListMenu : MonoBehaviour, IMenu<SimpleListMenuStyle,SimpleLis
     /// </summary>
     protected bool mItemCreated = false;
     /// <summary>
+    /// Running coroutine that creates all items
+    /// </summary>
+    private Coroutine mCreateItemsRoutine;
+    /// <summary>
     /// List of all data openned in this menu
     /// </summary>
     protected List<IMenu<InfosEnum, InfosEnum>> mCurrentItems = new List<IMenu<InfosEnum, InfosEnum>>();
@@ -372,7 +376,7 @@ public class SimpleListMenu : MonoBehaviour, IMenu<SimpleListMenuStyle,SimpleLis
     /// <returns>IEnumerator for unity implementation</returns>
     public virtual IEnumerator OnClose()
     {
-        StopCoroutine(CreateAllItems());
+        if (mCreateItemsRoutine != null) StopCoroutine(mCreateItemsRoutine);
         Deselect(CurrentData);
 
         try
@@ -416,7 +420,7 @@ public class SimpleListMenu : MonoBehaviour, IMenu<SimpleListMenuStyle,SimpleLis
     /// <returns>IEnumerator for unity implementation</returns>
     public virtual IEnumerator OnOpen()
     {
-        StartCoroutine(CreateAllItems());
+        mCreateItemsRoutine = StartCoroutine(CreateAllItems());
         if (!saveScrollPositionByData.ContainsKey(CurrentData)) saveScrollPositionByData.Add(CurrentData, 1);
 
         float lStartTime = Time.time;
