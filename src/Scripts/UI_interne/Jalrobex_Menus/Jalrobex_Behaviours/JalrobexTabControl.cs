@@ -145,7 +145,7 @@ public class TabControl : MonoBehaviour
 			DataNode lParent = DataManager.GetInstance().GetNode(pURL.Substring(0, pURL.LastIndexOf('/')));
 			if (lParent != null)
 			{
-				if (lParent != mCurrentMenu.CurrentData)
+				if (mCurrentMenu == null || lParent != mCurrentMenu.CurrentData)
 				{
 					IMenu<InfosEnum, InfosEnum> lParentMenu = JalrobexMenu.CreateMenu(lParent, ContentZone, "");
 					if (lParentMenu != null)
@@ -155,7 +155,10 @@ public class TabControl : MonoBehaviour
 					}
 				}
 			}
-			mCurrentMenu.Select(NodeToShow);
+			if (mCurrentMenu != null)
+			{
+				mCurrentMenu.Select(NodeToShow);
+			}
 			JalrobexMenu.FakeBack();
 			NodeToShow = lParent;
 		}
