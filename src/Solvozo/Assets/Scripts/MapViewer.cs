@@ -99,8 +99,8 @@ public class Atlas
                 {
                     int x = (int)area.x / width + i;
                     int y = (int)area.y / height + j;
-                    if (m_storedObjects[x * rowMax + y + 1] != null)
-                        areaTex[j, i] = m_storedObjects[rowMax * x + y + 1];
+                    if (m_storedObjects[rowMax * y + x + 1] != null)
+                        areaTex[j, i] = m_storedObjects[rowMax * y + x + 1];
                     else
                     {
                         areaTex[j, i] = Add(x, y);
@@ -248,7 +248,7 @@ public class GridCreator : MonoBehaviour
 
         RawImage rawImageTile = obj.AddComponent<RawImage>();
         Texture2D tex = atlas.GetTile(y, x);
-        if(tex.format == TextureFormat.DXT1)
+        if(tex != null && tex.format == TextureFormat.DXT1)
             rawImageTile.uvRect = new Rect(Vector2.zero, new Vector2(1, -1));
         else
             rawImageTile.uvRect = new Rect(Vector2.zero, new Vector2(1, 1));
@@ -467,6 +467,11 @@ public class PDFModule : MonoBehaviour, IModule
         UnityWebRequest www = new UnityWebRequest(filePath);
         www.downloadHandler = new DownloadHandlerFile(destFilePath);
         yield return www.SendWebRequest();
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.LogError(www.error);
+            yield break;
+        }
 
         ICSharpCode.SharpZipLib.Zip.FastZip fz = new ICSharpCode.SharpZipLib.Zip.FastZip();
         fz.ExtractZip(destFilePath, Path.GetDirectoryName(destFilePath), "");        
