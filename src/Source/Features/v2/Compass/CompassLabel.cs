@@ -123,6 +123,7 @@ public class CompassLabel : MonoBehaviour, IPointerClickHandler
     }
     public CompassLabelState PlaceAtPixelXCoordOnCompass(float xScr)
     {
+        CompassLabelState previousState = state;
         Show();
 
         float x = xScr;                                                                                          // this x is the actual x coordinates on the compass (not the absolute one, the relative one from minX (x of the displayRect) to maxX (minX + compass.displayRsect.width)
@@ -162,6 +163,7 @@ public class CompassLabel : MonoBehaviour, IPointerClickHandler
 
         ChangePictureOrientation();
 
+        lastState = previousState;
         return state;
     }
 
