@@ -138,6 +138,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { w = width; h = height; }
+        public void Release() { } // no GPU memory to free here
     }
 
     public static class ImageConversion

@@ -171,6 +171,13 @@ public class DynamicScreenModule : MonoBehaviour, IModule
     {
         displayVideo.gameObject.SetActive(true);
 
+        // On libère la texture précédente avant d'en créer une nouvelle
+        if (player.targetTexture != null)
+        {
+            player.targetTexture.Release();
+            Destroy(player.targetTexture);
+        }
+
         // On crée le players videos, avec une texture de la taille du video player
         RenderTexture renderTexture = new RenderTexture((int)displayVideo.rectTransform.rect.width,
             (int)displayVideo.rectTransform.rect.height, 24);
