@@ -111,7 +111,7 @@ public class FicheCircuit : FicheRando, IMenu<FicheCircuitStyle,FicheCircuitData
 		{
 			try
 			{
-				CurrentData.MapObject.Hide();
+				CurrentData.Children[i].MapObject.Hide();
 			}
 			catch
 			{
