@@ -60,8 +60,20 @@ public class LoadingManager
         mInfo = CreateChild("Info", new Vector2(0.1f, 0.35f), new Vector2(0.9f, 0.45f)).AddComponent<Text>();
         mInfo.alignment = TextAnchor.MiddleCenter;
         mInfo.fontSize = 32;
-        mMainCompletion = CreateChild("MainCompletion", new Vector2(0.2f, 0.28f), new Vector2(0.8f, 0.3f)).AddComponent<Slider>();
-        mSecondCompletion = CreateChild("SecondCompletion", new Vector2(0.2f, 0.24f), new Vector2(0.8f, 0.26f)).AddComponent<Slider>();
+        mMainCompletion = CreateSlider("MainCompletion", new Vector2(0.2f, 0.28f), new Vector2(0.8f, 0.3f));
+        mSecondCompletion = CreateSlider("SecondCompletion", new Vector2(0.2f, 0.24f), new Vector2(0.8f, 0.26f));
+    }
+
+    private static Slider CreateSlider(string pName, Vector2 pAnchorMin, Vector2 pAnchorMax)
+    {
+        Slider lSlider = CreateChild(pName, pAnchorMin, pAnchorMax).AddComponent<Slider>();
+        GameObject lFill = new GameObject("Fill", typeof(RectTransform));
+        RectTransform lFillRT = lFill.GetComponent<RectTransform>();
+        lFillRT.SetParent(lSlider.transform, false);
+        lFillRT.sizeDelta = Vector2.zero;
+        lFill.AddComponent<Image>();
+        lSlider.fillRect = lFillRT;
+        return lSlider;
     }
 
     // Les images doivent porter le nom donné par le style (Splash.png, LoadingLogo.png) dans le dossier des médias.

@@ -132,6 +132,17 @@ namespace UnityEngine.UI
         public virtual float value { get => m_Value; set => Set(value); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
+        RectTransform m_FillRect;
+        public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; UpdateVisuals(); } }
+
+        // Left-to-right: the fill stretches from the left edge to the value.
+        void UpdateVisuals()
+        {
+            if (m_FillRect == null) return;
+            m_FillRect.anchorMin = Vector2.zero;
+            m_FillRect.anchorMax = new Vector2(normalizedValue, 1);
+        }
+
         public float normalizedValue
         {
             get => m_MaxValue == m_MinValue ? 0 : Mathf.Clamp01((value - m_MinValue) / (m_MaxValue - m_MinValue));
@@ -143,6 +154,7 @@ namespace UnityEngine.UI
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_Value == v) return;
             m_Value = v;
+            UpdateVisuals();
             m_OnValueChanged.Invoke(v);
         }
 
