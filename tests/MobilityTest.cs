@@ -408,6 +408,24 @@ public class MobilityTest
         Assert.Null(lArrival.GetComponent<AutoCompleteAdress>().CurrentInfo);
     }
 
+    // Le serveur injoignable : le formulaire se débloque (bouton actif, plus de chargement) et l'on peut relancer la recherche
+    [Fact]
+    public void AFailedSearchCanBeSentAgain()
+    {
+        Kiosk.Boot("Jalrobex");
+        Transform lForm = Form();
+        Pick(TypeGar(lForm), "Gare");
+        string lFile = Path.GetTempFileName();
+        File.WriteAllText(lFile, File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "config", "Jalrobex", "config.json")).Replace("127.0.0.1:8767", "127.0.0.1:9"));
+        ConfigurationManager.ChangeConfiguration(lFile);
+        File.Delete(lFile);
+        Tap(lForm.Find("Itinerary"), 2);
+        Assert.True(Engine.RunUntil(() => lForm.Find("Itinerary").GetComponent<Button>().interactable, 200));
+        Assert.False(lForm.Find("Loading").gameObject.activeSelf);
+        Assert.Null(Find(cZone + "Jalrobex_ResultsItinerary(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Fact]
     public void BackGoesFromResultsToTheLastSearchModeAndUpTheNetwork()
     {

@@ -173,6 +173,12 @@ public class ItinerarySearch : MonoBehaviour
 
     void OnItineraryComputed(bool pRequestError, string pResult)
     {
+        if (pRequestError)
+        {
+            ItineraryButton.interactable = true;
+            loading.SetActive(false);
+            return;
+        }
         MobilityModule module;
         if (BaseApplication.GetModule(out module))
         {
