@@ -32,9 +32,11 @@ public class TexturesUtils
             return null;
 
         byte[] lFileData = System.IO.File.ReadAllBytes(pFilepath);
-        Texture2D lTex2d = new Texture2D(1, 1);   //Create new texture filter as bilinear
+        Texture2D lTex2d = new Texture2D(1, 1);   //Create new texture
 
         ImageConversion.LoadImage(lTex2d, lFileData);
+        lTex2d.filterMode = filter;
+        lTex2d.wrapMode = wrap;
         return lTex2d;
     }
 
@@ -45,6 +47,11 @@ public class TexturesUtils
 
         var request = UnityEngine.Networking.UnityWebRequestTexture.GetTexture("file:///" + pFilePath);
         yield return request.SendWebRequest();
+        if (!string.IsNullOrEmpty(request.error))
+        {
+            callback?.Invoke(null);
+            yield break;
+        }
         Texture2D texture = UnityEngine.Networking.DownloadHandlerTexture.GetContent(request);
         texture.filterMode = FilterMode.Bilinear;
 
@@ -81,6 +88,12 @@ public class TexturesUtils
 
         var request = UnityEngine.Networking.UnityWebRequestTexture.GetTexture("file:///" + pFilePath);
         yield return request.SendWebRequest();
+        if (!string.IsNullOrEmpty(request.error))
+        {
+            if (callback != null)
+                callback(null);
+            yield break;
+        }
         Texture2D texture = UnityEngine.Networking.DownloadHandlerTexture.GetContent(request);
         texture.filterMode = FilterMode.Bilinear;
 
@@ -131,7 +144,7 @@ public class TexturesUtils
         }
 
         PixelFormat fmt = System.Drawing.Imaging.PixelFormat.Format24bppRgb;
-        if (filePath.EndsWith(".png"))
+        if (filePath.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             fmt = System.Drawing.Imaging.PixelFormat.Format32bppArgb;
 
         Bitmap resizedImg = new Bitmap(newWidth, newHeight, fmt);
@@ -145,7 +158,7 @@ public class TexturesUtils
 
         ImageCodecInfo codecInfo = GetEncoderInfo(ImageFormat.Jpeg);
 
-        if (filePath.EndsWith(".png"))
+        if (filePath.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             codecInfo = GetEncoderInfo(ImageFormat.Png);
 
         var encoder = System.Drawing.Imaging.Encoder.Quality;
@@ -198,7 +211,7 @@ public class TexturesUtils
         }
 
         PixelFormat fmt = System.Drawing.Imaging.PixelFormat.Format24bppRgb;
-        if (filePath.EndsWith(".png"))
+        if (filePath.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             fmt = System.Drawing.Imaging.PixelFormat.Format32bppArgb;
 
         Bitmap resizedImg = new Bitmap(newWidth, newHeight, fmt);
@@ -212,7 +225,7 @@ public class TexturesUtils
 
         ImageCodecInfo codecInfo = GetEncoderInfo(ImageFormat.Jpeg);
 
-        if (filePath.EndsWith(".png"))
+        if (filePath.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             codecInfo = GetEncoderInfo(ImageFormat.Png);
 
         var encoder = System.Drawing.Imaging.Encoder.Quality;
