@@ -345,7 +345,7 @@ public static class TrackBuilder
         var res = GameObject.Instantiate(obj, pointA, Quaternion.LookRotation(pointB - pointA));
         res.transform.SetParent(trackGameObject.transform);
 
-        res.transform.localScale -= (Vector3.forward) * dist;
+        res.transform.localScale = new Vector3(res.transform.localScale.x, res.transform.localScale.y, res.transform.localScale.z * dist);
         res.transform.localScale = new Vector3(res.transform.localScale.x * userScale, res.transform.localScale.y * userScale, res.transform.localScale.z);
     }
 
