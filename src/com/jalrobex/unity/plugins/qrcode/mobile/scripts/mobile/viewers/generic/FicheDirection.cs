@@ -209,6 +209,7 @@ public class FicheDirection : MonoBehaviour, IMenu<SimpleMenuItemStyle, SimpleMe
     private void StopPointClicked(DataNode pNode)
     {
         DataNode direction = DataManager.GetInstance().GetNode(CurrentData.Url.Substring(0, CurrentData.Url.LastIndexOf('/')));
+        bool tAccepted = !isRequestingTimes;
         GetTimeSheets(direction.Id, pNode.ContentNode["stopArea"]);
 
         if (pNode != null && pNode.MapObject != null)
@@ -216,7 +217,8 @@ public class FicheDirection : MonoBehaviour, IMenu<SimpleMenuItemStyle, SimpleMe
             BaseApplication.GetInstance().CameraMgr.GoTo(pNode.MapObject.GetCamPositionToViewObject(), true);
         }
 
-        SetStopTxt(pNode.Name);
+        if (tAccepted)
+            SetStopTxt(pNode.Name);
     }
 
     private void SetStopTxt(string text)
