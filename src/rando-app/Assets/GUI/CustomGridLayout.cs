@@ -165,7 +165,8 @@ namespace UnityEngine.UI
             for (int i = 0; i < lRowCount; i++)
             {
                 float lCellMaxHeight = 0f;
-                for (int j = i * constraintCount; (j < (i + 1) * constraintCount) && j < rectChildren.Count; j++)
+                bool lHorizontalFill = startAxis == Axis.Horizontal;
+                for (int j = lHorizontalFill ? i * constraintCount : i; (!lHorizontalFill || j < (i + 1) * constraintCount) && j < rectChildren.Count; j += lHorizontalFill ? 1 : lRowCount)
                 {
                     float lCurrentCellHeight = LayoutUtility.GetPreferredHeight(rectChildren[j]);
                     lCellMaxHeight = Mathf.Max(lCellMaxHeight, lCurrentCellHeight);
@@ -282,7 +283,7 @@ namespace UnityEngine.UI
 
                 for (int j = 0; j < lPositionEndPoint; j++)
                 {
-                    lUseHeight += heightByLine[j];
+                    lUseHeight += heightByLine[lStartCornerVertical == 1 ? lCellSpanY - 1 - j : j];
                 }
 
                 SetChildAlongAxis(rectChildren[i], 0, lUseOffset.x + (columnWidth + spacing[0]) * lPositionVectical, columnWidth);
