@@ -27,6 +27,7 @@ namespace Terrain_AutoDDS
                 lock(syncLock)
                 {
                     dict[key] = value;
+                    keyset.Add(key);
                 }
             }
         }
