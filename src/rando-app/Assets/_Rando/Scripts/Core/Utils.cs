@@ -324,7 +324,8 @@ public class Utils
             {
                 if (isOnUIMask)
                 {
-                    if (results[i].gameObject.GetComponent<Graphic>() != null && !results[i].gameObject.GetComponent<Graphic>().material.shader.name.Equals("UI/DefaultNoStencil"))
+                    if (results[i].gameObject.GetComponent<Graphic>() != null && (results[i].gameObject.GetComponent<Graphic>().material.shader.name.Equals("UI/DefaultNoStencil")
+                        || results[i].gameObject.GetComponent<Graphic>().material.shader.name.Contains("ShaderChart")))
                     {
                         return true;
                     }
