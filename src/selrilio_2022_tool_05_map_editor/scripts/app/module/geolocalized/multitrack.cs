@@ -123,10 +123,12 @@ public class MultiTrack : Track
             lCoordsToDraw.Add(ll);
         }
         List<GPSCoords> trackOrdered = new List<GPSCoords>();
-        trackOrdered.AddRange(lCoordsToCheck[0]);
-        lCoordsToCheck.RemoveAt(0);
-
-        Simulable = true;
+        Simulable = lCoordsToCheck.Count != 0;
+        if (Simulable)
+        {
+            trackOrdered.AddRange(lCoordsToCheck[0]);
+            lCoordsToCheck.RemoveAt(0);
+        }
 
         while (lCoordsToCheck.Count != 0)
         {
