@@ -38,10 +38,10 @@ public class MultiPoint : Point
     {
         if (mGO == null)
         {
-            mPOIGOs = new GameObject[MutliGPSCoord.Length];
+            mPOIGOs = new GameObject[MultiWorldCoordinates.Length];
             RefModule = pModule;
             mGO = new GameObject("MultiPoint_" + Data.Id);
-            for (int i = 0; i < MutliGPSCoord.Length; ++i)
+            for (int i = 0; i < MultiWorldCoordinates.Length; ++i)
             {
                 mPOIGOs[i] = GameObject.Instantiate(Resources.Load("billPOI")) as GameObject;
                 mPOIGOs[i].GetComponentInChildren<PritetroSelectable>().mapObj = this;
