@@ -18,7 +18,7 @@ public static class Player
         Environment.CurrentDirectory = Path.GetDirectoryName(Application.dataPath);
         // Le serveur de courrier local (stubs/Servers) présente un certificat auto-signé pour 127.0.0.1 : on s'y fie (SmtpClient le consulte).
 #pragma warning disable SYSLIB0014
-        ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => e == SslPolicyErrors.None || c.Subject == "CN=127.0.0.1";
+        ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => e == SslPolicyErrors.None || (e == SslPolicyErrors.RemoteCertificateChainErrors && c.Subject == "CN=127.0.0.1");
 #pragma warning restore SYSLIB0014
         Engine.RegisterScene("SelectTemplate", () => new GameObject("TemplateSelector").AddComponent<TemplateSelector>());
         foreach (string lTemplate in Templates)
