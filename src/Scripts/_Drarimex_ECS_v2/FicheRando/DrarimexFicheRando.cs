@@ -110,18 +110,18 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
             StartCoroutine(NavigateToTab(GotoTab, 1, 0));
         }
 
-        ((Button)GotoTab.Find("Viewport/GotoTabContent/ViewButton").GetComponent<Button>()).onClick.AddListener(LaunchDestinationPopup);
-        walkButton = ((Button)GotoTab.Find("Viewport/GotoTabContent/Distances/Walk").GetComponent<Button>());
+        GotoTab.Find("Viewport/GotoTabContent/ViewButton").GetComponent<Button>().onClick.AddListener(LaunchDestinationPopup);
+        walkButton = GotoTab.Find("Viewport/GotoTabContent/Distances/Walk").GetComponent<Button>();
         walkButton.onClick.AddListener(() =>
         {
             GotoButtonClicked(TransportProfile.FootWalking, WalkCalculated);
         });
-        cycleButton = ((Button)GotoTab.Find("Viewport/GotoTabContent/Distances/Cycle").GetComponent<Button>());
+        cycleButton = GotoTab.Find("Viewport/GotoTabContent/Distances/Cycle").GetComponent<Button>();
         cycleButton.onClick.AddListener(() =>
         {
             GotoButtonClicked(TransportProfile.CyclingRegular, CycleCalculated);
         });
-        carButton = ((Button)GotoTab.Find("Viewport/GotoTabContent/Distances/Car").GetComponent<Button>());
+        carButton = GotoTab.Find("Viewport/GotoTabContent/Distances/Car").GetComponent<Button>();
         carButton.onClick.AddListener(() =>
         {
             GotoButtonClicked(TransportProfile.DrivingCar, CarCalculated);
@@ -138,14 +138,14 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         if (BaseApplication.GetModule<JourneyModule>(out JourneyModule lMod))
         {
             bool calculate = true;
-            ((Image)((Component)walkButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
-            ((Image)((Component)cycleButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
-            ((Image)((Component)carButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
+            walkButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
+            cycleButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
+            carButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor);
             switch (type)
             {
                 case TransportProfile.FootWalking:
                     {
-                        ((Image)((Component)walkButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
+                        walkButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
 
                         if (walkJourney.gameObject != null)
                         {
@@ -156,7 +156,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
                     }
                 case TransportProfile.CyclingRegular:
                     {
-                        ((Image)((Component)cycleButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
+                        cycleButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
 
                         if (cycleJourney.gameObject != null)
                         {
@@ -167,7 +167,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
                     }
                 case TransportProfile.DrivingCar:
                     {
-                        ((Image)((Component)carButton.transform.Find("Icon")).GetComponent<Image>()).color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
+                        carButton.transform.Find("Icon").GetComponent<Image>().color = currentStyle.GetColor(DrarimexFicheGotoStyle.gotoColor_selected);
 
                         if (carJourney.gameObject != null)
                         {
@@ -190,7 +190,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
 
         Transform gotoTabContent = GotoTab.Find("Viewport/GotoTabContent");
 
-        ((Text)gotoTabContent.Find("Distances/Walk/Value").GetComponent<Text>()).text = Utils.SecondDurationToString(lJourney.Duration);
+        gotoTabContent.Find("Distances/Walk/Value").GetComponent<Text>().text = Utils.SecondDurationToString(lJourney.Duration);
         walkJourney = lJourney;
         walkJourney.gameObject.SetActive(true);
         cycleJourney.gameObject?.SetActive(false);
@@ -199,14 +199,14 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         CameraManager lCamMan = BaseApplication.GetInstance().CameraMgr;
         Vector3 lCenteringCoords = lCamMan.CenteringCoordsOn(walkJourney.Points);
         lCamMan.GoTo(lCenteringCoords, true, CamMode.Basic);
-        ((Text)gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>()).text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
+        gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>().text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
     }
 
     private void CycleCalculated(JourneyModule.Journey lJourney)
     {
         selectedJourney = lJourney;
         Transform gotoTabContent = GotoTab.Find("Viewport/GotoTabContent");
-        ((Text)gotoTabContent.Find("Distances/Cycle/Value").GetComponent<Text>()).text = Utils.SecondDurationToString(lJourney.Duration);
+        gotoTabContent.Find("Distances/Cycle/Value").GetComponent<Text>().text = Utils.SecondDurationToString(lJourney.Duration);
 
         cycleJourney = lJourney;
         cycleJourney.gameObject.SetActive(true);
@@ -218,14 +218,14 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         CameraManager lCamMan = BaseApplication.GetInstance().CameraMgr;
         Vector3 lCenteringCoords = lCamMan.CenteringCoordsOn(cycleJourney.Points);
         lCamMan.GoTo(lCenteringCoords, true, CamMode.Basic);
-        ((Text)gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>()).text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
+        gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>().text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
     }
 
     private void CarCalculated(JourneyModule.Journey lJourney)
     {
         selectedJourney = lJourney;
         Transform gotoTabContent = GotoTab.Find("Viewport/GotoTabContent");
-        ((Text)gotoTabContent.Find("Distances/Car/Value").GetComponent<Text>()).text = Utils.SecondDurationToString(lJourney.Duration);
+        gotoTabContent.Find("Distances/Car/Value").GetComponent<Text>().text = Utils.SecondDurationToString(lJourney.Duration);
 
         carJourney = lJourney;
         carJourney.gameObject?.SetActive(true);
@@ -237,7 +237,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         CameraManager lCamMan = BaseApplication.GetInstance().CameraMgr;
         Vector3 lCenteringCoords = lCamMan.CenteringCoordsOn(carJourney.Points);
         lCamMan.GoTo(lCenteringCoords, true, CamMode.Basic);
-        ((Text)gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>()).text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
+        gotoTabContent.Find("Distances/Distance/Value").GetComponent<Text>().text = (lJourney.Distance / 1000f).ToString("0.0km", CultureInfo.InvariantCulture);
     }
 
     private void LaunchDestinationPopup()
@@ -250,14 +250,14 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
 
     private void SetMainInfos()
     {
-        ((Text)RectTr.Find("Title").GetComponent<Text>()).text = CurrentData.Name;
+        RectTr.Find("Title").GetComponent<Text>().text = CurrentData.Name;
     }
 
     private void SetDescriptionTab()
     {
-        DescriptionTab = ((RectTransform)RectTr.Find("Tabs/DescriptionTab").GetComponent<RectTransform>());
+        DescriptionTab = RectTr.Find("Tabs/DescriptionTab").GetComponent<RectTransform>();
 
-        RectTransform content = ((RectTransform)DescriptionTab.Find("Viewport/DescriptionTabContent").GetComponent<RectTransform>());
+        RectTransform content = DescriptionTab.Find("Viewport/DescriptionTabContent").GetComponent<RectTransform>();
 
         List<string> videoPaths = new List<string>();
         List<string> imgPaths = new List<string>();
@@ -296,7 +296,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
 
         imgPaths = imgPaths.Where(img => !String.IsNullOrEmpty(img)).ToList();
         videoPaths = videoPaths.Where(video => !String.IsNullOrEmpty(video)).ToList();
-        GameObject mediaViewer = ((Component)content.Find("MediaViewer")).gameObject;
+        GameObject mediaViewer = content.Find("MediaViewer").gameObject;
         if (imgPaths.Count != 0)
         {
             mediaViewer.SetActive(true);
@@ -307,7 +307,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
             mediaViewer.SetActive(false);
         }
 
-        ((Text)content.Find("Description").GetComponent<Text>()).text = (string)CurrentData.ContentNode[DrarimexFicheRandoData.DescriptionCard.Value];
+        content.Find("Description").GetComponent<Text>().text = (string)CurrentData.ContentNode[DrarimexFicheRandoData.DescriptionCard.Value];
 
         Description_IconGrid = (RectTransform)content.Find("InfosLine/IconesGrid");
 
@@ -478,7 +478,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
 
     private void SetGoToTab()
     {
-        GotoTab = ((RectTransform)RectTr.Find("Tabs/GotoTab").GetComponent<RectTransform>());
+        GotoTab = RectTr.Find("Tabs/GotoTab").GetComponent<RectTransform>();
 
         if (!BaseApplication.GetModule<IsochroneModule>(out IsochroneModule lIsoMod) || !BaseApplication.GetModule<JourneyModule>(out JourneyModule lJouMod))
         {
@@ -488,7 +488,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         }
 
         RectTransform content = (RectTransform)GotoTab.Find("Viewport/GotoTabContent");
-        Text txt = ((Text)content.Find("Adresse/AddressText").GetComponent<Text>());
+        Text txt = content.Find("Adresse/AddressText").GetComponent<Text>();
         if (!String.IsNullOrEmpty((string)CurrentData.ContentNode[DrarimexFicheRandoData.city.Value]) && !String.IsNullOrEmpty((string)CurrentData.ContentNode[DrarimexFicheRandoData.postal.Value]) && !String.IsNullOrEmpty((string)CurrentData.ContentNode[DrarimexFicheRandoData.address.Value]))
         {
             txt.text = (string)CurrentData.ContentNode[DrarimexFicheRandoData.address.Value] + "\n" + (string)CurrentData.ContentNode[DrarimexFicheRandoData.postal.Value] + " " + (string)CurrentData.ContentNode[DrarimexFicheRandoData.city.Value];
@@ -499,7 +499,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         }
         else
         {
-            ((Component)txt.transform.parent).gameObject.SetActive(false);
+            txt.transform.parent.gameObject.SetActive(false);
         }
 
         string duration;
@@ -511,7 +511,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         {
             duration = lIsoMod.GetStringOfSmallesZoneValue(CurrentData, IsochroneRangeType.Time, TransportProfile.FootWalking, true);
         }
-        ((Text)content.Find("Distances/Walk/Value").GetComponent<Text>()).text = duration;
+        content.Find("Distances/Walk/Value").GetComponent<Text>().text = duration;
 
         if (lJouMod.JourneyAlreadyCalculated(CurrentData, TransportProfile.CyclingRegular, out cycleJourney))
         {
@@ -521,7 +521,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         {
             duration = lIsoMod.GetStringOfSmallesZoneValue(CurrentData, IsochroneRangeType.Time, TransportProfile.CyclingRegular, true);
         }
-        ((Text)content.Find("Distances/Cycle/Value").GetComponent<Text>()).text = duration;
+        content.Find("Distances/Cycle/Value").GetComponent<Text>().text = duration;
 
         if (lJouMod.JourneyAlreadyCalculated(CurrentData, TransportProfile.DrivingCar, out carJourney))
         {
@@ -531,7 +531,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         {
             duration = lIsoMod.GetStringOfSmallesZoneValue(CurrentData, IsochroneRangeType.Time, TransportProfile.DrivingCar, true);
         }
-        ((Text)content.Find("Distances/Car/Value").GetComponent<Text>()).text = duration;
+        content.Find("Distances/Car/Value").GetComponent<Text>().text = duration;
 
 
         if (carJourney.gameObject != null)
@@ -550,7 +550,7 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
         {
             duration = lIsoMod.GetStringOfSmallesZoneValue(CurrentData, IsochroneRangeType.Distance, TransportProfile.DrivingCar, true);
         }
-        ((Text)content.Find("Distances/Distance/Value").GetComponent<Text>()).text = duration;
+        content.Find("Distances/Distance/Value").GetComponent<Text>().text = duration;
     }
 
     #endregion
@@ -655,19 +655,19 @@ public partial class DrarimexFicheRando : MonoBehaviour, IResizable, IMenu<Drari
     void SetLanguage()
     {
         //Goto Tab
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/ViewButton/Image/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Itinerary");
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/Distances/Distance/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Distance");
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/Distances/Walk/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/Distances/Cycle/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/Distances/Car/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
-        ((Text)GotoTab.Find("Viewport/GotoTabContent/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_GotoDesc");
-        ((Text)RectTr.Find("Tabs/Buttons/DescriptionButton/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Description").ToUpper();
-        ((Text)RectTr.Find("Tabs/Buttons/GotoButton/Text").GetComponent<Text>()).text = LanguageManager.GetValue("Drarimex_FicheService_Goto").ToUpper();
+        GotoTab.Find("Viewport/GotoTabContent/ViewButton/Image/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Itinerary");
+        GotoTab.Find("Viewport/GotoTabContent/Distances/Distance/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Distance");
+        GotoTab.Find("Viewport/GotoTabContent/Distances/Walk/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
+        GotoTab.Find("Viewport/GotoTabContent/Distances/Cycle/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
+        GotoTab.Find("Viewport/GotoTabContent/Distances/Car/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Duration");
+        GotoTab.Find("Viewport/GotoTabContent/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_GotoDesc");
+        RectTr.Find("Tabs/Buttons/DescriptionButton/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Description").ToUpper();
+        RectTr.Find("Tabs/Buttons/GotoButton/Text").GetComponent<Text>().text = LanguageManager.GetValue("Drarimex_FicheService_Goto").ToUpper();
     }
 
     void SetImageColorAndSprite(string path, Color pColor, Sprite pSprite = null)
     {
-        Image pImage = ((Image)RectTr.Find(path).GetComponent<Image>());
+        Image pImage = RectTr.Find(path).GetComponent<Image>();
         pImage.color = pColor;
         if (pSprite != null)
         {

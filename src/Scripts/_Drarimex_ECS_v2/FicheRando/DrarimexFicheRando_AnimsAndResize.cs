@@ -78,7 +78,7 @@ public partial class DrarimexFicheRando : MonoBehaviour
     {
         UIAnim_Group lGlobalGroup = new UIAnim_Group();
 
-        GameObject mediaViewerObject = ((Component)DescriptionTab.Find("Viewport/DescriptionTabContent").Find("MediaViewer")).gameObject;
+        GameObject mediaViewerObject = DescriptionTab.Find("Viewport/DescriptionTabContent").Find("MediaViewer").gameObject;
 
         if (mediaViewerObject.activeSelf)
         {
@@ -160,7 +160,7 @@ public partial class DrarimexFicheRando : MonoBehaviour
     {
         UIAnim_Group lGroup = new UIAnim_Group();
 
-        RectTransform content = ((Component)DescriptionTab.Find("Viewport/DescriptionTabContent")).GetComponent<RectTransform>();
+        RectTransform content = DescriptionTab.Find("Viewport/DescriptionTabContent").GetComponent<RectTransform>();
         float scale = DepartementalMenuManager.ScreenScale;
 
         RectTransform descriptionTr = ((RectTransform)content.Find("Description"));

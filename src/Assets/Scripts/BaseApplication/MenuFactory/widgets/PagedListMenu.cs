@@ -142,7 +142,7 @@ public class PagedListMenu : MonoBehaviour, IMenu<PagedListMenuStyle, PagedListM
 	{
 		// Wait a frame to let the hierarchy be init
 		yield return null;
-		LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)RectTr);
+		LayoutRebuilder.ForceRebuildLayoutImmediate(RectTr);
 
 		yield return null;
 		GameObject page = Content.GetChild(0).gameObject;
