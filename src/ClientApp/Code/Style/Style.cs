@@ -402,7 +402,7 @@ public class Style
         if (pStyle.InfoExistAndNotNullOrEmpty(Object3DStyle.objFile))
             lGO = Object3DFromObj(pStyle);
         else
-            lGO = Ojbect3DFromAssetBundle(pStyle);
+            lGO = Object3DFromAssetBundle(pStyle);
 
         if (pStyle.InfoExistAndNotNullOrEmpty(Object3DStyle.resizeWithDistance) &&
             pStyle.GetString(Object3DStyle.resizeWithDistance).ToLower() == "true")
@@ -446,7 +446,7 @@ public class Style
         return obj;
     }
 
-    static GameObject Ojbect3DFromAssetBundle(Style pStyle)
+    static GameObject Object3DFromAssetBundle(Style pStyle)
     {
         return MediaManager.GetInstance().GetGameObjectFromAssetBundle(pStyle.GetString(Object3DStyle.abName), pStyle.GetString(Object3DStyle.ab_ObjName));
     }

@@ -506,10 +506,10 @@ namespace Terrain_AutoDDS{
         private void LoadMNTBytesFromFile(object obj) {
             string ident = obj as string;
             try {
-                string hptah = this.nodeStaticDataDict[ident].hPath;
-                if (hptah != "") {
+                string hPath = this.nodeStaticDataDict[ident].hPath;
+                if (hPath != "") {
                     
-                    this.hRequestsSyncDict.Add(ident, File.ReadAllBytes(hptah));
+                    this.hRequestsSyncDict.Add(ident, File.ReadAllBytes(hPath));
                 }
             } catch (System.Exception e) {
                 Debug.LogError("Could not read heightmap data for " + ident + ": " + e.Message);

@@ -12,7 +12,7 @@ public class MultiPointStyle : PointStyle {
 public class MultiPoint : Point
 {
     public Vector3[] MultiWorldCoordinates { get; set; }
-    public GPSCoords[] MutliGPSCoord { get; set; }
+    public GPSCoords[] MultiGPSCoord { get; set; }
 
     public MultiPoint() { }
     public MultiPoint(DataNode pNode, Vector3[] pWorldPosition) 
@@ -23,13 +23,13 @@ public class MultiPoint : Point
     }
     public override void LoadObject(JSONNode lRoot)
     {
-        MutliGPSCoord = new GPSCoords[lRoot[cCoordinatesTag].Count];
-        for (int i = 0; i < MutliGPSCoord.Length; i++)
+        MultiGPSCoord = new GPSCoords[lRoot[cCoordinatesTag].Count];
+        for (int i = 0; i < MultiGPSCoord.Length; i++)
         {
-            MutliGPSCoord[i] = new GPSCoords(lRoot[cCoordinatesTag][i][0].AsFloat, lRoot[cCoordinatesTag][i][1].AsFloat);
+            MultiGPSCoord[i] = new GPSCoords(lRoot[cCoordinatesTag][i][0].AsFloat, lRoot[cCoordinatesTag][i][1].AsFloat);
         }
 
-        MultiWorldCoordinates = BaseApplication.GetInstance().CoordSystem.GPSToWorld(MutliGPSCoord);
+        MultiWorldCoordinates = BaseApplication.GetInstance().CoordSystem.GPSToWorld(MultiGPSCoord);
         MultiWorldCoordinates = BaseApplication.GetInstance().WorldMng.VerticalProjectPositionsOnTerrain(MultiWorldCoordinates);
     }
     GameObject[] mPOIGOs;
