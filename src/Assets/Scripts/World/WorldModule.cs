@@ -47,7 +47,7 @@ public struct TerrainBoundaries
 // Monde du terrain AutoDDS : dalles d'un quadtree chargées par WorldCacheManager selon la distance au viewer
 public class WorldModule : MonoBehaviour, IWorldManager
 {
-	// Emplacements libres des texture arrays : 1 à 510 (le cache boucle sans fin au-delà)
+	// Emplacements libres des texture arrays : 1 à 511 (le cache refuse une demande plus grande)
 	const int cMaxTiles = 510;
 
 	public Transform viewer;
