@@ -4,6 +4,18 @@ using Xunit;
 
 public class ContentTest
 {
+    // Configuration et styles des données de test, puis DataManager.Setup joué jusqu'au bout
+    static void Load()
+    {
+        ConfigurationManager.ChangeConfiguration("");
+        Style.Reset();
+        DataManager.GetInstance().Reset();
+        bool lDone = false;
+        IEnumerator Run() { yield return DataManager.GetInstance().Setup(); lDone = true; }
+        CoroutineObject.GetInstance().StartCoroutine(Run());
+        Assert.True(Engine.RunUntil(() => lDone, 1000));
+    }
+
     [Fact]
     public void BuildsTheNodeTree()
     {
@@ -11,13 +23,7 @@ public class ContentTest
             "config/styles.json", "[{\"ref\":\"default\"},{\"ref\":\"S\",\"k\":\"v\"}]", "styles/EmptyDefault_base.json", "[]",
             "json-fr/test.json", "{\"menu\":[{\"id\":\"a\",\"name\":\"A\",\"behaviour\":{\"main\":\"EvlalinRandoFiche\",\"menu_item\":{\"template\":\"T\",\"style\":\"S\"}}," +
             "\"menu\":[{\"id\":\"b\",\"nom\":\"B\"}],\"fiches\":[{\"id\":\"c\",\"name\":\"C\"}]}]}");
-        ConfigurationManager.ChangeConfiguration("");
-        Style.Reset();
-        DataManager.GetInstance().Reset();
-        bool lDone = false;
-        IEnumerator Load() { yield return DataManager.GetInstance().Setup(); lDone = true; }
-        CoroutineObject.GetInstance().StartCoroutine(Load());
-        Assert.True(Engine.RunUntil(() => lDone, 1000));
+        Load();
         DataNode lA = DataManager.GetInstance().GetNode("a", "fr");
         Assert.Equal("/a", lA.Url);
         Assert.Equal(new[] { "/a/b", "/a/c" }, lA.Children.ConvertAll(n => n.Url));
@@ -35,13 +41,7 @@ public class ContentTest
         string Menu(string pLake, string pEnd) => "{\"menu\":[{\"id\":\"a\",\"name\":\"" + pLake + "\"},{\"copy_id\":\"a\"},{\"copy_id\":\"absent\"},{\"id\":\"z\",\"name\":\"" + pEnd + "\"}]}";
         using TempData lData = new TempData("config/terrainData.txt", "#", "config/config.json", "{\"template\":\"Empty\",\"languages\":[\"fr\",\"en\"]}",
             "config/styles.json", "[{\"ref\":\"default\"}]", "styles/EmptyDefault_base.json", "[]", "json-fr/test.json", Menu("Lac", "Fin"), "json-en/test.json", Menu("Lake", "End"));
-        ConfigurationManager.ChangeConfiguration("");
-        Style.Reset();
-        DataManager.GetInstance().Reset();
-        bool lDone = false;
-        IEnumerator Load() { yield return DataManager.GetInstance().Setup(); lDone = true; }
-        CoroutineObject.GetInstance().StartCoroutine(Load());
-        Assert.True(Engine.RunUntil(() => lDone, 1000));
+        Load();
         Assert.Equal("Lac", DataManager.GetInstance().GetNode("/a_", "fr").Name);
         Assert.Equal("Lake", DataManager.GetInstance().GetNode("/a_", "en").Name);
         Assert.Equal("End", DataManager.GetInstance().GetNode("z", "en").Name);

@@ -7,6 +7,15 @@ using Xunit;
 
 public class DataDownloadTest
 {
+    // DataDownloader.Setup joué jusqu'au bout
+    static void Download()
+    {
+        bool lDone = false;
+        IEnumerator Run() { yield return DataDownloader.Setup(); lDone = true; }
+        CoroutineObject.GetInstance().StartCoroutine(Run());
+        Assert.True(Engine.RunUntil(() => lDone, 1000));
+    }
+
     [Fact]
     public void FetchesTodaysFileAndRemovesOldOnes()
     {
@@ -18,10 +27,7 @@ public class DataDownloadTest
         foreach (string lContent in new[] { "{\"menu\":[]}", "{\"menu\":[{\"id\":\"a\"}]}" })
         {
             File.WriteAllText(Path.Combine(lServer.DataFolder, "fr.json"), lContent);
-            bool lDone = false;
-            IEnumerator Download() { yield return DataDownloader.Setup(); lDone = true; }
-            CoroutineObject.GetInstance().StartCoroutine(Download());
-            Assert.True(Engine.RunUntil(() => lDone, 1000));
+            Download();
             Assert.Equal(new[] { lToday }, Directory.GetFiles(lJson));
             Assert.Equal(lContent, File.ReadAllText(lToday));
         }
@@ -35,10 +41,7 @@ public class DataDownloadTest
             "config/config.json", "{\"languages\":[\"fr\",\"en\"],\"data_urls_fr\":[\"http://127.0.0.1:8775/absent.json\",\"http://127.0.0.1:8775/fr.json\"],\"data_urls_en\":[\"http://127.0.0.1:8775/en.json\"]}");
         using ContentServer lServer = new ContentServer(Path.Combine(lData.Root, "StreamingAssets", "server"), 8775);
         ConfigurationManager.ChangeConfiguration("");
-        bool lDone = false;
-        IEnumerator Download() { yield return DataDownloader.Setup(); lDone = true; }
-        CoroutineObject.GetInstance().StartCoroutine(Download());
-        Assert.True(Engine.RunUntil(() => lDone, 1000));
+        Download();
         string[] Files(string pLanguage) => Directory.GetFiles(Path.Combine(lData.Root, "StreamingAssets", "json-" + pLanguage)).Select(Path.GetFileName).OrderBy(f => f).ToArray();
         string lToday = DateTime.Now.ToString("yyyyMMdd");
         Assert.Equal(new[] { "20000101_data_0.json", lToday + "_data_1.json" }, Files("fr"));
