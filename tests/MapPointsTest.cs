@@ -60,6 +60,9 @@ public class MapPointsTest
         Assert.Same(Billboard("/ete/patrimoine/chapelle"), lChapelle);
         Assert.Equal("poi", Icon(lChapelle));
         AssertFacesTheCamera(lChapelle.transform);
+        POIModule lModule = lChapelle.GetComponentInParent<POIModule>();
+        Assert.True(lModule.Preview());
+        Assert.True(lModule.View());
         Assert.Empty(Engine.Errors);
     }
 

@@ -225,5 +225,12 @@ public class TrackTest
         lCam.position = lChairlift.Points[1] + Vector3.up * 100;
         Engine.Step();
         Assert.Equal(0.01f, lLeft.widthMultiplier);
+
+        // Sans ligne (Track_lineCount 0) : ni maillage ni câble, la trace garde son collider
+        Style lNoLineStyle = Style.CreateStyle(JSON.Parse("{\"Track_lineCount\":0}"), lChairlift.Data, "noline");
+        GameObject lNoLine = TrackBuilder.CreateTrack(lChairlift.Points, lNoLineStyle, "noline");
+        Assert.Null(lNoLine.GetComponent<MeshFilter>());
+        Assert.Equal(0, lNoLine.transform.childCount);
+        Assert.NotNull(lNoLine.GetComponent<BoxCollider>());
     }
 }

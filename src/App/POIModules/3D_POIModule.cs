@@ -245,9 +245,8 @@ public class POIModule : AMapModule
         switch (pMode)
         {
             case 0:
-                return Preview();
             case 1:
-                return View();
+                return true;
         }
 
         return true;

@@ -11,9 +11,9 @@ public class BalisageBloc : MonoBehaviour
     private Text mBalisageText;
     private Text mComplete;
 
-    public static ImageAndTextBloc Create()
+    public static BalisageBloc Create()
     {
-        return Utils.CreateObjectWithComponent<ImageAndTextBloc>(cBalisagePrefab);
+        return Utils.CreateObjectWithComponent<BalisageBloc>(cBalisagePrefab);
     }
 
     private void FindAndLinkObjects()

@@ -337,6 +337,9 @@ public static class TrackBuilder
 
     private static void SetupNoLineTrackGeometry(GameObject trackGameObject, Vector3[] points, float deltaHeight, GameObject obj)
     {
+        if (obj == null)
+            return;
+
         var pointA = points[0];
         var pointB = points[1];
         var dist = (pointB - pointA).magnitude;
